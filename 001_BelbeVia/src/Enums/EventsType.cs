@@ -1,0 +1,11 @@
+namespace BelbeVia.Enums
+{
+    public enum EventsType
+    {
+        /// <summary>
+        /// Chooses between GetUpcomingEvents and GetPastEvents.
+        /// </summary>
+        Upcoming,
+        Past
+    }
+}

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BelbeVia.Views;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class AllChallengesView : ContentView
+{
+	public AllChallengesView()
+	{
+		// Loads the compiled layout; named elements stay null until this runs.
+		InitializeComponent();
+	}
+}

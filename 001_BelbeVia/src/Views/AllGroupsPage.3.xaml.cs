@@ -1,0 +1,11 @@
+using BelbeVia.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BelbeVia.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AllGroupsPage : BaseContentPage
+    {
+    }
+}

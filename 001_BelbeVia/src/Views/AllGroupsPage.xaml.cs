@@ -1,0 +1,31 @@
+using System.Collections.ObjectModel;
+using BelbeVia.Models.Ui;
+using BelbeVia.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BelbeVia.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AllGroupsPage : BaseContentPage
+    {
+        public AllGroupsPage()
+        {
+            InitializeComponent();
+        }
+
+        private void ListView_ItemAppearing(object sender, ItemVisibilityEventArgs e)
+        {
+            var index = e.ItemIndex;
+            // Other ItemsSource types yield null, so nothing loads.
+            var pList = (sender as ListView).ItemsSource as ObservableCollection<Group>;
+            // Loads more when one of the last three items appears; with 20 items, indices 17 to 19
+            // trigger it.
+            if (pList != null)
+                if (index > pList.Count - 4)
+                {
+                    (BindingContext as AllGroupsPageViewModel).LoadMoreCommand?.Execute(null);
+                }
+        }
+    }
+}
