@@ -1,16 +1,44 @@
 using System;
 using System.Threading;
-using BelbeVia.Analytics;
-using BelbeVia.Common.Services.Common;
+using BelbeVia.Infrastructure;
+using BelbeVia.Interfaces;
+using BelbeVia.Models.Infrastructure;
+using BelbeVia.Services;
 using BelbeVia.ViewModels;
 using BelbeVia.Views;
+using Microsoft.AppCenter;
+using Microsoft.AppCenter.Analytics;
 using Prism;
 using Prism.Ioc;
+using Prism.Plugin.Popups;
 using Prism.Unity;
+using Raygun4Xamarin.Forms;
+using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+[assembly: ExportFont("fa_light.otf", Alias = "fa_light")]
+[assembly: ExportFont("fa_solid.otf", Alias = "fa_solid")]
+[assembly: ExportFont("fa_brands.otf", Alias = "fa_brands")]
+[assembly: ExportFont("bold.ttf", Alias = "bold")]
+[assembly: ExportFont("regular.ttf", Alias = "regular")]
 
 namespace BelbeVia {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class App : PrismApplication {
+        public static ILoggerService Logger { get; private set; }
+        public static IFirebaseAnalyticsService FirebaseAnalyticsService { get; private set; }
+        public static bool GuestUser { get; set; }
+        public static bool IsProd { get; private set; } = true;
+        public static bool ContentTabHelpShown { get; set; }
+        public static bool ChallengesTabHelpShown { get; set; }
+        public static bool StoriesTabHelpShown { get; set; }
+        public static bool OrganizationsTabHelpShown { get; set; }
+
+        public static void ToggleIsProd() {
+            IsProd = !IsProd;
+        }
+
         /*
          * The Xamarin Forms XAML Previewer in Visual Studio uses System.Activator.CreateInstance.
          * This imposes a limitation in which the App class must have a default constructor. 
@@ -30,123 +58,113 @@ namespace BelbeVia {
         protected override async void OnInitialized() {
             InitializeComponent();
 
-            // The user is reported before the launch event so the launch is attributed to the
-            // current signed-in state.
-            var analyticsService = Container.Resolve<IAnalyticsService>();
-            analyticsService.ReportUser(SignedInUser.Instance);
-            analyticsService.ReportApplicationLaunched();
+            RaygunClient.Init("YOUR_RAYGUN_API_KEY");
+            AppCenter.Start("android=YOUR_APPCENTER_SECRET", typeof(Analytics));
 
-            // The MainPage check stops a second Welcome page being pushed when Welcome is already
-            // showing.
-            if (FirstAppLaunch() && !(MainPage is WelcomeActivity)) {
-                await NavigationService.NavigateAsync($"Welcome");
+            Logger = Container.Resolve<ILoggerService>();
+            FirebaseAnalyticsService = Container.Resolve<IFirebaseAnalyticsService>();
+
+            ContentTabHelpShown = await SecureStorage.GetAsync(SecureStorageKeys.ContentTabOpened) == "opened";
+            ChallengesTabHelpShown = await SecureStorage.GetAsync(SecureStorageKeys.ChallengesTabOpened) == "opened";
+            StoriesTabHelpShown = await SecureStorage.GetAsync(SecureStorageKeys.StoriesTabOpened) == "opened";
+            OrganizationsTabHelpShown = await SecureStorage.GetAsync(SecureStorageKeys.OrganizationsPageOpened) == "opened";
+
+            if (await SecureStorage.GetAsync("onboarding") != "yes") {
+                await NavigationService.NavigateAsync($"/{Pages.OnboardingFlowPage}");
                 return;
             }
 
-            // Relative navigation here, unlike the leading-slash routes in the public API below.
-            await NavigationService.NavigateAsync($"Main");
+            var token = await SecureStorage.GetAsync("cm_token");
+            if (token == null) {
+                await NavigationService.NavigateAsync($"/{Pages.LoginPage}");
+                return;
+            }
+
+            GuestUser = token == "{}";
+            await NavigationService.NavigateAsync($"/{Pages.MainTabbedPage}");
         }
 
         protected override void RegisterTypes(IContainerRegistry containerRegistry) {
-            // Registered under the name "NavigationPage" so that URIs such as
-            // "/NavigationPage/ActivityPage" resolve to this custom type.
-            containerRegistry.RegisterForNavigation<BaseNavigationPage>("NavigationPage");
+            containerRegistry.RegisterPopupNavigationService();
+
             containerRegistry.RegisterForNavigation<BaseContentPage>();
-            containerRegistry.RegisterForNavigation<BaseTabbedPage>();
             containerRegistry.RegisterForNavigation<MainTabbedPage, MainTabbedPageViewModel>();
             containerRegistry.RegisterForNavigation<ProfilePage, ProfilePageViewModel>();
             containerRegistry.RegisterForNavigation<GroupsPage, GroupsPageViewModel>();
-            containerRegistry.RegisterForNavigation<GroupInformationPage, GroupInformationPageViewModel>();
-            containerRegistry.RegisterForNavigation<GroupEventsPage, GroupEventsPageViewModel>();
-            containerRegistry.RegisterForNavigation<GroupMembersPage, GroupMembersPageViewModel>();
-            containerRegistry.RegisterForNavigation<RegisterPageOne, RegisterPageOneViewModel>();
-            containerRegistry.RegisterForNavigation<RegisterPageTwo, RegisterPageTwoViewModel>();
-            containerRegistry.RegisterForNavigation<RegisterPageThree, RegisterPageThreeViewModel>();
-            containerRegistry.RegisterForNavigation<RegisterPageFourPre, RegisterPageFourPreViewModel>();
-            containerRegistry.RegisterForNavigation<RegisterPageFourPost, RegisterPageFourPostViewModel>();
-            containerRegistry.RegisterForNavigation<RegisterEventPage, RegisterEventPageViewModel>();
             containerRegistry.RegisterForNavigation<LoginPage, LoginPageViewModel>();
-            containerRegistry.RegisterForNavigation<PasswordResetPage, PasswordResetPageViewModel>();
-            containerRegistry.RegisterForNavigation<WelcomePage, WelcomePageViewModel>();
-            containerRegistry.RegisterForNavigation<WelcomeActivity, WelcomeActivityViewModel>();
-            containerRegistry.RegisterForNavigation<PhotoResizerPage, PhotoResizerViewModel>();
-            // Navigated to by the name "ManageFilters" rather than by its type name.
-            containerRegistry.RegisterForNavigation<ManageFiltersPage, ManageFiltersViewModel>("ManageFilters");
-            containerRegistry.RegisterForNavigation<EventDetailsPage, EventDetailsViewModel>();
-            containerRegistry.RegisterForNavigation<EventAttendeesPage, EventAttendeesPageViewModel>();
-            containerRegistry.RegisterForNavigation<EventGuestsPage, EventGuestsPageViewModel>();
-            containerRegistry.RegisterForNavigation<EventShiftsPage, EventShiftsPageViewModel>();
-            containerRegistry.RegisterForNavigation<AddOrEditShiftPage, AddOrEditShiftPageViewModel>();
+            containerRegistry.RegisterForNavigation<EventDetailsPage, EventDetailsPageViewModel>();
             containerRegistry.RegisterForNavigation<EventsPage, EventTabPageViewModel>();
-            containerRegistry.RegisterForNavigation<ActivityPage, ActivityTabPageViewModel>();
-            containerRegistry.RegisterForNavigation<ActivityMessagesPage, ActivityMessagesPageViewModel>();
-            containerRegistry.RegisterForNavigation<ActivityNotificationsPage, ActivityNotificationsPageViewModel>();
-            containerRegistry.RegisterForNavigation<ActivityNotificationSettingsPage, ActivityNotificationSettingsPageViewModel>();
-            containerRegistry.RegisterForNavigation<MessageThreadPage, MessageThreadPageViewModel>();
-            containerRegistry.RegisterForNavigation<ViewEventShiftsPage, ViewEventShiftsPageViewModel>();
-            containerRegistry.RegisterForNavigation<ViewAllFiltersPage, ViewAllFiltersViewModel>();
-            containerRegistry.RegisterForNavigation<DonatePage, DonatePageViewModel>();
-            containerRegistry.RegisterForNavigation<MemberContactPage, MemberContactViewModel>();
-            containerRegistry.RegisterForNavigation<EventInformationPage, EventInformationPageViewModel>();
-            containerRegistry.RegisterForNavigation<EventContactPage, EventContactViewModel>();
-            containerRegistry.RegisterForNavigation<ReportAnIssuePage, ReportAnIssueViewModel>();
-            containerRegistry.RegisterForNavigation<RegisterForEventPage, RegisterForEventPageViewModel>();
-            // Registered without a view model, so the popup's binding context has to be set some
-            // other way.
-            containerRegistry.RegisterForNavigation<EventsFilterPopup>("EventsFilterPopup");
-            containerRegistry.RegisterForNavigation<GroupFilterPopup>("GroupFilterPopup");
-            containerRegistry.RegisterForNavigation<MobileWebviewPage, StaticWebViewPageViewModel>();
-            containerRegistry.RegisterForNavigation<EditMemberPage, EditMemberPageViewModel>();
-            // The same page and view model are registered under two names, "EditEventPage" here
-            // and "AddEventPage" below, so each name reaches the same page.
-            containerRegistry.RegisterForNavigation<EditEventPage, EditEventPageViewModel>("EditEventPage");
-            containerRegistry.RegisterForNavigation<AddEventDateTimePopup>("AddEventDateTimePopup");
-            containerRegistry.RegisterForNavigation<AddGroupImagePage, AddGroupImagePageViewModel>();
-            containerRegistry.RegisterForNavigation<EditEventPage, EditEventPageViewModel>("AddEventPage");
+            containerRegistry.RegisterForNavigation<HomePage>();
+            containerRegistry.RegisterForNavigation<ContentTabPage, ContentTabPageViewModel>();
+            containerRegistry.RegisterForNavigation<ChallengesPage, ChallengesPageViewModel>();
+            containerRegistry.RegisterForNavigation<StoriesPage, StoriesPageViewModel>();
+            containerRegistry.RegisterForNavigation<OrganizationsPage, OrganizationsPageViewModel>();
+            containerRegistry.RegisterForNavigation<MorePage, MorePageViewModel>();
+            containerRegistry.RegisterForNavigation<OnboardingFlowPage, OnboardingFlowPageViewModel>();
+            containerRegistry.RegisterForNavigation<UserLoginPage, UserLoginPageViewModel>();
+            containerRegistry.RegisterForNavigation<CreateAccountFlowPage, CreateAccountFlowPageViewModel>();
+            containerRegistry.RegisterForNavigation<ForgotPasswordFlowPage, ForgotPasswordFlowPageViewModel>();
+            containerRegistry.RegisterForNavigation<InterestSelectionPage, InterestSelectionPageViewModel>();
+            containerRegistry.RegisterForNavigation<ContentListPage, ContentListPageViewModel>();
+            containerRegistry.RegisterForNavigation<ContentDetailsPage>();
+            containerRegistry.RegisterForNavigation<ChallengeDetailsPage, ChallengeDetailsPageViewModel>();
+            containerRegistry.RegisterForNavigation<StoryDetailsPage, StoryDetailsPageViewModel>();
+            containerRegistry.RegisterForNavigation<CommentsPopup, CommentsPopupViewModel>(Pages.CommentsPopupPage);
+            containerRegistry.RegisterForNavigation<EditProfilePopup, EditProfilePopupViewModel>();
+            containerRegistry.RegisterForNavigation<SettingsPopup, SettingsPopupViewModel>();
+            containerRegistry.RegisterForNavigation<AccountInfoPopup, AccountInfoPopupPageViewModel>();
+            containerRegistry.RegisterForNavigation<ChangePasswordPage, ChangePasswordPageViewModel>();
+            containerRegistry.RegisterForNavigation<ManageInterestsPopup, ManageInterestsPopupViewModel>();
+            containerRegistry.RegisterForNavigation<NotificationsSettingsPopup, NotificationSettingsPopupViewModel>();
+            containerRegistry.RegisterForNavigation<AddStoryPage, AddStoryPageViewModel>();
+            containerRegistry.RegisterForNavigation<AddToChallengePopup, AddToChallengePopupViewModel>();
+            containerRegistry.RegisterForNavigation<AddTagsToStoryPopup, AddTagsToStoryPopupViewModel>();
+            containerRegistry.RegisterForNavigation<CreateNewChallengePage, CreateNewChallengePageViewModel>();
+            containerRegistry.RegisterForNavigation<SelectOrderingPopup, SelectOrderingPopupViewModel>();
+            containerRegistry.RegisterForNavigation<CompleteChallengePopupPage, CompleteChallengePopupPageViewModel>(Pages.ConfirmChallengePopupPage);
+            containerRegistry.RegisterForNavigation<UncompleteChallengePopupPage, UncompleteChallengePopupPageViewModel>();
+            containerRegistry.RegisterForNavigation<OptionsPopup, OptionsPopupViewModel>();
+            containerRegistry.RegisterForNavigation<HelpPopup, HelpPopupViewModel>();
+            containerRegistry.RegisterForNavigation<OrganizationDetailsPage, OrganizationDetailsPageViewModel>();
+            containerRegistry.RegisterForNavigation<AllGroupsPage, AllGroupsPageViewModel>();
+            containerRegistry.RegisterForNavigation<GroupDetailsPage, GroupDetailsPageViewModel>();
+            containerRegistry.RegisterForNavigation<DiscussionDetails, DiscussionDetailsViewModel>();
+            containerRegistry.RegisterForNavigation<ContactLeadersPopup, ContactLeadersPopupViewModel>();
+            containerRegistry.RegisterForNavigation<SelectionPopup, SelectionPopupViewModel>();
+            containerRegistry.RegisterForNavigation<AllEventsPage, AllEventsPageViewModel>();
+
+            containerRegistry.RegisterSingleton<ITaldeRexHttpClient, TaldeRexHttpClient>();
+            containerRegistry.Register<IToastService, ToastService>();
+            containerRegistry.Register<ILoggerService, LoggerService>();
+            containerRegistry.RegisterSingleton<INotificationActionService, NotificationActionService>();
+            containerRegistry.Register<INotificationRegistrationService, NotificationRegistrationService>();
+            containerRegistry.Register<IFileDownloadService, FileDownloadService>();
+            containerRegistry.Register<IPopupDialogService, PopupDialogService>();
+            containerRegistry.Register<ICmTusClient, CmTusClient>();
+            containerRegistry.Register<IAccountService, AccountService>();
+            containerRegistry.Register<IAuthenticationService, AuthenticationService>();
+            containerRegistry.Register<IChallengesService, ChallengesService>();
+            containerRegistry.Register<IContentService, ContentService>();
+            containerRegistry.Register<IEventsService, EventsService>();
+            containerRegistry.Register<IGroupsService, GroupsService>();
+            containerRegistry.Register<IMembershipsService, MembershipsService>();
+            containerRegistry.Register<IOrganizationsService, OrganizationsService>();
+            containerRegistry.Register<IStoriesService, StoriesService>();
+            containerRegistry.Register<ITagsService, TagsService>();
         }
 
         #region Public API
-        public bool FirstAppLaunch() {
-            return Thread.CurrentThread.CurrentCulture.Name.Contains("en-GB");
-        }
-
         /// <summary>
         /// The leading slash makes this an absolute navigation that replaces the whole navigation
         /// stack. The returned task is discarded, so failures are not observed here.
         /// </summary>
         public void GoToMainPage() {
-            _ = NavigationService.NavigateAsync("/Main");
+            _ = NavigationService.NavigateAsync("/MainTabbedPage");
         }
 
         public void GoToLoginPage() {
-            _ = NavigationService.NavigateAsync("/Login");
+            _ = NavigationService.NavigateAsync("/LoginPage");
         }
-
-        /// <summary>
-        /// This rebuilds the stack with the Activity page inside the custom navigation page, so
-        /// there is nothing to go back to.
-        /// </summary>
-        public void GoToActivityPage() {
-            _ = NavigationService.NavigateAsync("/NavigationPage/ActivityPage");
-        }
-
-        /// <summary>
-        /// Signing out happens first so that the user reported to analytics afterwards is already
-        /// signed out.
-        /// </summary>
-        public void LogOut() {
-            SignedInUser.Instance.LogOut();
-
-            Analytics.Analytics.TrackEvent(EventName.LOGOUT);
-            Analytics.Analytics.ReportUser(SignedInUser.Instance);
-
-            // Absolute navigation, so no page from the signed-in session stays on the back stack.
-            _ = NavigationService.NavigateAsync("/NavigationPage/WelcomePage");
-        }
-
-        public void ToggleLoader(bool? isVisible = null) { }
-
-        public void AddPageNumber(string pageName, int offset, int maxResults) { }
         #endregion
     }
 }

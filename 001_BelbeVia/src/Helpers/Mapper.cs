@@ -301,7 +301,7 @@ namespace BelbeVia.Helpers
                 },
                 Challenge = dto.Challenge.Map(),
                 VideoUrl = dto.VideoStreamingUrl,
-                Type = string.IsNullOrEmpty(dto.VideoStreamingUrl) ? StoryTypeEnum.Photo : StoryTypeEnum.Video,
+                Type = string.IsNullOrEmpty(dto.VideoStreamingUrl) ? StoryTypeEnum.Text : StoryTypeEnum.Video,
                 ExcerptCleaned = dto.ExcerptCleaned,
                 AuthorUserId = dto.AuthorUserId
             };

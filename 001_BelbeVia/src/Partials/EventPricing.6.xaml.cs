@@ -5,7 +5,6 @@ using Xamarin.Forms.Shapes;
 using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Partials {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EventPricing : ContentView {
         private static Binding CreatePricesBinding() {
             return new Binding(nameof(EventPricingItem.Prices));

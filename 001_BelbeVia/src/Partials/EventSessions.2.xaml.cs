@@ -7,20 +7,10 @@ using Xamarin.Forms.Internals;
 namespace BelbeVia.Partials {
     public partial class EventSessions : global::Xamarin.Forms.ContentView {
             /// <summary>
-            /// Builds the view in code; a runtime XAML resource or file provider takes over instead
-            /// when present.
+            /// Builds the view in code.
             /// </summary>
             [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
             private void InitializeComponent() {
-                if (Xamarin.Forms.Internals.ResourceLoader.IsEnabled && Xamarin.Forms.Internals.ResourceLoader.CanProvideContentFor(new Xamarin.Forms.Internals.ResourceLoader.ResourceLoadingQuery { AssemblyName = typeof(EventSessions).GetTypeInfo().Assembly.GetName(), ResourcePath = "Partials/EventSessions.xaml", Instance = this })) {
-                    __InitComponentRuntime();
-                    return;
-                }
-                if (global::Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider != null && global::Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider(this.GetType()) != null) {
-                    __InitComponentRuntime();
-                    return;
-                }
-
                 var inverter = new NegateBooleanConverter();
                 var resources = new ResourceDictionary();
 
@@ -210,11 +200,7 @@ namespace BelbeVia.Partials {
                 // Sessions on the selected date
                 var sessionStack = new StackLayout { Margin = new Thickness(16, 0) };
                 sessionStack.SetBinding(BindableLayout.ItemsSourceProperty, "SessionsOnSelectedDate");
-                var sessionTemplate = new DataTemplate();
-                var sessionTemplateLoader = new SessionItemTemplate();
-                sessionTemplateLoader.parentValues = new object[] { sessionTemplate, sessionStack, stlControl, this };
-                sessionTemplateLoader.root = this;
-                ((IDataTemplate)sessionTemplate).LoadTemplate = sessionTemplateLoader.LoadDataTemplate;
+                var sessionTemplate = new DataTemplate(CreateScheduleItem);
                 BindableLayout.SetItemTemplate(sessionStack, sessionTemplate);
                 stlControl.Children.Add(sessionStack);
 

@@ -6,13 +6,6 @@ namespace BelbeVia.Partials
 {
     public partial class EventSessions
     {
-        public static BindableProperty ModelProperty = BindableProperty.Create(
-            propertyName: nameof(Model),
-            returnType: typeof(EventScheduleModel),
-            declaringType: typeof(EventSessions),
-            defaultValue: null,
-            BindingMode.OneWay);
-
         /// <summary>
         /// This builds one schedule row, with a 70-unit start-time column and sessions filling the
         /// rest. Its bindings resolve against the row's binding context.
@@ -38,16 +31,16 @@ namespace BelbeVia.Partials
             };
             // Both the label and the session list bind IsVisible to HasSessions, so a start time
             // with no sessions shows nothing while its grid row still takes its margin.
-            startTimeLabel.SetBinding(IsVisibleProperty, nameof(EventSchedule.HasSessions));
-            startTimeLabel.SetBinding(Label.TextProperty, nameof(EventSchedule.ScheduleStartTimeFormatted));
+            startTimeLabel.SetBinding(IsVisibleProperty, nameof(Models.Ui.EventSchedule.HasSessions));
+            startTimeLabel.SetBinding(Label.TextProperty, nameof(Models.Ui.EventSchedule.ScheduleStartTimeFormatted));
             grid.Children.Add(startTimeLabel, 0, 0);
 
             var sessionsList = new StackLayout();
-            sessionsList.SetBinding(BindableLayout.ItemsSourceProperty, nameof(EventSchedule.Sessions));
-            sessionsList.SetBinding(IsVisibleProperty, nameof(EventSchedule.HasSessions));
-            // Each item in Sessions is built by CreateSessionItem through this template, so the
+            sessionsList.SetBinding(BindableLayout.ItemsSourceProperty, nameof(Models.Ui.EventSchedule.Sessions));
+            sessionsList.SetBinding(IsVisibleProperty, nameof(Models.Ui.EventSchedule.HasSessions));
+            // Each item in Sessions is built by CreateSessionTemplate, so the
             // template inherits each session as its binding context.
-            BindableLayout.SetItemTemplate(sessionsList, new DataTemplate(CreateSessionItem));
+            BindableLayout.SetItemTemplate(sessionsList, CreateSessionTemplate(CreateSpeakerImageTemplate()));
 
             var sessionsContainer = new StackLayout
             {
@@ -56,20 +49,6 @@ namespace BelbeVia.Partials
             grid.Children.Add(sessionsContainer, 1, 0);
 
             return grid;
-        }
-
-        /// <summary>
-        /// Resources on this view are looked up first. Otherwise the application dictionary is
-        /// used, whose indexer throws if the key is missing there too.
-        /// </summary>
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-            {
-                return value;
-            }
-
-            return Application.Current.Resources[key];
         }
     }
 }

@@ -4,7 +4,6 @@ using Xamarin.Forms.Shapes;
 using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Partials {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EventSessions : ContentView {
         /// <summary>
         /// Looks in this view's own resources first, then falls back to the application resources.

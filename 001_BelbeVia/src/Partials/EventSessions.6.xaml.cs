@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Partials
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EventSessions : ContentView
     {
-        public EventSessions()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the template for one speaker photo. The binding path is EventSpeaker.ImageUrl, so
         /// each item bound to this template needs that property.

@@ -8,6 +8,11 @@ namespace BelbeVia.Partials
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EventSessions : ContentView
     {
+        private EventSessions control;
+        private Picker pck_SelectedSessionDate;
+        private Picker pck_SelectedSessionTime;
+        private Picker pck_SelectedSessionType;
+
         public EventSessions()
         {
             InitializeComponent();

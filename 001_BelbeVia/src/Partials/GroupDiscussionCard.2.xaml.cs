@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Partials
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GroupDiscussionCard : ContentView
     {
         private DataTemplate CreateGalleryImageTemplate()

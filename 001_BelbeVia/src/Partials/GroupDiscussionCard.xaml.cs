@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Input;
 using BelbeVia.Converters;
 using BelbeVia.Models.Ui;
@@ -10,6 +11,45 @@ namespace BelbeVia.Partials
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GroupDiscussionCard : ContentView
     {
+        private GroupDiscussionCard control;
+        private Label textLabel;
+        private CarouselView gallery;
+        private Span imageCurrentPosition;
+
+        public GroupDiscussionCard()
+        {
+            InitializeComponent();
+        }
+
+        public string AuthorImage { get => (string)GetValue(AuthorImageProperty); set => SetValue(AuthorImageProperty, value); }
+        public string AuthorName { get => (string)GetValue(AuthorNameProperty); set => SetValue(AuthorNameProperty, value); }
+        public int LikesCount { get => (int)GetValue(LikesCountProperty); set => SetValue(LikesCountProperty, value); }
+        public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
+        public string FormatedDateTime { get => (string)GetValue(FormatedDateTimeProperty); set => SetValue(FormatedDateTimeProperty, value); }
+        public int CommentsNumber { get => (int)GetValue(CommentsNumberProperty); set => SetValue(CommentsNumberProperty, value); }
+        public DiscussionGalleryImage[] PhotoGallery { get => (DiscussionGalleryImage[])GetValue(PhotoGalleryProperty); set => SetValue(PhotoGalleryProperty, value); }
+        public bool HasComments { get => (bool)GetValue(HasCommentsProperty); set => SetValue(HasCommentsProperty, value); }
+        public bool HasText { get => (bool)GetValue(HasTextProperty); set => SetValue(HasTextProperty, value); }
+        public bool HasPhotoGallery { get => (bool)GetValue(HasPhotoGalleryProperty); set => SetValue(HasPhotoGalleryProperty, value); }
+        public ICommand LikeCommand { get => (ICommand)GetValue(LikeCommandProperty); set => SetValue(LikeCommandProperty, value); }
+        public int TotalImageCount { get => (int)GetValue(TotalImageCountProperty); set => SetValue(TotalImageCountProperty, value); }
+        public int DiscussionId { get => (int)GetValue(DiscussionIdProperty); set => SetValue(DiscussionIdProperty, value); }
+        public bool IsFullView { get => (bool)GetValue(IsFullViewProperty); set => SetValue(IsFullViewProperty, value); }
+        public ICommand ViewCommentsCommand { get => (ICommand)GetValue(ViewCommentsCommandProperty); set => SetValue(ViewCommentsCommandProperty, value); }
+        public ICommand OptionsCommand { get => (ICommand)GetValue(OptionsCommandProperty); set => SetValue(OptionsCommandProperty, value); }
+
+        /// <summary>
+        /// Keeps the "n/total" counter and the indicator dots on the image the gallery shows.
+        /// </summary>
+        private void gallery_CurrentItemChanged(object sender, CurrentItemChangedEventArgs e)
+        {
+            if (PhotoGallery == null)
+                return;
+            foreach (var image in PhotoGallery)
+                image.IsSelected = image == e.CurrentItem;
+            imageCurrentPosition.Text = (Array.IndexOf(PhotoGallery, e.CurrentItem) + 1).ToString();
+        }
+
         /// <summary>
         /// Each property is registered against GroupDiscussionCard and keyed by nameof its CLR
         /// wrapper, so renaming a wrapper property renames the binding key too; XAML bindings

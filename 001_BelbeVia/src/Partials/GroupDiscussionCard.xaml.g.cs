@@ -8,27 +8,6 @@ namespace BelbeVia.Partials
     {
         private void InitializeComponent()
         {
-            if (Xamarin.Forms.Internals.ResourceLoader.IsEnabled)
-            {
-                var query = new Xamarin.Forms.Internals.ResourceLoader.ResourceLoadingQuery
-                {
-                    AssemblyName = typeof(GroupDiscussionCard).Assembly.GetName(),
-                    ResourcePath = "Partials/GroupDiscussionCard.xaml",
-                    Instance = this,
-                };
-                if (Xamarin.Forms.Internals.ResourceLoader.CanProvideContentFor(query))
-                {
-                    __InitComponentRuntime();
-                    return;
-                }
-            }
-            if (Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider != null
-                && Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider(GetType()) != null)
-            {
-                __InitComponentRuntime();
-                return;
-            }
-
             var inverter = new NegateBooleanConverter();
             var resources = new ResourceDictionary();
             Resources = resources;
@@ -199,11 +178,7 @@ namespace BelbeVia.Partials
                 SnapPointsAlignment = SnapPointsAlignment.Center,
                 SnapPointsType = SnapPointsType.MandatorySingle
             };
-            var galleryItemTemplate = new DataTemplate();
-            var galleryItemLoader = new GalleryImageTemplate();
-            galleryItemLoader.parentValues = new object[] { galleryItemTemplate, gallery, galleryGrid, cardContent, card, rootLayout, this };
-            galleryItemLoader.root = this;
-            ((Xamarin.Forms.Internals.IDataTemplate)galleryItemTemplate).LoadTemplate = galleryItemLoader.LoadDataTemplate;
+            var galleryItemTemplate = CreateGalleryImageTemplate();
             gallery.ItemTemplate = galleryItemTemplate;
             galleryGrid.Children.Add(gallery);
 
@@ -274,11 +249,7 @@ namespace BelbeVia.Partials
                 VerticalOptions = LayoutOptions.Center
             };
             indicatorItems.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("PhotoGallery", source: this));
-            var indicatorTemplate = new DataTemplate();
-            var indicatorLoader = new GalleryIndicatorTemplate();
-            indicatorLoader.parentValues = new object[] { indicatorTemplate, indicatorItems, indicatorFrame, indicatorLayout, galleryGrid, cardContent, card, rootLayout, this };
-            indicatorLoader.root = this;
-            ((Xamarin.Forms.Internals.IDataTemplate)indicatorTemplate).LoadTemplate = indicatorLoader.LoadDataTemplate;
+            var indicatorTemplate = CreateIndicatorTemplate();
             BindableLayout.SetItemTemplate(indicatorItems, indicatorTemplate);
             indicatorFrame.Content = indicatorItems;
             indicatorLayout.Children.Add(indicatorFrame);

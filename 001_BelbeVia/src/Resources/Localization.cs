@@ -344,6 +344,7 @@ namespace BelbeVia.Resources
         /// This is an empty string, so any label bound to it shows no text at all.
         /// </summary>
         public const string SetupAccountDescriptionMM = "";
+        public const string ErrorString = "Error";
         #endregion
     }
 }

@@ -606,8 +606,7 @@ namespace BelbeVia.ViewModels
                     }
 
                     (var fileUrl, var videoId) = await _cmTusClient.CreateAsync($"" +
-                            "https://api.cloudflare.com/client/v4/accounts/" +
-                            "YOUR_CLOUDFLARE_ACCOUNT_ID/stream", file.Length);
+                            AppConfig.StreamAddress, file.Length);
 
                     Console.WriteLine("----------\n\nTUS CLIENT CREATED FILE----------\n\n");
 
@@ -727,8 +726,7 @@ namespace BelbeVia.ViewModels
                 }
 
                 (var fileUrl, var videoId) = await _cmTusClient.CreateAsync($"" +
-                        "https://api.cloudflare.com/client/v4/accounts/" +
-                        "YOUR_CLOUDFLARE_ACCOUNT_ID/stream", file.Length);
+                        AppConfig.StreamAddress, file.Length);
 
                 await _cmTusClient.UploadAsync(fileUrl, file.OpenRead(), 20);
 

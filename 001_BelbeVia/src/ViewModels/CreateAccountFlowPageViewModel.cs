@@ -15,6 +15,7 @@ using BelbeVia.Models;
 using BelbeVia.Models.Api;
 using BelbeVia.Models.Infrastructure;
 using BelbeVia.Models.Ui;
+using BelbeVia.Resources;
 using BelbeVia.Validation;
 using NativeMedia;
 using Prism.Events;
@@ -82,7 +83,7 @@ namespace BelbeVia.ViewModels
             // The status text reflects the permission state at construction. It is updated later
             // only through the permission event.
             NotificationStatusText = _notificationSettingsService.NotificationsEnabled() ? "Notifications are enabled!" : "Notifications are disabled!";
-            SetUpAccDescription = AppResources.SetUpAccDescription;
+            SetUpAccDescription = Localization.SetupAccountDescription;
             FirstName = new Validatable<string>();
             LastName = new Validatable<string>();
             Email = new Validatable<string>();

@@ -587,7 +587,7 @@ namespace BelbeVia.ViewModels
             {
                 // Only NotJoinedYet joins. Any other status, including WaitingApproval, goes to
                 // LeaveGroup, which is how a pending request is cancelled.
-                if (Group.Status == UserGroupStatus.NotJoinedYet)
+                if (Group.Status == UserGroupStatus.NotJoined)
                 {
                     var result = await _groupsService.JoinGroup(_groupId);
 

@@ -1,6 +1,7 @@
 using BelbeVia.Enums;
 using BelbeVia.Extensions;
 using BelbeVia.Helpers;
+using BelbeVia.Resources;
 using Prism.Navigation;
 
 using System;
@@ -151,7 +152,7 @@ namespace BelbeVia.ViewModels
                 // block still clears the busy state.
                 if (!response)
                 {
-                    _toastService.ShowToast(ToastType.Error, Translations.ErrorString, "Error updating user tags!");
+                    _toastService.ShowToast(ToastType.Error, Localization.ErrorString, "Error updating user tags!");
                     return;
                 }
 

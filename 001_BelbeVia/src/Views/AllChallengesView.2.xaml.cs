@@ -48,13 +48,7 @@ namespace BelbeVia.Views
             challengesList.SetBinding(ListView.RefreshCommandProperty, "ReloadCommand");
             challengesList.Header = CreateHeader(inverter);
 
-            var itemTemplate = new DataTemplate();
-            var templateLoader = new ChallengeItemTemplate
-            {
-                parentValues = new object[] { itemTemplate, challengesList, rootGrid, this },
-                root = this
-            };
-            ((IDataTemplate)itemTemplate).LoadTemplate = templateLoader.LoadDataTemplate;
+            var itemTemplate = CreateChallengeItemTemplate();
             challengesList.ItemTemplate = itemTemplate;
             rootGrid.Children.Add(challengesList);
 

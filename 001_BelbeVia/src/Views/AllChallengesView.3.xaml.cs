@@ -1,24 +1,16 @@
-using BelbeVia.Common.Services.Authentication;
 using BelbeVia.Controls;
 using BelbeVia.Converters;
 using BelbeVia.Models.Ui;
 using BelbeVia.Services;
 using BelbeVia.ViewModels;
-using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AllChallengesView : ContentView
     {
-        public AllChallengesView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the per-item template for the challenge list; the factory runs once per created
         /// cell, so each cell gets its own card and tap recognizer.

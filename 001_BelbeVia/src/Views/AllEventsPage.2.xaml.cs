@@ -10,11 +10,6 @@ namespace BelbeVia.Views
 {
     public partial class AllEventsPage : BaseContentPage
     {
-        public AllEventsPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the page in code; both lists bind the same Items and are switched by IsUpcoming,
         /// so only one is visible at a time.
@@ -80,9 +75,7 @@ namespace BelbeVia.Views
             upcomingEventsList.VerticalOptions = LayoutOptions.FillAndExpand;
             upcomingEventsList.VerticalScrollBarVisibility = ScrollBarVisibility.Never;
 
-            var upcomingTemplateLoader = new UpcomingEventTemplate { root = this };
-            var upcomingTemplate = new DataTemplate(upcomingTemplateLoader.LoadDataTemplate);
-            upcomingTemplateLoader.parentValues = new object[] { upcomingTemplate, upcomingEventsList, listsLayout, contentLayout, mainGrid, rootGrid, this };
+            var upcomingTemplate = CreateEventTemplate();
             upcomingEventsList.ItemTemplate = upcomingTemplate;
             upcomingEventsList.Header = CreateOrderingHeader(inverter);
             listsLayout.Children.Add(upcomingEventsList);
@@ -110,9 +103,7 @@ namespace BelbeVia.Views
             pastTrigger.Setters.Add(new Setter { Property = IsVisibleProperty, Value = true });
             pastEventsList.Triggers.Add(pastTrigger);
 
-            var pastTemplateLoader = new PastEventTemplate { root = this };
-            var pastTemplate = new DataTemplate(pastTemplateLoader.LoadDataTemplate);
-            pastTemplateLoader.parentValues = new object[] { pastTemplate, pastEventsList, listsLayout, contentLayout, mainGrid, rootGrid, this };
+            var pastTemplate = CreatePastEventTemplate();
             pastEventsList.ItemTemplate = pastTemplate;
             pastEventsList.Header = CreateOrderingHeader(inverter);
             listsLayout.Children.Add(pastEventsList);

@@ -5,12 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AllEventsPage : BaseContentPage {
-		public AllEventsPage () {
-			InitializeComponent ();
-		}
-
 		/// <summary>
 		/// Builds one card per Event; every binding path except the two commands resolves against
 		/// the row's BindingContext, which must be an Event.

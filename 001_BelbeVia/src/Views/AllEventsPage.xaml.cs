@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using BelbeVia.Common.Enums;
 using BelbeVia.Models.Ui;
 using BelbeVia.ViewModels;
 using Xamarin.Forms;
@@ -10,6 +9,8 @@ namespace BelbeVia.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AllEventsPage : BaseContentPage
     {
+        private BaseContentPage page;
+
         public AllEventsPage()
         {
             InitializeComponent();

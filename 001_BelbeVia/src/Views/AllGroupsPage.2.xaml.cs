@@ -9,18 +9,8 @@ using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AllGroupsPage : BaseContentPage
     {
-        public AllGroupsPage()
-        {
-            InitializeComponent();
-
-            // These run after InitializeComponent because that method is what assigns page.
-            page.IsCustomTitle = true;
-            page.Resources = this.Resources;
-        }
-
         private void InitializeComponent()
         {
             var inverter = new NegateBooleanConverter();
@@ -75,7 +65,7 @@ namespace BelbeVia.Views
             groupsList.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsEmpty", converter: inverter));
             groupsList.ItemAppearing += ListView_ItemAppearing;
             groupsList.SetBinding(ListView.ItemsSourceProperty, "Items");
-            groupsList.ItemTemplate = new DataTemplate(new GroupItemTemplate { root = this }.LoadDataTemplate);
+            groupsList.ItemTemplate = CreateGroupTemplate();
 
             var listHeader = new StackLayout
             {
@@ -274,7 +264,7 @@ namespace BelbeVia.Views
             noInterestsTrigger.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = false });
             interestsLayout.Triggers.Add(noInterestsTrigger);
 
-            BindableLayout.SetItemTemplate(interestsLayout, new DataTemplate(new InterestItemTemplate { root = this }.LoadDataTemplate));
+            BindableLayout.SetItemTemplate(interestsLayout, new DataTemplate(LoadInterestGroupTemplate));
 
             interestsScroll.Content = interestsLayout;
             filtersBody.Children.Add(interestsScroll);
@@ -380,21 +370,6 @@ namespace BelbeVia.Views
             }
 
             throw new KeyNotFoundException($"StaticResource not found for key {key}");
-        }
-
-        /// <summary>
-        /// Endless scrolling: loading more starts only when the last item in Items appears, so each
-        /// page is requested once per reach of the list end.
-        /// </summary>
-        void ListView_ItemAppearing(object sender, Xamarin.Forms.ItemVisibilityEventArgs e)
-        {
-            if (BindingContext is AllGroupsPageViewModel vm && e.Item is Models.Ui.Group group && IsInitialized)
-            {
-                if (group == vm.Items.LastOrDefault())
-                {
-                    vm.LoadMoreCommand.Execute(null);
-                }
-            }
         }
     }
 }

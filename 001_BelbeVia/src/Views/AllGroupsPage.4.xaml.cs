@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	[XamlFilePath("Views/AllGroupsPage.xaml")]
 	public partial class AllGroupsPage : BaseContentPage
 	{

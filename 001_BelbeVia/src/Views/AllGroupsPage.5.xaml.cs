@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AllGroupsPage : BaseContentPage
     {
         /// <summary>
@@ -72,9 +71,9 @@ namespace BelbeVia.Views
                 VerticalOptions = LayoutOptions.Start
             };
             interestsList.SetBinding(BindableLayout.ItemsSourceProperty, nameof(InterestGroup.Interests));
-            // Each interest gets its row from LoadInterestTemplate; an empty list adds no children
+            // Each interest gets its row from CreateInterestItemTemplate; an empty list adds no children
             // here.
-            BindableLayout.SetItemTemplate(interestsList, new DataTemplate(LoadInterestTemplate));
+            BindableLayout.SetItemTemplate(interestsList, CreateInterestItemTemplate());
             content.Children.Add(interestsList);
 
             expander.Content = content;

@@ -1,45 +1,13 @@
 using System;
-using BelbeVia.Common.Services;
-using BelbeVia.Services.Connectivity;
-using BelbeVia.Util;
 using BelbeVia.ViewModels;
-using Rg.Plugins.Popup.Services;
-using Prism.Ioc;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using InputCheckBox = Plugin.InputKit.Shared.Controls.CheckBox;
 
 namespace BelbeVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AllGroupsPage : BaseContentPage
     {
-        public AllGroupsPage(TaldeRexAppService appService, TaldeRexDataService dataService)
-        {
-            // Set before InitializeComponent so the marker already names this page while the page
-            // is being built.
-            TaldeRexApp.CurrentPageMarker = GetType().Name;
-            Log.D("AllGroupsPage Constructor");
-
-            InitializeComponent();
-
-            var popupNavigation = PopupNavigation.Instance;
-            var connectionService = new ConnectionService();
-            var preferences = appService.Preferences;
-            var containerRegistry = ContainerLocator.Container;
-
-            var uploadPhotoRecipeService = new UploadPhotoRecipeService(TaldeRexApp.TaldeRexApi, dataService.TaldeRexDb, preferences, containerRegistry, connectionService);
-
-            // The title callback returns an empty disposable, so there is nothing to undo when it
-            // is disposed.
-            BindingContext = new AllGroupsPageViewModel(containerRegistry, popupNavigation, connectionService,
-                uploadPhotoRecipeService, di =>
-                {
-                    SetupTitle(di);
-                    return Disposable.Create(() => { });
-                });
-        }
-
         private DataTemplate CreateInterestItemTemplate()
         {
             return new DataTemplate(() =>

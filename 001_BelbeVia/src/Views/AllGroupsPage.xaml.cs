@@ -9,6 +9,8 @@ namespace BelbeVia.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AllGroupsPage : BaseContentPage
     {
+        private BaseContentPage page;
+
         public AllGroupsPage()
         {
             InitializeComponent();

@@ -5,21 +5,15 @@ using FFImageLoading.Forms;
 using Plugin.Connectivity;
 using Prism.Common;
 using System.Timers;
-using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChallengeDetailsPage : BaseContentPage
     {
         System.Timers.Timer previewScrollTimer;
         double lastScrollDirection;
-        public ChallengeDetailsPage()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds the whole page in code; children sharing a grid cell stack in add order, so the

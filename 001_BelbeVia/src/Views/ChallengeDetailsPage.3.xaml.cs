@@ -1,4 +1,3 @@
-using BelbeVia.Constants;
 using BelbeVia.Controls;
 using BelbeVia.Helpers;
 using BelbeVia.Models.Ui;

@@ -4,18 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChallengeDetailsPage : BaseContentPage
     {
-        public ChallengeDetailsPage()
-        {
-            InitializeComponent();
-
-            // Runs after InitializeComponent so the named XAML elements already exist.
-            SetupPage();
-            LoadDataTemplate();
-        }
-
         /// <summary>
         /// Builds one story card whose plain bindings resolve against the story item set as its
         /// BindingContext; only the two commands point back at the page.

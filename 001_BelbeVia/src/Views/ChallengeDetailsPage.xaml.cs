@@ -15,6 +15,16 @@ namespace BelbeVia.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChallengeDetailsPage : BaseContentPage
     {
+        private BaseContentPage challengeDetailsPage;
+        private WebView video;
+        private Controls.InlineVideoWebView videoIOS;
+        private FFImageLoading.Forms.CachedImage blogImage;
+        private Label nonFullscreenLabel;
+        private Label fullscreenLabel;
+        private Grid mainGrid;
+        private Grid topGrid;
+        private Controls.CmScrollView scrollView;
+
         CancellationTokenSource _cts;
 
         /// <summary>

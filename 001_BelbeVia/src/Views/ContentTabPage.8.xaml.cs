@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ContentTabPage : BaseContentPage
     {
         /// <summary>

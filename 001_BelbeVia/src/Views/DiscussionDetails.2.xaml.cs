@@ -5,7 +5,7 @@ using BelbeVia.ViewModels;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using static Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views
@@ -100,7 +100,7 @@ namespace BelbeVia.Views
             footerLayout.SetBinding(VisualElement.HeightRequestProperty, new Binding("Height", source: commentGrid));
             commentsView.Footer = footerLayout;
 
-            commentsView.ItemTemplate = new DataTemplate(LoadCommentTemplate);
+            commentsView.ItemTemplate = CreateCommentTemplate();
             rootGrid.Children.Add(commentsView);
 
             // Reply bar

@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views {
-    [XamlCompilation (XamlCompilationOptions.Compile)]
     public partial class DiscussionDetails : BaseContentPage {
 
         /// <summary>

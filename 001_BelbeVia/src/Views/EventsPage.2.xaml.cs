@@ -1,5 +1,4 @@
 using BelbeVia.Common;
-using BelbeVia.Common.Services.Common;
 using BelbeVia.Controls;
 using BelbeVia.Converters;
 using BelbeVia.Models.Ui;
@@ -9,7 +8,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EventsPage : BaseContentPage {
 
         /// <summary>
@@ -80,11 +78,11 @@ namespace BelbeVia.Views {
 
             headerLayout.Children.Add(CreateSectionHeader("Upcoming", "HasUpcomingEvents", "ViewAllUpcomingEventsCommand"));
             headerLayout.Children.Add(CreateEventsRow("HasUpcomingEvents", "UpcomingEvents",
-                new DataTemplate(new UpcomingEventTemplate { root = this }.LoadDataTemplate)));
+                CreateUpcomingEventTemplate()));
 
             headerLayout.Children.Add(CreateSectionHeader("Past", "HasPastEvents", "ViewAllPastEventsCommand"));
             headerLayout.Children.Add(CreateEventsRow("HasPastEvents", "PastEvents",
-                new DataTemplate(new PastEventTemplate { root = this }.LoadDataTemplate)));
+                CreatePastEventTemplate()));
 
             var eventsCollection = new CollectionView {
                 ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical) { ItemSpacing = 8 },

@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EventsPage : BaseContentPage
     {
-        public EventsPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds one card per event; each card's binding context is that event, so the plain
         /// property-name bindings resolve against the event item.

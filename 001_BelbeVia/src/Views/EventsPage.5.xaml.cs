@@ -1,8 +1,4 @@
-using BelbeVia.Common.Constants;
-using BelbeVia.Common.Services.Interfaces;
-using BelbeVia.Constants;
 using BelbeVia.Controls;
-using BelbeVia.Managers.Interfaces;
 using BelbeVia.Models.Ui;
 using BelbeVia.ViewModels;
 using Prism.AppModel;
@@ -12,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EventsPage : BaseContentPage
     {
         private DataTemplate CreatePastEventTemplate()

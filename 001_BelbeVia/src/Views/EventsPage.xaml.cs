@@ -1,5 +1,3 @@
-using BelbeVia.Common.Models;
-using BelbeVia.Mobile;
 using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views

@@ -1,7 +1,5 @@
 using System.ComponentModel;
-using BelbeVia.Common.Utilities;
 using BelbeVia.Extensions;
-using BelbeVia.Models.Realm;
 using BelbeVia.Models.Ui;
 using BelbeVia.Partials;
 using BelbeVia.ViewModels;
@@ -11,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GroupDetailsPage : BaseContentPage
     {
         /// <summary>

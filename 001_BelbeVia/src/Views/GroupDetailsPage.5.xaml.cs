@@ -2,7 +2,6 @@
 #pragma warning disable CC0091 // Use static method
 
 using System.Linq.Expressions;
-using BelbeVia.Behaviors;
 using BelbeVia.Controls;
 using BelbeVia.Converters;
 using BelbeVia.Extensions;

@@ -1,4 +1,3 @@
-using BelbeVia.Common.Services.Navigation;
 using BelbeVia.Models;
 using BelbeVia.Models.Ui;
 using BelbeVia.ViewModels;

@@ -1,13 +1,10 @@
 using BelbeVia.Controls;
-using BelbeVia.Services.Data;
 using BelbeVia.ViewModels;
-using BelbeVia.Views.Detail;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomePage : BaseContentPage
     {
         private HomePage page;
@@ -230,7 +227,7 @@ namespace BelbeVia.Views
             header.Children.Add(storiesTitle);
             storiesList.Header = header;
 
-            storiesList.ItemTemplate = new DataTemplate(CreateStoryCell);
+            storiesList.ItemTemplate = new DataTemplate(new StoryTemplate().LoadDataTemplate);
 
             allStoriesBtn = new StackLayout();
             var allStoriesButton = new Button

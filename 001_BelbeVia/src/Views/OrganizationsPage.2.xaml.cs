@@ -1,4 +1,3 @@
-using BelbeVia.Common.Events;
 using BelbeVia.Controls;
 using BelbeVia.Extensions;
 using BelbeVia.Interfaces;
@@ -6,12 +5,10 @@ using BelbeVia.Partials;
 using BelbeVia.ViewModels;
 using Prism.Events;
 using Prism.Navigation;
-using PropertyChanged;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OrganizationsPage : BaseContentPage {
         /// <summary>
         /// Builds the row template for the organizations list; each row is an Organization view

@@ -14,23 +14,8 @@ using InputCheckBox = Plugin.InputKit.Shared.Controls.CheckBox;
 
 namespace BelbeVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OrganizationsPage : BaseContentPage
     {
-        public OrganizationsPage()
-        {
-            try
-            {
-                InitializeComponent();
-            }
-            catch (Exception ex)
-            {
-                // A failed XAML load is only shown to the user as an alert, so the page can still
-                // be built without its named elements.
-                Application.Current.MainPage.DisplayAlert("Exception", ex.ToString(), "OK");
-            }
-        }
-
         /// <summary>
         /// Page-level resources win over application resources with the same key. A key found in
         /// neither throws from the application dictionary's indexer.

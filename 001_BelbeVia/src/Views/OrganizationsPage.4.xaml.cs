@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OrganizationsPage : BaseContentPage
     {
         /// <summary>

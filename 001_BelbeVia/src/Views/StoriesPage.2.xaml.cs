@@ -9,14 +9,8 @@ using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class StoriesPage : BaseContentPage
 	{
-		public StoriesPage ()
-		{
-			InitializeComponent ();
-		}
-
 		private void InitializeComponent ()
 		{
 			var inverter = new NegateBooleanConverter ();
@@ -173,14 +167,7 @@ namespace BelbeVia.Views
 
 			storiesList.Header = listHeader;
 
-			var storyTemplate = new DataTemplate ();
-			var storyTemplateLoader = new StoryItemTemplate ();
-			// The template loader gets the template, list, grid and page as its parent chain, so
-			// bindings and resource lookups inside a row resolve upward to this page as they would
-			// in compiled markup.
-			storyTemplateLoader.parentValues = new object[] { storyTemplate, storiesList, pageGrid, this };
-			storyTemplateLoader.root = this;
-			((Xamarin.Forms.Internals.IDataTemplate)storyTemplate).LoadTemplate = storyTemplateLoader.LoadDataTemplate;
+			var storyTemplate = CreateStoryItemTemplate ();
 			storiesList.ItemTemplate = storyTemplate;
 			pageGrid.Children.Add (storiesList);
 

@@ -1,18 +1,13 @@
-using BelbeVia.Analytics;
-using BelbeVia.Common.Dtos;
 using BelbeVia.Controls;
 using BelbeVia.Models.Ui;
 using BelbeVia.Resources;
 using BelbeVia.ViewModels;
 using Rg.Plugins.Popup.Extensions;
-using Shadows.Abstractions;
-using Shadows.Abstractions.Parameters;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StoriesPage : BaseContentPage
     {
         private DataTemplate CreateStoryItemTemplate()

@@ -8,6 +8,10 @@ namespace BelbeVia.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StoriesPage : BaseContentPage
     {
+        private BaseContentPage page;
+        private Entry searchEntry;
+        private Label addStoryBtn;
+
         public StoriesPage()
         {
             InitializeComponent();

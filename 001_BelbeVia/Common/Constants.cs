@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace BelbeVia.Common
+{
+    public static class Constants
+    {
+        public static readonly Color DarkGreen = Color.FromHex("#1B5E20");
+    }
+}

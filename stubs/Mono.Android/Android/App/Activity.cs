@@ -1,0 +1,78 @@
+// Stand-in for Android.App.Activity and Android.App.Application: a screen's lifecycle callbacks and the app context.
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using Android.Views;
+
+namespace Android.App
+{
+    public enum Result
+    {
+        Canceled = 0,
+        FirstUser = 1,
+        Ok = -1,
+    }
+
+    public class Activity : Context
+    {
+        public Activity() => Window = new Window(this);
+
+        public Intent Intent { get; set; }
+
+        public Window Window { get; }
+
+        public bool IsFinishing { get; private set; }
+
+        public void SetContentView(View view) => Window.SetContentView(view);
+
+        public void Finish() => IsFinishing = true;
+
+        protected virtual void OnCreate(Bundle savedInstanceState)
+        {
+        }
+
+        protected virtual void OnStart()
+        {
+        }
+
+        protected virtual void OnResume()
+        {
+        }
+
+        protected virtual void OnNewIntent(Intent intent)
+        {
+        }
+
+        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+        }
+
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
+        {
+        }
+
+        // With nothing to go back to, Back finishes the activity.
+        public virtual void OnBackPressed() => Finish();
+
+        internal void PerformLaunch(Intent intent)
+        {
+            Intent = intent;
+            OnCreate(null);
+            OnStart();
+            OnResume();
+        }
+
+        internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
+
+        internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
+    }
+
+    public class Application : Context
+    {
+        static readonly Application context = new Application();
+
+        public static Context Context => context;
+
+        public override Context ApplicationContext => context;
+    }
+}

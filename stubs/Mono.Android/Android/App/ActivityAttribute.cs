@@ -1,0 +1,22 @@
+// Stand-in for Android.App.ActivityAttribute: the manifest entry of an activity.
+using System;
+using Android.Content.PM;
+
+namespace Android.App
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public string Label { get; set; }
+
+        public string Icon { get; set; }
+
+        public string Theme { get; set; }
+
+        public bool MainLauncher { get; set; }
+
+        public ScreenOrientation ScreenOrientation { get; set; }
+
+        public ConfigChanges ConfigurationChanges { get; set; }
+    }
+}

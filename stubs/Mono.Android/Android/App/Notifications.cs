@@ -1,0 +1,68 @@
+// Stand-in for Android.App.NotificationChannel/NotificationManager: the notification channels the app creates.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Android.App
+{
+    public enum NotificationImportance
+    {
+        Unspecified = -1000,
+        None = 0,
+        Min = 1,
+        Low = 2,
+        Default = 3,
+        High = 4,
+        Max = 5,
+    }
+
+    public class NotificationChannel : Java.Lang.Object
+    {
+        public NotificationChannel(string id, string name, NotificationImportance importance)
+        {
+            Id = id;
+            Name = name;
+            Importance = importance;
+        }
+
+        public string Id { get; }
+
+        public string Name { get; set; }
+
+        public NotificationImportance Importance { get; set; }
+
+        public string Description { get; set; }
+    }
+
+    public class NotificationManager : Java.Lang.Object
+    {
+        internal static readonly NotificationManager Current = new NotificationManager();
+
+        readonly List<NotificationChannel> channels = new List<NotificationChannel>();
+
+        public IList<NotificationChannel> NotificationChannels
+        {
+            get { lock (channels) return channels.ToList(); }
+        }
+
+        // Creating a channel whose id exists updates its name and description instead of adding another.
+        public void CreateNotificationChannel(NotificationChannel channel)
+        {
+            lock (channels)
+            {
+                var existing = channels.FirstOrDefault(c => c.Id == channel.Id);
+                if (existing == null)
+                {
+                    channels.Add(channel);
+                    return;
+                }
+                existing.Name = channel.Name;
+                existing.Description = channel.Description;
+            }
+        }
+
+        public NotificationChannel GetNotificationChannel(string channelId)
+        {
+            lock (channels) return channels.FirstOrDefault(c => c.Id == channelId);
+        }
+    }
+}

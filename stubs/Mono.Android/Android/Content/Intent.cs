@@ -1,0 +1,30 @@
+// Stand-in for Android.Content.Intent: an action with string extras.
+using Android.OS;
+
+namespace Android.Content
+{
+    public class Intent : Java.Lang.Object
+    {
+        Bundle extras;
+
+        public Intent()
+        {
+        }
+
+        public Intent(string action) => Action = action;
+
+        public string Action { get; set; }
+
+        public Bundle Extras => extras == null ? null : new Bundle(extras);
+
+        public bool HasExtra(string name) => extras != null && extras.ContainsKey(name);
+
+        public string GetStringExtra(string name) => extras?.GetString(name);
+
+        public Intent PutExtra(string name, string value)
+        {
+            (extras ?? (extras = new Bundle())).PutString(name, value);
+            return this;
+        }
+    }
+}

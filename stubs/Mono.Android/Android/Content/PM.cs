@@ -1,0 +1,28 @@
+// Stand-in for Android.Content.PM: orientation, configuration-change and permission values.
+using System;
+
+namespace Android.Content.PM
+{
+    public enum ScreenOrientation
+    {
+        Unspecified = -1,
+        Landscape = 0,
+        Portrait = 1,
+    }
+
+    [Flags]
+    public enum ConfigChanges
+    {
+        Orientation = 0x80,
+        ScreenLayout = 0x100,
+        UiMode = 0x200,
+        ScreenSize = 0x400,
+        SmallestScreenSize = 0x800,
+    }
+
+    public enum Permission
+    {
+        Denied = -1,
+        Granted = 0,
+    }
+}

@@ -1,0 +1,22 @@
+// Stand-in for Android.OS.Build: the platform version the host reports.
+namespace Android.OS
+{
+    public enum BuildVersionCodes
+    {
+        N = 24,
+        NMr1 = 25,
+        O = 26,
+        OMr1 = 27,
+        P = 28,
+        Q = 29,
+        R = 30,
+    }
+
+    public static class Build
+    {
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.R;
+        }
+    }
+}

@@ -1,0 +1,103 @@
+// Stand-in for Xamarin.Forms' Android renderers of Entry, Editor, Label, Switch and ListView, and FormsEditText.
+using System.ComponentModel;
+using Android.Content;
+using AListView = Android.Widget.ListView;
+using ASwitch = Android.Widget.Switch;
+using TextView = Android.Widget.TextView;
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public class FormsEditText : global::Android.Widget.EditText
+    {
+        public FormsEditText(Context context) : base(context)
+        {
+        }
+    }
+
+    public class EntryRenderer : ViewRenderer<Entry, FormsEditText>
+    {
+        public EntryRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override FormsEditText CreateNativeControl() => new FormsEditText(Context);
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Entry> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement != null)
+                Control.Text = e.NewElement.Text;
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            if (e.PropertyName == Entry.TextProperty.PropertyName)
+                Control.Text = Element.Text;
+        }
+    }
+
+    public class EditorRenderer : ViewRenderer<Editor, FormsEditText>
+    {
+        public EditorRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override FormsEditText CreateNativeControl() => new FormsEditText(Context);
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Editor> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement != null)
+                Control.Text = e.NewElement.Text;
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            if (e.PropertyName == Editor.TextProperty.PropertyName)
+                Control.Text = Element.Text;
+        }
+    }
+
+    public class LabelRenderer : ViewRenderer<Label, TextView>
+    {
+        public LabelRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override TextView CreateNativeControl() => new TextView(Context);
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Label> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement != null)
+                Control.Text = e.NewElement.Text;
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            if (e.PropertyName == Label.TextProperty.PropertyName)
+                Control.Text = Element.Text;
+        }
+    }
+
+    public class SwitchRenderer : ViewRenderer<Switch, ASwitch>
+    {
+        public SwitchRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override ASwitch CreateNativeControl() => new ASwitch(Context);
+    }
+
+    public class ListViewRenderer : ViewRenderer<ListView, AListView>
+    {
+        public ListViewRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override AListView CreateNativeControl() => new AListView(Context);
+    }
+}
