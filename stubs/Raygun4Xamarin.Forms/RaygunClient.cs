@@ -9,6 +9,9 @@ namespace Raygun4Xamarin.Forms
     {
         public static RaygunClient Current { get; } = new RaygunClient();
 
+        // Reports stay on this machine, so the API key is not needed; the one client is returned.
+        public static RaygunClient Init(string apiKey) => Current;
+
         // Every report sent, oldest first.
         public List<(Exception Exception, IList<string> Tags, IDictionary<string, object> CustomData)> Sent { get; } =
             new List<(Exception, IList<string>, IDictionary<string, object>)>();

@@ -1,5 +1,4 @@
-// Stand-in for Xamarin.Forms' Android renderer bases: a renderer is a view group holding one element's native view,
-// created for the element and for its children, told when the element changes.
+// Stand-in for Xamarin.Forms' Android renderer bases: a view group per element, created for it and its children, told when it changes.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -114,7 +113,8 @@ namespace Xamarin.Forms.Platform.Android
                 renderer.Dispose();
             }
             childRenderers.Clear();
-            Platform.SetRenderer(element, null);
+            if (Platform.GetRenderer(element) == this)
+                Platform.SetRenderer(element, null);
         }
 
         protected override void Dispose(bool disposing)

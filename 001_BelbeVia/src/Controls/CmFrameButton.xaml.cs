@@ -20,6 +20,9 @@ namespace BelbeVia.Controls
         public static BindableProperty CommandProperty =
           BindableProperty.Create("Command", typeof(ICommand), typeof(CmFrameButton), default(ICommand), BindingMode.OneWay);
 
+        public static BindableProperty CommandParameterProperty =
+          BindableProperty.Create("CommandParameter", typeof(object), typeof(CmFrameButton), null, BindingMode.OneWay);
+
         public static BindableProperty LeftIconProperty =
           BindableProperty.Create("LeftIcon", typeof(string), typeof(CmFrameButton), string.Empty, BindingMode.OneWay);
 
@@ -63,6 +66,12 @@ namespace BelbeVia.Controls
         {
             get { return (ICommand)GetValue(CommandProperty); }
             set { SetValue(CommandProperty, value); }
+        }
+
+        public object CommandParameter
+        {
+            get { return GetValue(CommandParameterProperty); }
+            set { SetValue(CommandParameterProperty, value); }
         }
 
         public string BackColor

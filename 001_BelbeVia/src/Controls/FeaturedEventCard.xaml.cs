@@ -2,9 +2,11 @@ using BelbeVia.Models.Ui;
 using System.Collections.Generic;
 using System.Windows.Input;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Controls
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FeaturedEventCard : ContentView
     {
         /// <summary>

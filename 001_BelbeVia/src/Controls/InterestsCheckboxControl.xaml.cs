@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using BelbeVia.Models.Ui;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace BelbeVia.Controls
 {
+	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class InterestsCheckboxControl : ContentView
     {
         /// <summary>

@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using BelbeVia.Models.Ui;
 
 namespace BelbeVia.Controls
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PastEventCard : ContentView
     {
         /// <summary>

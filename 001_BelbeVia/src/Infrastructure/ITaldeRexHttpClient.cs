@@ -11,9 +11,9 @@ namespace BelbeVia.Infrastructure
         /// The service and endpoint are joined into the request address; authenticate defaults to
         /// true, so anonymous calls must pass false.
         /// </summary>
-        Task<ResponseData<T>> Get<T>(string service, string endpoint, bool authenticate = true);
+        Task<ResponseData<T>> Get<T>(string service, string endpoint = "", bool authenticate = true);
         Task<ResponseData<T>> Patch<T>(string service, string endpoint);
-        Task<ResponseData<T>> Post<T>(string service, string endpoint, HttpContent content, bool authenticate = true);
+        Task<ResponseData<T>> Post<T>(string route, string subroute, HttpContent content = null, bool needAuth = true);
         Task<ResponseData<T>> Put<T>(string service, string endpoint, HttpContent content);
         Task<ResponseData<bool>> Delete(string service, string endpoint);
         /// <summary>

@@ -10,6 +10,6 @@ namespace BelbeVia.Infrastructure
         /// Every text parameter defaults to an empty string, so only the toast type is required;
         /// the token allows an early dismiss.
         /// </summary>
-        void ShowToast(ToastType toastType, string title = "", string description = "", string leftButtonText = "", string rightButtonText = "", string icon = "", ICommand leftButtonCommand = null, ICommand rightButtonCommand = null, CancellationToken token = default);
+        void ShowToast(ToastType toastType, string title = "", string message = "", string leftButtonText = "", string rightButtonText = "", string icon = "", ICommand leftButtonCommand = null, ICommand rightButtonCommand = null, CancellationToken token = default);
     }
 }

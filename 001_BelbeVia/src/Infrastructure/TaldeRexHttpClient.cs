@@ -78,7 +78,7 @@ namespace BelbeVia.Infrastructure
             }
         }
 
-        public async Task<ResponseData<T>> Get<T>(string service, string endpoint, bool authenticate = true)
+        public async Task<ResponseData<T>> Get<T>(string service, string endpoint = "", bool authenticate = true)
         {
             return await RunWithRetry<T>(async () =>
             {
@@ -126,11 +126,11 @@ namespace BelbeVia.Infrastructure
             }
         }
 
-        public async Task<ResponseData<T>> Post<T>(string service, string endpoint, HttpContent content, bool authenticate = true)
+        public async Task<ResponseData<T>> Post<T>(string route, string subroute, HttpContent content = null, bool needAuth = true)
         {
             return await RunWithRetry<T>(async () =>
             {
-                return await PostMethod<T>(service, endpoint, content, authenticate);
+                return await PostMethod<T>(route, subroute, content, needAuth);
             });
         }
 

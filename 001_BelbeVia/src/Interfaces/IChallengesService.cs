@@ -14,9 +14,9 @@ namespace BelbeVia.Interfaces
         Task<RequestResult<ListResponse<Content>>> GetRelatedContent(int id, int page = 1, int pageSize = 4);
         Task<RequestResult<ListResponse<Story>>> GetRelatedStories(int id, int page = 1, int pageSize = 4);
         /// <summary>
-        /// sortBy is a string that defaults to "Relevant"; a null tagIds means no tag filter.
+        /// orderBy is a string that defaults to "Relevant"; a null tagIds means no tag filter.
         /// </summary>
-        Task<RequestResult<ListResponse<Challenge>>> GetChallenges(int[] tagIds = null, string sortBy = "Relevant", int page = 1, int pageSize = 10, bool myChallenges = false, string searchText = "");
+        Task<RequestResult<ListResponse<Challenge>>> GetChallenges(int[] tagIds = null, string orderBy = "Relevant", int page = 1, int pageSize = 10, bool currentUserChallenges = false, string searchText = "");
         /// <summary>
         /// The bool chooses between setting and clearing the flag; Complete and Skip follow the
         /// same pattern.

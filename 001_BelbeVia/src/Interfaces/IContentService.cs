@@ -10,7 +10,7 @@ namespace BelbeVia.Interfaces
         /// <summary>
         /// Takes the same filter shape as the challenges list but has no personal filter.
         /// </summary>
-        Task<RequestResult<ListResponse<Content>>> GetContent(int[] tagIds = null, string sortBy = "Relevant", int page = 1, int pageSize = 10, string searchText = "");
+        Task<RequestResult<ListResponse<Content>>> GetContent(int[] tagIds = null, string contentFilter = "Relevant", int currentPage = 1, int pageSize = 10, string search = "");
         Task<RequestResult<ListResponse<Content>>> GetRelatedContent(int id, int page = 1, int pageSize = 4);
         Task<RequestResult<ListResponse<Story>>> GetRelatedStories(int id, int page = 1, int pageSize = 4);
         Task<RequestResult<ContentDetails>> GetContentDetails(int id);

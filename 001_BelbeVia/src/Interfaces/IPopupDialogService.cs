@@ -6,9 +6,9 @@ namespace BelbeVia.Interfaces
     public interface IPopupDialogService
     {
         /// <summary>
-        /// When closeAll is true, every open popup is closed instead of just the top one.
+        /// When closePopupToRoot is true, every open popup is closed instead of just the top one.
         /// </summary>
-        Task CloseAsync(INavigationParameters parameters, bool animate = true, bool closeAll = false);
+        Task CloseAsync(INavigationParameters parameters, bool animate = true, bool closePopupToRoot = false);
         /// <summary>
         /// By default allowStacking is false, so a second popup is not stacked over an open one;
         /// navigation parameters are returned to the caller.

@@ -109,9 +109,8 @@ namespace BelbeVia.Partials {
                     Opacity = 0.3
                 };
                 Grid.SetRow(separator, 3);
-                // The cast to Brush requires the "whiteColor" resource to hold a brush, not a
-                // Color.
-                separator.Stroke = (Brush)FindResource("whiteColor");
+                // "whiteColor" holds a Color, so the stroke is a solid brush of it.
+                separator.Stroke = new SolidColorBrush((Color)FindResource("whiteColor"));
                 separator.X1 = 0;
                 // Drawn as a horizontal line from 0 to 1000 and clipped by the grid, so it spans
                 // any realistic width without measuring.

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using BelbeVia.Models.Ui;
-using BelbeVia.Models.NonUi;
 
 namespace BelbeVia.Partials
 {

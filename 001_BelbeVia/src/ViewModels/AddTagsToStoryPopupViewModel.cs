@@ -5,7 +5,6 @@ using System.Windows.Input;
 using BelbeVia.Helpers;
 using BelbeVia.Interfaces;
 using BelbeVia.Models.Ui;
-using BelbeVia.Trackers;
 using Prism.Navigation;
 using Xamarin.Forms;
 using System.Collections.Generic;

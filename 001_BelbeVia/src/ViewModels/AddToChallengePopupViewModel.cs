@@ -6,7 +6,6 @@ using BelbeVia.Helpers;
 using BelbeVia.Interfaces;
 using BelbeVia.Models.Infrastructure;
 using BelbeVia.Models.Ui;
-using BelbeVia.Trackers;
 using Prism.Navigation;
 using Xamarin.Forms;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using BelbeVia.Events;
 using BelbeVia.Extensions;
 using BelbeVia.Helpers;
 using BelbeVia.Infrastructure;
-using BelbeVia.Infrastructure.Constants;
 using BelbeVia.Interfaces;
 using BelbeVia.Models.Ui;
 using Prism.Events;

@@ -5,7 +5,6 @@ using BelbeVia.Infrastructure;
 using BelbeVia.Interfaces;
 using BelbeVia.Models.Api;
 using BelbeVia.Models.Ui;
-using BelbeVia.ViewModels.Base;
 using Newtonsoft.Json;
 using NativeMedia;
 using Prism.Navigation;

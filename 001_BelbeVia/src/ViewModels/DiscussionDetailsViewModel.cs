@@ -4,7 +4,6 @@ using BelbeVia.Helpers;
 using BelbeVia.Infrastructure;
 using BelbeVia.Interfaces;
 using BelbeVia.Models.Ui;
-using BelbeVia.ViewModels.Base;
 using Prism.Navigation;
 using System;
 using System.Collections.ObjectModel;

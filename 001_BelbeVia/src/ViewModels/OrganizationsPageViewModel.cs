@@ -9,7 +9,6 @@ using BelbeVia.Helpers;
 using BelbeVia.Interfaces;
 using BelbeVia.Models;
 using BelbeVia.Models.Ui;
-using BelbeVia.Views.Popups;
 using Prism.Mvvm;
 using Prism.Navigation;
 using Xamarin.Essentials;

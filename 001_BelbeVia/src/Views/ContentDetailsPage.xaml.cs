@@ -31,6 +31,8 @@ namespace BelbeVia.Views
         public ContentDetailsPage()
 		{
             InitializeComponent();
+            relatedContentList.ItemTemplate = CreateContentCardTemplate();
+            BindableLayout.SetItemTemplate(relatedStoriesList, CreateStoryTemplate());
 
             _cts = new CancellationTokenSource();
 

@@ -30,7 +30,7 @@ namespace BelbeVia.Views
             InitializeComponent();
             // Binds to the same AccountCreationStep as the view switcher, so the bar follows every
             // step change.
-            SetBinding(SelectedPageProperty, "AccountCreationStep");
+            this.SetBinding(SelectedPageProperty, "AccountCreationStep");
         }
 
         /// <summary>

@@ -11,6 +11,8 @@ namespace BelbeVia.Views {
     public partial class GroupDetailsPage : BaseContentPage {
         public GroupDetailsPage() {
             InitializeComponent();
+            ((Controls.GroupDetailsTemplateSelector)itemsList.ItemTemplate).DiscussionTemplate = CreateDiscussionItemTemplate();
+            BindableLayout.SetItemTemplate(organizationsList, CreateOrganizationTemplate());
 
             if (Device.RuntimePlatform == Device.Android) {
                 this.newPostBtn.IsVisible = false;

@@ -288,6 +288,14 @@ namespace BelbeVia.Views {
         }
 
         /// <summary>
+        /// Gives the tapped tab button the active style and the other three the inactive one.
+        /// </summary>
+        private void OnSelectedTabChanged(object sender, System.EventArgs e) {
+            foreach (var button in new[] { OverviewTabButton, GalleryTabButton, EventsTabButton, ContactTabButton })
+                button.Style = GetResource<Style>(button == sender ? "TabButtonActiveStyle" : "TabButtonInactiveStyle");
+        }
+
+        /// <summary>
         /// Shared builder for the top-bar icons. Only the glyph and the margin differ between the
         /// back and share icons.
         /// </summary>

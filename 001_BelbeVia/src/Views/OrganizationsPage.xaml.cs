@@ -14,6 +14,9 @@ namespace BelbeVia.Views
 		public OrganizationsPage()
 		{
 			InitializeComponent();
+			organizationsList.ItemTemplate = CreateOrganizationTemplate();
+			BindableLayout.SetItemTemplate(membershipsList, new DataTemplate(CreateMembershipItem));
+			BindableLayout.SetItemTemplate(interestGroupsList, CreateInterestGroupTemplate((DataTemplate)interestGroupsList.Resources["interestTemplate"]));
 		}
 
 		void ListView_ItemAppearing(object sender, ItemVisibilityEventArgs e)

@@ -32,6 +32,7 @@ namespace BelbeVia.Views
         public StoryDetailsPage()
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(gallery, CreateUpperImageTemplate());
             _cts = new CancellationTokenSource();
         }
 

@@ -8,6 +8,8 @@ using Xamarin.Forms.Platform.Android;
 using EditorNew = Xamarin.Forms.Editor;
 using TextViewNew = Android.Widget.TextView;
 
+[assembly: ExportRenderer(typeof(EditorNew), typeof(CmEditorRenderer))]
+
 namespace BelbeVia.Droid.Renderers
 {
     public class CmEditorRenderer : EditorRenderer

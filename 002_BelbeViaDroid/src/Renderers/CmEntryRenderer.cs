@@ -9,6 +9,8 @@ using Xamarin.Forms.Platform.Android;
 using EntryNew = Xamarin.Forms.Entry;
 using TextViewNew = Android.Widget.TextView;
 
+[assembly: ExportRenderer(typeof(EntryNew), typeof(CmEntryRenderer))]
+
 namespace BelbeVia.Droid.Renderers
 {
     public class CmEntryRenderer : EntryRenderer

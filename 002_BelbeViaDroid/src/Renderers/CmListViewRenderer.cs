@@ -7,6 +7,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ListViewNew = Xamarin.Forms.ListView;
 
+[assembly: ExportRenderer(typeof(ListViewNew), typeof(CmListViewRenderer))]
+
 namespace BelbeVia.Droid.Renderers
 {
     public class CmListViewRenderer : ListViewRenderer

@@ -6,6 +6,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using SwitchNew = Xamarin.Forms.Switch;
 
+[assembly: ExportRenderer(typeof(SwitchNew), typeof(CmSwitchRenderer))]
+
 namespace BelbeVia.Droid.Renderers
 {
     public class CmSwitchRenderer : SwitchRenderer

@@ -7,6 +7,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using LabelNew = BelbeVia.Controls.HtmlLabel;
 
+[assembly: ExportRenderer(typeof(LabelNew), typeof(BelbeVia.Droid.Renderers.HtmlFormattedLabelRenderer))]
+
 namespace BelbeVia.Droid.Renderers
 {
     public class HtmlFormattedLabelRenderer : LabelRenderer

@@ -5,6 +5,8 @@ using Android.Views;
 using Google.Android.Material.BottomNavigation;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(BelbeVia.Views.MainTabbedPage), typeof(BelbeVia.Droid.Renderers.MyTabbedRenderer))]
+
 namespace BelbeVia.Droid.Renderers
 {
 

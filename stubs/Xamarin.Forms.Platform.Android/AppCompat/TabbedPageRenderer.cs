@@ -3,10 +3,13 @@ using System.ComponentModel;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
+using AView = Android.Views.View;
 using Google.Android.Material.BottomNavigation;
 
 namespace Xamarin.Forms.Platform.Android.AppCompat
 {
+    using RelativeLayout = global::Android.Widget.RelativeLayout;
+
     public class TabbedPageRenderer : VisualElementRenderer<TabbedPage>, BottomNavigationView.IOnNavigationItemSelectedListener
     {
         RelativeLayout relativeLayout;
@@ -38,10 +41,10 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
             if (relativeLayout == null)
             {
                 relativeLayout = new RelativeLayout(Context);
-                frameLayout = new FrameLayout(Context) { Id = View.GenerateViewId() };
+                frameLayout = new FrameLayout(Context) { Id = AView.GenerateViewId() };
                 var barParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                 barParams.AddRule(LayoutRules.AlignParentBottom);
-                bottomNavigationView = new BottomNavigationView(Context) { LayoutParameters = barParams, Id = View.GenerateViewId() };
+                bottomNavigationView = new BottomNavigationView(Context) { LayoutParameters = barParams, Id = AView.GenerateViewId() };
                 relativeLayout.AddView(frameLayout);
                 relativeLayout.AddView(bottomNavigationView);
                 AddView(relativeLayout);

@@ -15,11 +15,19 @@ namespace Android.App
 
     public class Activity : Context
     {
-        public Activity() => Window = new Window(this);
+        public Activity()
+        {
+            Window = new Window(this);
+            var attribute = (ActivityAttribute)System.Attribute.GetCustomAttribute(GetType(), typeof(ActivityAttribute));
+            RequestedOrientation = attribute?.ScreenOrientation ?? ScreenOrientation.Unspecified;
+        }
 
         public Intent Intent { get; set; }
 
         public Window Window { get; }
+
+        // Starts as the manifest's screenOrientation ([Activity] ScreenOrientation).
+        public ScreenOrientation RequestedOrientation { get; set; }
 
         public bool IsFinishing { get; private set; }
 

@@ -1,5 +1,4 @@
-// Stand-in for Android.App.Instrumentation: what the system does to an app's activities (launch, new intent,
-// activity result, Back), run on the main thread, and what is showing on screen.
+// Stand-in for Android.App.Instrumentation: the system's launch, new intent, activity result and Back, run on the main thread, and the dialogs showing.
 using System;
 using System.Collections.Generic;
 using System.Linq;

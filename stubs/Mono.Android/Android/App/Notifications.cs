@@ -6,13 +6,7 @@ namespace Android.App
 {
     public enum NotificationImportance
     {
-        Unspecified = -1000,
-        None = 0,
-        Min = 1,
-        Low = 2,
         Default = 3,
-        High = 4,
-        Max = 5,
     }
 
     public class NotificationChannel : Java.Lang.Object
@@ -39,6 +33,9 @@ namespace Android.App
 
         readonly List<NotificationChannel> channels = new List<NotificationChannel>();
 
+        // The app's notifications are allowed until the user turns them off; there is no such user here.
+        public bool AreNotificationsEnabled() => true;
+
         public IList<NotificationChannel> NotificationChannels
         {
             get { lock (channels) return channels.ToList(); }
@@ -58,11 +55,6 @@ namespace Android.App
                 existing.Name = channel.Name;
                 existing.Description = channel.Description;
             }
-        }
-
-        public NotificationChannel GetNotificationChannel(string channelId)
-        {
-            lock (channels) return channels.FirstOrDefault(c => c.Id == channelId);
         }
     }
 }

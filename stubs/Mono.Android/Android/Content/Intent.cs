@@ -11,9 +11,22 @@ namespace Android.Content
         {
         }
 
+        public const string ActionView = "android.intent.action.VIEW";
+
         public Intent(string action) => Action = action;
 
         public string Action { get; set; }
+
+        public Android.Net.Uri Data { get; private set; }
+
+        public string Type { get; private set; }
+
+        public Intent SetDataAndType(Android.Net.Uri data, string type)
+        {
+            Data = data;
+            Type = type;
+            return this;
+        }
 
         public Bundle Extras => extras == null ? null : new Bundle(extras);
 

@@ -6,7 +6,6 @@ namespace Android.Content.PM
     public enum ScreenOrientation
     {
         Unspecified = -1,
-        Landscape = 0,
         Portrait = 1,
     }
 

@@ -4,11 +4,7 @@ namespace Android.OS
     public enum BuildVersionCodes
     {
         N = 24,
-        NMr1 = 25,
         O = 26,
-        OMr1 = 27,
-        P = 28,
-        Q = 29,
         R = 30,
     }
 

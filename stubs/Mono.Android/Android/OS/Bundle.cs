@@ -17,8 +17,6 @@ namespace Android.OS
                 values[pair.Key] = pair.Value;
         }
 
-        public int Size() => values.Count;
-
         public bool ContainsKey(string key) => values.ContainsKey(key);
 
         public ICollection<string> KeySet() => new List<string>(values.Keys);
@@ -26,7 +24,5 @@ namespace Android.OS
         public void PutString(string key, string value) => values[key] = value;
 
         public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;
-
-        public object Get(string key) => values.TryGetValue(key, out var v) ? v : null;
     }
 }

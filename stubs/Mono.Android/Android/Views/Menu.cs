@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Android.Graphics.Drawables;
 
 namespace Android.Views
 {
@@ -31,8 +30,6 @@ namespace Android.Views
         bool IsChecked { get; }
 
         IMenuItem SetChecked(bool @checked);
-
-        IMenuItem SetIcon(Drawable icon);
     }
 
     // The menu behind IMenu; its owner decides what running an item does.
@@ -88,20 +85,12 @@ namespace Android.Views
 
             public bool IsChecked { get; set; }
 
-            public Drawable Icon { get; private set; }
-
             public IMenuItem SetChecked(bool @checked)
             {
                 if (@checked)
                     menu.Check(this);
                 else
                     IsChecked = false;
-                return this;
-            }
-
-            public IMenuItem SetIcon(Drawable icon)
-            {
-                Icon = icon;
                 return this;
             }
         }

@@ -50,6 +50,14 @@ namespace Android.Views
 
         public event EventHandler Click;
 
+        internal Android.OS.IBinder AttachedWindowToken { get; set; }
+
+        // The token of the window the view is attached to, through its root.
+        public Android.OS.IBinder WindowToken => Parent != null ? Parent.WindowToken : AttachedWindowToken;
+
+        // The host's screen has no display cutout; the system bars are outside the app's window.
+        public WindowInsets RootWindowInsets => WindowToken == null ? null : new WindowInsets();
+
         public static int GenerateViewId() => Interlocked.Increment(ref lastGeneratedId);
 
         public void SetBackground(Drawable background) => Background = background;
@@ -141,12 +149,49 @@ namespace Android.Views
         }
     }
 
+    [Flags]
+    public enum WindowManagerFlags
+    {
+        Fullscreen = 0x400,
+    }
+
+    public class WindowManagerLayoutParams : ViewGroup.LayoutParams
+    {
+        public WindowManagerLayoutParams() : base(MatchParent, MatchParent)
+        {
+        }
+
+        public WindowManagerFlags Flags { get; set; }
+    }
+
+    public sealed class DisplayCutout : Java.Lang.Object
+    {
+        public int SafeInsetLeft { get; }
+
+        public int SafeInsetTop { get; }
+
+        public int SafeInsetRight { get; }
+
+        public int SafeInsetBottom { get; }
+    }
+
+    public sealed class WindowInsets : Java.Lang.Object
+    {
+        public DisplayCutout DisplayCutout => null;
+    }
+
     public class Window : Java.Lang.Object
     {
-        public Window(Context context) => DecorView = new Android.Widget.FrameLayout(context);
+        public Window(Context context) => DecorView = new Android.Widget.FrameLayout(context) { AttachedWindowToken = new Android.OS.Binder() };
 
         // The window's root view; the content view is its child.
         public View DecorView { get; }
+
+        public WindowManagerLayoutParams Attributes { get; } = new WindowManagerLayoutParams();
+
+        public void AddFlags(WindowManagerFlags flags) => Attributes.Flags |= flags;
+
+        public void ClearFlags(WindowManagerFlags flags) => Attributes.Flags &= ~flags;
 
         public void SetContentView(View view)
         {

@@ -53,6 +53,13 @@ namespace Java.Lang
         }
     }
 
+    public class IllegalStateException : Exception
+    {
+        public IllegalStateException(string message) : base(message)
+        {
+        }
+    }
+
     public class Thread : Object
     {
         public interface IUncaughtExceptionHandler
