@@ -216,10 +216,10 @@ namespace BelbeVia.Droid.Host
             }
         }
 
-        // Buttons show as [text], entries as <text or placeholder>.
+        // Buttons show as [text], entries as <text or placeholder>; icon-font glyphs (private use characters) are left out.
         static void Add(List<string> texts, string value, string format = "{0}")
         {
-            if (!string.IsNullOrWhiteSpace(value))
+            if (value != null && value.Any(c => !char.IsWhiteSpace(c) && (c < '\uE000' || c > '\uF8FF')))
                 texts.Add(string.Format(format, value.Replace("\n", " ").Trim()));
         }
     }

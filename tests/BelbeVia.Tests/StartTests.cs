@@ -10,15 +10,20 @@ using Android.Widget;
 using BelbeVia.Api;
 using BelbeVia.Droid;
 using BelbeVia.Droid.Renderers;
+using BelbeVia.Events;
 using BelbeVia.Infrastructure;
+using BelbeVia.Interfaces;
+using BelbeVia.Models.Api;
 using BelbeVia.ViewModels;
 using BelbeVia.Views;
 using Google.Android.Material.BottomNavigation;
 using Google.Android.Material.BottomSheet;
 using Prism;
+using Prism.Events;
 using Prism.Ioc;
 using Prism.Navigation;
 using Rg.Plugins.Popup.Services;
+using SkiaSharp;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -182,10 +187,12 @@ namespace BelbeVia.Tests
                 { "OrganizationId", 1 }, { "GroupId", 1 }, { "DiscussionId", 1 }, { "Id", 1 },
             };
             var name = route == "LoginPage" || route == "MainTabbedPage" || route == "OnboardingFlowPage" ? "/" + route : route;
+            List<Page> before = null;
+            Instrumentation.RunOnMainSync(() => before = ShownPages());
             INavigationResult result = null;
             Instrumentation.RunOnMainSync(async () => result = await Resolve<INavigationService>().NavigateAsync(name, parameters));
 
-            var page = WaitForTopPage(p => p.GetType() == pageType, pageType.Name);
+            var page = WaitForShownPage(p => p.GetType() == pageType && !before.Contains(p), pageType.Name);
             Assert.Null(result?.Exception);
             Assert.True(result.Success);
             Assert.IsType(viewModelType, page.BindingContext);
@@ -209,7 +216,7 @@ namespace BelbeVia.Tests
 
             Instrumentation.NewIntent(activity, NotificationIntent(type, resourceId, groupId));
 
-            var page = WaitForTopPage(p => p.GetType() == pageType, pageType.Name);
+            var page = WaitForShownPage(p => p.GetType() == pageType, pageType.Name);
             Assert.IsType(viewModelType, page.BindingContext);
             Assert.Contains(page, Application.Current.MainPage.Navigation.ModalStack);
         }
@@ -221,7 +228,7 @@ namespace BelbeVia.Tests
 
             Launch(NotificationIntent("NewChallenge", "3", null));
 
-            var page = WaitForTopPage<ChallengeDetailsPage>();
+            var page = WaitForShownPage(p => p is ChallengeDetailsPage, nameof(ChallengeDetailsPage));
             Assert.IsType<ChallengeDetailsPageViewModel>(page.BindingContext);
             Assert.IsType<MainTabbedPage>(Application.Current.MainPage);
         }
@@ -262,11 +269,131 @@ namespace BelbeVia.Tests
             var row = Find<TextView>(sheet.Window.DecorView).Single(t => t.Text == title).Parent;
             Instrumentation.RunOnMainSync(() => row.PerformClick());
 
-            var page = WaitForTopPage(p => p.GetType() == pageType, pageType.Name);
+            var page = WaitForShownPage(p => p.GetType() == pageType, pageType.Name);
             Assert.IsType(viewModelType, page.BindingContext);
             Assert.Same(tabs.Children[4], tabs.CurrentPage);
             Assert.Same(page, ((NavigationPage)tabs.Children[4]).CurrentPage);
             Assert.Empty(Instrumentation.ShowingDialogs);
+        }
+
+        // ---------------------------------------------------------------- the renderers registered with ExportRenderer
+
+        [Fact]
+        public void EntriesAreDrawnByCmEntryRendererWithTheAppsCursor()
+        {
+            SignIn();
+            Launch();
+            WaitForTopPage<HomePage>();
+
+            Instrumentation.RunOnMainSync(() => Resolve<INavigationService>().NavigateAsync("ChangePasswordPage"));
+            var page = WaitForTopPage<ChangePasswordPage>();
+
+            List<Entry> entries = null;
+            Instrumentation.RunOnMainSync(() => entries = Descendants(page).OfType<Entry>().ToList());
+            Assert.NotEmpty(entries);
+            Assert.All(entries, entry =>
+            {
+                var renderer = Assert.IsType<CmEntryRenderer>(XPlatform.GetRenderer(entry));
+                Assert.Equal(BelbeVia.Droid.Resource.Drawable.cm_cursor, renderer.Control.TextCursorDrawable);
+                Assert.Null(renderer.Control.Background);
+            });
+        }
+
+        static IEnumerable<Element> Descendants(Element element) =>
+            ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
+
+        // ---------------------------------------------------------------- the platform services MainActivity registers
+
+        [Fact]
+        public void FacebookSignInAnswersThroughTheActivityResult()
+        {
+            Launch();
+            var facebook = Resolve<IFacebookSignInService>();
+            try
+            {
+                Environment.SetEnvironmentVariable("BELBEVIA_FACEBOOK_ID", "fb-42");
+                Environment.SetEnvironmentVariable("BELBEVIA_FACEBOOK_TOKEN", "fb-token");
+                var account = SignInWithFacebook(facebook);
+                Assert.Equal("fb-42", account.Id);
+                Assert.Equal("fb-token", account.Token);
+
+                // Unset, the login screen is cancelled: no account.
+                Environment.SetEnvironmentVariable("BELBEVIA_FACEBOOK_ID", null);
+                Assert.Null(SignInWithFacebook(facebook));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("BELBEVIA_FACEBOOK_ID", null);
+                Environment.SetEnvironmentVariable("BELBEVIA_FACEBOOK_TOKEN", null);
+            }
+        }
+
+        static FacebookAccount SignInWithFacebook(IFacebookSignInService facebook)
+        {
+            System.Threading.Tasks.Task<FacebookAccount> signIn = null;
+            Instrumentation.RunOnMainSync(() => signIn = facebook.SignInAsync());
+            WaitUntil(() => signIn.IsCompleted);
+            return signIn.Result;
+        }
+
+        [Fact]
+        public void ImagesAreScaledDownToFitKeepingTheirProportions()
+        {
+            Launch();
+            var resizer = Resolve<IImageResizerService>();
+
+            var resized = SKBitmap.Decode(resizer.ResizeImage(Jpeg(3000, 1000), 2048, 2048));
+            Assert.Equal(2048, resized.Width);
+            Assert.Equal(682, resized.Height);
+            var small = Jpeg(300, 200);
+            Assert.Same(small, resizer.ResizeImage(small, 2048, 2048));
+        }
+
+        static byte[] Jpeg(int width, int height)
+        {
+            using (var bitmap = new SKBitmap(width, height))
+            using (var image = SKImage.FromBitmap(bitmap))
+                return image.Encode(SKEncodedImageFormat.Jpeg, 80).ToArray();
+        }
+
+        [Fact]
+        public void AskingForNotificationsPublishesTheAnswer()
+        {
+            Launch();
+            var answers = new List<bool>();
+            Resolve<IEventAggregator>().GetEvent<NotificationPermissionsEvent>().Subscribe(e => answers.Add(e.PermissionGranted));
+            var settings = Resolve<INotificationSettingsService>();
+
+            settings.AskForPermissions();
+
+            Assert.Equal(new[] { true }, answers);
+            Assert.True(settings.NotificationsEnabled());
+            Assert.False(settings.NotificationsDenied().Result);
+        }
+
+        [Fact]
+        public void TheBackgroundWorkerRunsOffTheMainThreadUntilStopped()
+        {
+            Launch();
+            var worker = Resolve<IBackgroundWorker>();
+            var stopped = new ManualResetEventSlim();
+            worker.WorkerStopped += (s, e) => stopped.Set();
+            var mainThread = 0;
+            var workThread = 0;
+            Instrumentation.RunOnMainSync(() =>
+            {
+                mainThread = Environment.CurrentManagedThreadId;
+                worker.StartWorker(async () =>
+                {
+                    await System.Threading.Tasks.Task.Delay(50);
+                    workThread = Environment.CurrentManagedThreadId;
+                    worker.StopWorker();
+                });
+            });
+
+            Assert.True(stopped.Wait(Timeout));
+            Assert.NotEqual(mainThread, workThread);
+            Assert.Null(worker.BackgroundWork);
         }
 
         // ---------------------------------------------------------------- helpers
@@ -296,14 +423,22 @@ namespace BelbeVia.Tests
 
         static T Resolve<T>() => PrismApplicationBase.Current.Container.Resolve<T>();
 
-        static T WaitForTopPage<T>() where T : Page => (T)WaitForTopPage(p => p is T, typeof(T).Name);
-
-        static Page WaitForTopPage(Func<Page, bool> shows, string what)
+        static T WaitForTopPage<T>() where T : Page
         {
             Page page = null;
-            WaitUntil(() => (page = TopPage()) != null && shows(page), () => what + " is not shown; the top page is " + page?.GetType().Name);
+            WaitUntil(() => (page = ShownPages().FirstOrDefault()) is T, () => typeof(T).Name + " is not on top; " + Describe(ShownPages()));
+            return (T)page;
+        }
+
+        // A page may open a help popup over itself: the page is shown if it is among the shown pages.
+        static Page WaitForShownPage(Func<Page, bool> shows, string what)
+        {
+            Page page = null;
+            WaitUntil(() => (page = ShownPages().FirstOrDefault(shows)) != null, () => what + " is not shown; " + Describe(ShownPages()));
             return page;
         }
+
+        static string Describe(List<Page> shown) => "shown: " + string.Join(" < ", shown.Select(p => p.GetType().Name));
 
         // Polls on the main thread, between idle points, until the condition holds; main-thread exceptions fail the test.
         static void WaitUntil(Func<bool> condition, Func<string> failure = null)
@@ -322,19 +457,17 @@ namespace BelbeVia.Tests
             }
         }
 
-        // The page on top: the last popup, else the last modal page, else the main page, down through its current pages.
-        static Page TopPage()
+        // The pages shown, top first: the popups, then the page under them (the last modal page or the main page,
+        // down through each container's current page) and the containers it is in.
+        static List<Page> ShownPages()
         {
-            var popups = PopupNavigation.Instance.PopupStack;
-            if (popups.Count > 0)
-                return popups[popups.Count - 1];
+            var shown = PopupNavigation.Instance.PopupStack.Reverse().Cast<Page>().ToList();
             var main = Application.Current?.MainPage;
-            if (main == null)
-                return null;
-            var page = main.Navigation.ModalStack.LastOrDefault() ?? main;
-            for (var next = (page as IPageContainer<Page>)?.CurrentPage; next != null; next = (page as IPageContainer<Page>)?.CurrentPage)
-                page = next;
-            return page;
+            var chain = new List<Page>();
+            for (var page = main?.Navigation.ModalStack.LastOrDefault() ?? main; page != null; page = (page as IPageContainer<Page>)?.CurrentPage)
+                chain.Insert(0, page);
+            shown.AddRange(chain);
+            return shown;
         }
 
         static IEnumerable<T> Find<T>(AView view) where T : AView

@@ -7,8 +7,6 @@ namespace Android.Net
 
         Uri(string uriString) => this.uriString = uriString;
 
-        public string Scheme => System.Uri.TryCreate(uriString, System.UriKind.Absolute, out var uri) ? uri.Scheme : null;
-
         public static Uri Parse(string uriString) => new Uri(uriString);
 
         public override string ToString() => uriString;

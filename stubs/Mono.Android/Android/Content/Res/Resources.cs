@@ -1,4 +1,4 @@
-// Stand-in for Android.Content.Res.Resources and Android.Util.DisplayMetrics: the system's dimensions on a 1080 x 1920 phone at density 3.
+// Stand-in for Android.Content.Res.Resources and Android.Util.DisplayMetrics: the system dimensions of a phone at density 3.
 using System.Collections.Generic;
 
 namespace Android.Content.Res
@@ -11,14 +11,13 @@ namespace Android.Content.Res
         static readonly Dictionary<string, (int Id, float Dp)> dimens = new Dictionary<string, (int, float)>
         {
             ["status_bar_height"] = (0x01050000, 24),
-            ["navigation_bar_height"] = (0x01050001, 48),
         };
 
         Resources()
         {
         }
 
-        public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics { Density = 3, WidthPixels = 1080, HeightPixels = 1920 };
+        public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics { Density = 3 };
 
         // 0 when no such resource exists, as on Android.
         public int GetIdentifier(string name, string defType, string defPackage) =>
@@ -46,9 +45,5 @@ namespace Android.Util
     public class DisplayMetrics : Java.Lang.Object
     {
         public float Density { get; set; }
-
-        public int WidthPixels { get; set; }
-
-        public int HeightPixels { get; set; }
     }
 }
