@@ -37,6 +37,8 @@ namespace BelbeVia {
 
         public static void ToggleIsProd() {
             IsProd = !IsProd;
+            // The API client is a singleton made with the old environment's address: it re-reads it.
+            ((App)Current).Container.Resolve<ITaldeRexHttpClient>().ReinstantiateHttpClient();
         }
 
         /*

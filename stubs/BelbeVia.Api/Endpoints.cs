@@ -249,9 +249,9 @@ public static class Endpoints
             return Results.Ok();
         });
 
-        // ---------------------------------------------------------------- uploaded images
-        app.MapGet("/media/{n:int}/{name}", (int n, string name, Store s) =>
-            s.Media($"{n}/{name}") is { } m ? Results.File(m.Data, m.ContentType) : Results.NotFound());
+        // ---------------------------------------------------------------- uploaded images and the seed's files
+        app.MapGet("/media/{folder}/{name}", (string folder, string name, Store s) =>
+            s.Media($"{folder}/{name}") is { } m ? Results.File(m.Data, m.ContentType) : Results.NotFound());
     }
 
     /// <summary>The OAuth error body, with Message too, which is what the app's ErrorModel shows.</summary>

@@ -16,6 +16,8 @@ public sealed class SeedData
     public List<Group> Groups { get; set; } = new();
     public List<Discussion> Discussions { get; set; } = new();
     public List<CommentItem> Comments { get; set; } = new();
+    /// <summary>Files served at media/seed/{name} (name → base64), e.g. a content item's download.</summary>
+    public Dictionary<string, string> Files { get; set; } = new();
 }
 
 public sealed class User

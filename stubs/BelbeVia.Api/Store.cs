@@ -38,6 +38,8 @@ public sealed class Store
                      (typeof(Discussion), _d.Discussions.Select(x => x.Id)),
                  })
             _lastIds[type] = ids.DefaultIfEmpty(0).Max();
+        foreach (var (name, base64) in _d.Files)
+            _media[$"seed/{name}"] = (Convert.FromBase64String(base64), ContentTypeOf(name));
         foreach (var g in _d.TagGroups)
             foreach (var t in g.Tags)
             {
@@ -312,6 +314,9 @@ public sealed class Store
 
     public int DeviceCount(int userId) => _devices.Count(x => x.Value.UserId == userId);
 
+    /// <summary>The messages sent to organizations and group leaders, oldest first.</summary>
+    public IReadOnlyList<JsonObject> Messages => _messages;
+
     // ------------------------------------------------------------------ tags and memberships
 
     public object Tags() => _d.TagGroups;
@@ -373,7 +378,9 @@ public sealed class Store
         {
             x.Id, Authors = Authors(x.Author), x.DatePosted, x.Excerpt, ExcerptCleaned = Clean(x.Excerpt), x.FeaturePhoto, x.Title,
             Liked = Liked(x.LikedBy, c), StatsModel = Stats(x.LikedBy.Count, x.Views, Comments("content", x.Id), AcceptedCount(challenge)),
-            x.Article, x.DateAvailable, x.ContentType, x.VideoUrl, x.VideoStreamingUrl, x.Download, Tags = TagDtos(x.TagIds),
+            x.Article, x.DateAvailable, x.ContentType, x.VideoUrl, x.VideoStreamingUrl,
+            // A relative download (a seed file) is under this server's own address.
+            Download = x.Download == null || x.Download.Contains("://") ? x.Download : c.BaseUrl + x.Download, Tags = TagDtos(x.TagIds),
             Challenge = challenge == null ? null : ChallengeDto(challenge, c),
         };
     }
@@ -977,7 +984,7 @@ public sealed class Store
     public static string ContentTypeOf(string name) => Path.GetExtension(name).ToLowerInvariant() switch
     {
         ".jpg" or ".jpeg" => "image/jpeg", ".png" => "image/png", ".gif" => "image/gif", ".webp" => "image/webp",
-        ".mp4" => "video/mp4", ".mov" => "video/quicktime", _ => "application/octet-stream",
+        ".mp4" => "video/mp4", ".mov" => "video/quicktime", ".pdf" => "application/pdf", _ => "application/octet-stream",
     };
 
     // ------------------------------------------------------------------ shared rules

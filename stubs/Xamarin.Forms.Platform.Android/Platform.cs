@@ -24,6 +24,7 @@ namespace Xamarin.Forms.Platform.Android
             [typeof(Label)] = typeof(LabelRenderer),
             [typeof(Switch)] = typeof(SwitchRenderer),
             [typeof(ListView)] = typeof(ListViewRenderer),
+            [typeof(StructuredItemsView)] = typeof(StructuredItemsViewRenderer),
             [typeof(TabbedPage)] = typeof(AppCompat.TabbedPageRenderer),
         };
 

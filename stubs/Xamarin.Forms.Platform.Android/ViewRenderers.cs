@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms' Android renderers of Entry, Editor, Label, Switch and ListView, and FormsEditText.
+// Stand-in for Xamarin.Forms' Android renderers of Entry, Editor, Label, Switch, ListView and CollectionView, and FormsEditText.
 using System.ComponentModel;
 using Android.Content;
 using AListView = Android.Widget.ListView;
@@ -99,5 +99,38 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         protected override AListView CreateNativeControl() => new AListView(Context);
+    }
+
+    // A CollectionView shows its header and footer views as its children (the items stay unrealized here).
+    public class StructuredItemsViewRenderer : VisualElementRenderer<StructuredItemsView>
+    {
+        public StructuredItemsViewRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<StructuredItemsView> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement != null)
+            {
+                Realize(e.NewElement.Header);
+                Realize(e.NewElement.Footer);
+            }
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            if (e.PropertyName == StructuredItemsView.HeaderProperty.PropertyName)
+                Realize(Element.Header);
+            else if (e.PropertyName == StructuredItemsView.FooterProperty.PropertyName)
+                Realize(Element.Footer);
+        }
+
+        void Realize(object headerOrFooter)
+        {
+            if (headerOrFooter is View view && view.Parent != Element)
+                Element.AddLogicalChild(view);
+        }
     }
 }

@@ -69,6 +69,7 @@ namespace BelbeVia.Tests
             Environment.SetEnvironmentVariable("BELBEVIA_DATA_DIR", _dataDir);
             Environment.SetEnvironmentVariable("BELBEVIA_API_ADDRESS", fixture.Api.BaseAddress);
             Environment.SetEnvironmentVariable("BELBEVIA_PROD_API_ADDRESS", fixture.Api.BaseAddress);
+            Environment.SetEnvironmentVariable("BELBEVIA_STREAM_ADDRESS", fixture.Api.BaseAddress + "stream");
         }
 
         public virtual void Dispose()
@@ -160,6 +161,152 @@ namespace BelbeVia.Tests
             shown.AddRange(chain);
             return shown;
         }
+
+        // Taps, as a user would, the element under root whose Button or tap gesture runs the command (with that
+        // parameter, when one is given); a disabled button does nothing.
+        protected static void Tap(Element root, System.Windows.Input.ICommand command, object parameter = null)
+        {
+            Instrumentation.RunOnMainSync(() =>
+            {
+                foreach (var view in Within(root).OfType<View>())
+                {
+                    if (view is Xamarin.Forms.Button button && button.Command == command && (parameter == null || Equals(button.CommandParameter, parameter)))
+                    {
+                        ((IButtonController)button).SendClicked();
+                        return;
+                    }
+                    if (view is ImageButton imageButton && imageButton.Command == command)
+                    {
+                        ((IButtonController)imageButton).SendClicked();
+                        return;
+                    }
+                    var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>()
+                        .FirstOrDefault(t => t.Command == command && (parameter == null || Equals(t.CommandParameter, parameter)));
+                    if (tap != null)
+                    {
+                        tap.SendTapped(view);
+                        return;
+                    }
+                }
+                throw new InvalidOperationException("Nothing on " + root.GetType().Name + " runs that command.");
+            });
+        }
+
+        // The element and all under it, with a ListView's header and footer.
+        static IEnumerable<Element> Within(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren
+                .Concat(element is Xamarin.Forms.ListView list ? new[] { list.HeaderElement, list.FooterElement }.Where(e => e != null) : Enumerable.Empty<Element>())
+                .SelectMany(Within));
+
+        // Types into the entry with this placeholder (a CmEntry's inner entry too) as the keyboard does: focus, text, focus gone.
+        protected static void EnterText(Element root, string placeholder, string text)
+        {
+            Instrumentation.RunOnMainSync(() =>
+            {
+                var entry = Within(root).OfType<Entry>().First(e => e.Placeholder == placeholder);
+                entry.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+                entry.Text = text;
+                entry.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+            });
+        }
+
+        // Makes a fresh account at the backend (for a test that changes or deletes it) and stores its token as the
+        // app does, past onboarding; returns its email (the password is NewUserPassword).
+        protected const string NewUserPassword = "Start#2024";
+
+        protected string SignInAsNewUser()
+        {
+            // A TLD of 2-3 letters: the app's email rule (EmailValidation) takes no longer one.
+            var email = "u" + Guid.NewGuid().ToString("N").Substring(0, 12) + "@belbevia.org";
+            using (var http = new HttpClient())
+            {
+                var body = System.Text.Json.JsonSerializer.Serialize(new { Email = email, Password = NewUserPassword, FirstName = "New", LastName = "User" });
+                var request = new HttpRequestMessage(HttpMethod.Post, _fixture.Api.BaseAddress + "v1/accounts")
+                {
+                    Content = new StringContent(body, System.Text.Encoding.UTF8, "application/json"),
+                };
+                request.Headers.Add("Community", "test");
+                var response = http.SendAsync(request).Result;
+                response.EnsureSuccessStatusCode();
+                SecureStorage.SetAsync("cm_token", response.Content.ReadAsStringAsync().Result).Wait();
+            }
+            SecureStorage.SetAsync("onboarding", "yes").Wait();
+            return email;
+        }
+
+        // Reads the backend's state between its requests.
+        protected T OnServer<T>(Func<Store, T> read)
+        {
+            var store = (Store)_fixture.Api.App.Services.GetService(typeof(Store));
+            store.Gate.Wait();
+            try { return read(store); }
+            finally { store.Gate.Release(); }
+        }
+
+        // The backend's answer to the seeded demo user (as the app would read it), as JSON.
+        protected System.Text.Json.JsonElement OnServerAsDemo(Func<Store, Caller, object> read) =>
+            OnServer(s => System.Text.Json.JsonSerializer.SerializeToElement(read(s, new Caller(s.CheckPassword("demo@belbevia.test", "Demo#2024"), _fixture.Api.BaseAddress))));
+
+        // Opens a row of the More tab's sheet as the user does (the bar's fifth item, then the row) and returns its page.
+        protected static Page OpenFromMoreMenu(string title)
+        {
+            var tabs = (MainTabbedPage)Application.Current.MainPage;
+            Instrumentation.RunOnMainSync(() => Find<BottomNavigationView>((AView)XPlatform.GetRenderer(tabs)).Single().Menu.PerformIdentifierAction(4, 0));
+            Instrumentation.WaitForIdleSync();
+            var sheet = (BottomSheetDialog)Instrumentation.ShowingDialogs.Single();
+            var row = Find<TextView>(sheet.Window.DecorView).Single(t => t.Text == title).Parent;
+            Instrumentation.RunOnMainSync(() => row.PerformClick());
+            return WaitForShownPage(p => p == ((NavigationPage)tabs.Children[4]).CurrentPage && p.GetType().Name == title + "Page", title + "Page");
+        }
+
+        // Opens a tab as a tap on its bottom-bar item does and returns the tab's page (a first-open help may cover it).
+        protected static T OpenTab<T>(int index) where T : Page
+        {
+            var tabs = (MainTabbedPage)Application.Current.MainPage;
+            Instrumentation.RunOnMainSync(() => Find<BottomNavigationView>((AView)XPlatform.GetRenderer(tabs)).Single().Menu.PerformIdentifierAction(index, 0));
+            return (T)WaitForShownPage(p => p is T, typeof(T).Name);
+        }
+
+        // A tab's first open shows its help popup; closes it as the user does (its close button).
+        protected static void CloseHelp()
+        {
+            var help = WaitForTopPage<HelpPopup>();
+            Tap(help, ((HelpPopupViewModel)help.BindingContext).GoBackCommand);
+            WaitUntil(() => !(ShownPages()[0] is HelpPopup), () => "The help stays open.");
+        }
+
+        // Runs an async call of the app (a service, a view model's task) on the main thread and waits for its result.
+        protected static T OnMain<T>(Func<System.Threading.Tasks.Task<T>> call)
+        {
+            System.Threading.Tasks.Task<T> task = null;
+            Instrumentation.RunOnMainSync(() => task = call());
+            WaitUntil(() => task.IsCompleted, () => "The call did not finish in time.");
+            return task.GetAwaiter().GetResult();
+        }
+
+        // Taps, as a user would, the first view under root (a ListView's header too) that the test picks and that has a tap gesture.
+        protected static void TapOn(Element root, Func<View, bool> which) =>
+            Instrumentation.RunOnMainSync(() =>
+            {
+                var view = Within(root).OfType<View>().First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && which(v));
+                view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
+            });
+
+        // The row a ListView shows for its item at index, realized as the platform list does when the row comes on screen.
+        protected static View Row(Xamarin.Forms.ListView list, int index)
+        {
+            View row = null;
+            Instrumentation.RunOnMainSync(() => row = ((ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[index]).View);
+            return row;
+        }
+
+        // Scrolls a ListView to its end: its last row appears, as the platform list reports it.
+        protected static void ScrollToEnd(Xamarin.Forms.ListView list) =>
+            Instrumentation.RunOnMainSync(() =>
+            {
+                var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+                ((IListViewController)list).SendCellAppearing(rows[rows.Count - 1]);
+            });
 
         protected static IEnumerable<T> Find<T>(AView view) where T : AView
         {

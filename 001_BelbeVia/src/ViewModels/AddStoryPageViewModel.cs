@@ -272,12 +272,13 @@ namespace BelbeVia.ViewModels
                 return;
             }
 
-            // The same GroupId check runs again in OnNavigatedTo. Here it has to happen before
-            // LoadData, which only depends on the challenge flag set in OnNavigatedTo.
+            // The same GroupId and challenge checks run again in OnNavigatedTo. Here they have to
+            // happen before LoadData, which may reach the challenge check before OnNavigatedTo runs.
             if (parameters.TryGetValue(Parameters.GroupId, out _groupId))
             {
                 IsAddNewStory = false;
             }
+            _loadChallenge = !parameters.TryGetValue(Parameters.Challenge, out Challenge _) && parameters.TryGetValue(Parameters.ChallengeId, out _challengeId);
             LoadData().FireAndForget();
         }
 
@@ -312,8 +313,7 @@ namespace BelbeVia.ViewModels
                 InterestsSet = Tags.Any();
             }
 
-            // A full Challenge object is preferred. With only an id, LoadData fetches the details,
-            // provided OnNavigatedTo runs before LoadData reaches that check.
+            // A full Challenge object is preferred. With only an id, LoadData fetches the details.
             if (parameters.TryGetValue(Parameters.Challenge, out Challenge challenge))
             {
                 Challenge = challenge;

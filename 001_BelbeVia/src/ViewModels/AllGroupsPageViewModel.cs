@@ -189,6 +189,7 @@ namespace BelbeVia.ViewModels
 
                 Items = new ObservableCollection<Group>(groupsResponse.Data.Results);
                 _groupsTotal = groupsResponse.Data.Total;
+                _pageNumber = 1;
 
                 var tagsResponse = await tagsTask;
                 if (tagsResponse.IsRequestSuccessful)

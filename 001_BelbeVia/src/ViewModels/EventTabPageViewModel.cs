@@ -202,9 +202,9 @@ namespace BelbeVia.ViewModels
                 {
                     FeaturedEvent = featuredEventResult.Data;
 
-                    // If the featured event isn't among the 8 upcoming ones, FirstOrDefault gives
-                    // null and Remove changes nothing.
-                    UpcomingEvents.Remove(UpcomingEvents.FirstOrDefault(e => e.Id == FeaturedEvent.Id));
+                    // If the featured event isn't among the 8 upcoming ones, nothing is left out. A
+                    // new list, so the bound layout drops the featured event's card too.
+                    UpcomingEvents = UpcomingEvents.Where(e => e.Id != FeaturedEvent.Id).ToList();
                 }
 
                 // Always reset to an empty list; this method never fetches groups.

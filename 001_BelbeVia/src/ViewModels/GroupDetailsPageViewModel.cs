@@ -450,6 +450,7 @@ namespace BelbeVia.ViewModels
                         // gallery opens on its first image.
                         groupDiscussionsResult.Data.Results.Where(x => x.PhotoGallery != null && x.PhotoGallery.Any()).ToList().ForEach(x => x.PhotoGallery.First().IsSelected = true);
                         _totalDiscussions = groupDiscussionsResult.Data.Total;
+                        _discussionsCurrentPage = 1;
                         Discussions = new List<Discussion>(groupDiscussionsResult.Data.Results);
                         Items = new ObservableCollection<object>(Discussions);
                     }
@@ -461,6 +462,7 @@ namespace BelbeVia.ViewModels
                 {
                     Members = groupMembersResult.Data.Results;
                     _totalMembers = groupMembersResult.Data.Total;
+                    _membersCurrentPage = 1;
                     MembersTitle = Members.Count == 1 ? "1 Member" : $"{Members.Count} Members";
                 }
 

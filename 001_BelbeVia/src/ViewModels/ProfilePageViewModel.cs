@@ -333,6 +333,8 @@ namespace BelbeVia.ViewModels
             {
                 Stories = new ObservableCollection<Story>(_loadedStories);
                 PersonalStatsSelected = false;
+                // Nothing loaded yet: the first page is asked for here, the next ones as the list scrolls.
+                if (_currentPage == 0) LoadMoreCommand.Execute(null);
             }
         }
 

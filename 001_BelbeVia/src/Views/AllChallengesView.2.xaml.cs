@@ -44,7 +44,7 @@ namespace BelbeVia.Views
             Grid.SetRowSpan(challengesList, 2);
             challengesList.SetBinding(ListView.IsPullToRefreshEnabledProperty, new Binding("IsSearchOn", converter: inverter));
             challengesList.SetBinding(ListView.IsRefreshingProperty, "ShowLoader");
-            challengesList.SetBinding(ListView.ItemsSourceProperty, "Challenges");
+            challengesList.SetBinding(ListView.ItemsSourceProperty, "ShownChallenges");
             challengesList.SetBinding(ListView.RefreshCommandProperty, "ReloadCommand");
             challengesList.Header = CreateHeader(inverter);
 

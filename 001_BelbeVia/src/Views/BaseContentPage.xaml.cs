@@ -121,9 +121,9 @@ namespace BelbeVia.Views
 
         protected override void OnAppearing()
         {
-            // Unselected tabs subscribe to nothing, so only the visible tab receives toasts.
-            // base.OnAppearing is skipped as well in that case.
-            if (BindingContext is BaseTabbedViewModel viewModel && !viewModel.IsSelected)
+            // Unselected tabs subscribe to nothing, so only the visible tab receives toasts (a page
+            // pushed on a tab is not a tab). base.OnAppearing is skipped as well in that case.
+            if (BindingContext is BaseTabbedViewModel viewModel && !viewModel.IsSelected && (Parent as Xamarin.Forms.NavigationPage)?.RootPage == this)
             {
              
                 return;

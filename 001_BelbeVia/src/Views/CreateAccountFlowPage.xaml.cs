@@ -65,8 +65,9 @@ namespace BelbeVia.Views
                     total--;
                 }
                 // Step index is zero-based, so the current step counts as done: with 4 children
-                // and notifications hidden (total 3), step 1 gives 2/3 filled.
-                var percentage = (page + 1) / (double)total;
+                // and notifications hidden (total 3), step 1 gives 2/3 filled. The last step still shows
+                // when notifications are off and can no longer be asked for (button hidden): it is full.
+                var percentage = Math.Min(1, (page + 1) / (double)total);
                 mysteryPage.progressGrid.ColumnDefinitions[0].Width = new GridLength(percentage, GridUnitType.Star);
                 mysteryPage.progressGrid.ColumnDefinitions[1].Width = new GridLength(1 - percentage, GridUnitType.Star);
             }

@@ -14,13 +14,11 @@ namespace BelbeVia.Views
             // below must follow it.
             InitializeComponent();
 
-            // start hidden
-            allStoriesBtn.IsVisible = false;
-            // Views stay hidden until their content is ready and something else sets IsVisible to
-            // true.
-            statsGrid.IsVisible = false;
-            challengeTitle.IsVisible = false;
-            challenge.IsVisible = false;
+            // start hidden; each shows once its data has arrived (statsGrid by its own HideUserStats
+            // binding; a count or id that is not 0 reads as true)
+            allStoriesBtn.SetBinding(IsVisibleProperty, new Binding("Stories.Count") { FallbackValue = false });
+            challengeTitle.SetBinding(IsVisibleProperty, new Binding("Challenge.Id") { FallbackValue = false });
+            challenge.SetBinding(IsVisibleProperty, new Binding("Challenge.Id") { FallbackValue = false });
         }
     }
 }

@@ -21,6 +21,10 @@ namespace BelbeVia.Views {
         private Button EventsTabButton;
         private Button ContactTabButton;
 
+        public OrganizationDetailsPage() {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Builds the whole page in code. The root grid has a 60-unit top bar row, an auto
         /// header/tabs row, a star body row and a 58-unit bottom bar row.

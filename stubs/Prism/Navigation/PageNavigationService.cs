@@ -237,7 +237,12 @@ namespace Prism.Navigation
             else if (useModalNavigation != true && !(current is PopupPage) && current.Parent is NavigationPage nav)
                 await nav.PushAsync(page, animated);
             else
+            {
+                // A page (not a popup) shown from a popup clears the popup stack: ViewA/PopupA/PopupB then ViewB is ViewA/ViewB.
+                if (current is PopupPage && Popups.Count > 0)
+                    await PopupNavigation.Instance.PopAllAsync(false);
                 await App.MainPage.Navigation.PushModalAsync(page, animated);
+            }
         }
 
         // "..": takes the page off its stack and returns the page now on top.

@@ -33,8 +33,10 @@ namespace Android.App
 
         readonly List<NotificationChannel> channels = new List<NotificationChannel>();
 
-        // The app's notifications are allowed until the user turns them off; there is no such user here.
-        public bool AreNotificationsEnabled() => true;
+        // The user's switch for the app's notifications in the system settings: on until turned off (a test does).
+        public static bool AppNotificationsOn { get; set; } = true;
+
+        public bool AreNotificationsEnabled() => AppNotificationsOn;
 
         public IList<NotificationChannel> NotificationChannels
         {
