@@ -25,6 +25,7 @@ namespace Xamarin.Forms.Platform.Android
             [typeof(Switch)] = typeof(SwitchRenderer),
             [typeof(ListView)] = typeof(ListViewRenderer),
             [typeof(StructuredItemsView)] = typeof(StructuredItemsViewRenderer),
+            [typeof(WebView)] = typeof(WebViewRenderer),
             [typeof(TabbedPage)] = typeof(AppCompat.TabbedPageRenderer),
         };
 

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms' Android renderers of Entry, Editor, Label, Switch, ListView and CollectionView, and FormsEditText.
+// Stand-in for Xamarin.Forms' Android renderers of Entry, Editor, Label, Switch, ListView, CollectionView and WebView, and FormsEditText.
 using System.ComponentModel;
 using Android.Content;
 using AListView = Android.Widget.ListView;
@@ -99,6 +99,36 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         protected override AListView CreateNativeControl() => new AListView(Context);
+    }
+
+    // A WebView loads the address its source gives.
+    public class WebViewRenderer : ViewRenderer<WebView, global::Android.Webkit.WebView>
+    {
+        public WebViewRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override global::Android.Webkit.WebView CreateNativeControl() => new global::Android.Webkit.WebView(Context);
+
+        protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement != null)
+                Load();
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            if (e.PropertyName == WebView.SourceProperty.PropertyName)
+                Load();
+        }
+
+        void Load()
+        {
+            if (Element.Source is UrlWebViewSource source && !string.IsNullOrEmpty(source.Url))
+                Control.LoadUrl(source.Url);
+        }
     }
 
     // A CollectionView shows its header and footer views as its children (the items stay unrealized here).

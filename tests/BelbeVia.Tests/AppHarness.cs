@@ -69,6 +69,8 @@ namespace BelbeVia.Tests
             Environment.SetEnvironmentVariable("BELBEVIA_DATA_DIR", _dataDir);
             Environment.SetEnvironmentVariable("BELBEVIA_API_ADDRESS", fixture.Api.BaseAddress);
             Environment.SetEnvironmentVariable("BELBEVIA_PROD_API_ADDRESS", fixture.Api.BaseAddress);
+            Environment.SetEnvironmentVariable("BELBEVIA_WEB_ADDRESS", fixture.Api.BaseAddress + "web/");
+            Environment.SetEnvironmentVariable("BELBEVIA_PROD_WEB_ADDRESS", fixture.Api.BaseAddress + "web/");
             Environment.SetEnvironmentVariable("BELBEVIA_STREAM_ADDRESS", fixture.Api.BaseAddress + "stream");
         }
 

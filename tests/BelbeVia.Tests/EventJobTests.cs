@@ -20,7 +20,6 @@ namespace BelbeVia.Tests
 
         EventsPage OpenEventsTab()
         {
-            SignIn();
             Launch();
             WaitForTopPage<HomePage>();
             var page = OpenTab<EventsPage>(3);
@@ -42,8 +41,50 @@ namespace BelbeVia.Tests
             return page;
         }
 
+        // Job 7: upcoming, past and featured events; all of either, with sort and paging.
+        [Fact]
+        public void EventsTab()
+        {
+            SignIn();
+            var tab = OpenEventsTab();
+            var vm = (EventTabPageViewModel)tab.BindingContext;
+
+            // The featured event, and the upcoming ones (soonest first) without it; the past ones, latest first.
+            Assert.Equal("Global Volunteer Summit", vm.FeaturedEvent.Title);
+            var upcoming = new[] { "Volunteer Lounge", "Clean Water Day", "Reading Festival for Kids", "Mission Training Weekend" };
+            Assert.Equal(upcoming, Titles(vm.UpcomingEvents));
+            Assert.Equal(upcoming, Descendants(Header(tab)).OfType<UpcomingEventCard>().Select(c => c.Name));
+            Assert.Equal(8, vm.PastEvents.Count);
+            Assert.Equal("Fundraising Masterclass", vm.PastEvents[0].Title);
+
+            // All past events: eight a page, the end of the list brings the ninth; sorted oldest first.
+            var all = OpenAll(tab, vm.ViewAllPastEventsCommand, 8);
+            var allVm = (AllEventsPageViewModel)all.BindingContext;
+            Assert.Equal("PAST EVENTS", allVm.Name);
+            var list = Descendants(all).OfType<ListView>().Single(l => l.IsVisible);
+            ScrollToEnd(list);
+            WaitUntil(() => allVm.Items.Count == 9);
+            Tap(list.HeaderElement, allVm.SetOrderingCommand);
+            var popup = WaitForTopPage<SelectOrderingPopup>();
+            Tap(popup, ((SelectOrderingPopupViewModel)popup.BindingContext).SelectOrderingCommand, "Oldest");
+            WaitUntil(() => allVm.CurrentOrdering == "Oldest" && allVm.Items[0].Title == "Spring Food Drive");
+            Assert.Equal(8, allVm.Items.Count);
+            ScrollToEnd(list);
+            WaitUntil(() => allVm.Items.Count == 9);
+            Assert.Equal("Fundraising Masterclass", allVm.Items[8].Title);
+
+            // All upcoming events, the featured one among them.
+            Tap(all, allVm.GoBackCommand);
+            WaitForTopPage<EventsPage>();
+            all = OpenAll(tab, vm.ViewAllUpcomingEventsCommand, 5);
+            allVm = (AllEventsPageViewModel)all.BindingContext;
+            Assert.Equal("UPCOMING EVENTS", allVm.Name);
+            Assert.Contains("Global Volunteer Summit", Titles(allVm.Items));
+        }
+
         EventDetailsPage OpenEvent(int id)
         {
+            SignIn();
             var tab = OpenEventsTab();
             Tap(Header(tab), ((EventTabPageViewModel)tab.BindingContext).NavigateToEventDetailsCommand, id);
             var page = WaitForTopPage<EventDetailsPage>();
@@ -57,6 +98,10 @@ namespace BelbeVia.Tests
             Instrumentation.RunOnMainSync(() => Descendants(page).OfType<Picker>().Single(p => p.StyleId == picker).SelectedIndex = index);
 
         static string[] Slots(System.Collections.Generic.IEnumerable<Models.Ui.EventSchedule> slots) => slots.Select(s => s.Name).ToArray();
+
+        // The web view over the event's page, as its renderer has it.
+        static Android.Webkit.WebView WebView(Page page) =>
+            ((Xamarin.Forms.Platform.Android.WebViewRenderer)Xamarin.Forms.Platform.Android.Platform.GetRenderer(Descendants(page).OfType<WebView>().Single())).Control;
 
         // Job 8: an event's overview, schedule, sessions (by date, time and type), speakers, exhibitors, pricing, FAQ; a sponsor.
         [Fact]
@@ -115,44 +160,81 @@ namespace BelbeVia.Tests
             WaitUntil(() => ((OrganizationDetailsPageViewModel)organization.BindingContext).OrganizationDetails?.Name == "Green Futures");
         }
 
-        // Job 7: upcoming, past and featured events; all of either, with sort and paging.
+        // A slot tapped on the schedule opens the sessions at its date and time.
         [Fact]
-        public void EventsTab()
+        public void AScheduleSlotOpensItsSessions()
         {
+            var page = OpenEvent(1);
+            var vm = (EventDetailsPageViewModel)page.BindingContext;
+            Tap(page, vm.ScheduleTabSelectedCommand);
+            WaitUntil(() => vm.EventScheduleTabVisible);
+
+            Tap(page, vm.NavigateToSessionCommand, vm.SchedulesOnSelectedDate.Single(s => s.Name == "Workshops"));
+
+            WaitUntil(() => vm.EventSessionsTabVisible, () => "The sessions did not open.");
+            Assert.Equal(new[] { "Workshops" }, Slots(vm.SessionsOnSelectedDate));
+            Assert.Equal("11:00 AM", vm.SelectedSessionTimeFormatted);
+        }
+
+        // Job 9: register for an event (the web token makes the registration address the web view opens); join it live.
+        [Fact]
+        public void RegisterAndJoinLive()
+        {
+            var email = SignInAsNewUser();
             var tab = OpenEventsTab();
-            var vm = (EventTabPageViewModel)tab.BindingContext;
+            Tap(Header(tab), ((EventTabPageViewModel)tab.BindingContext).NavigateToRegisterEvent, 7);
+            var page = WaitForTopPage<EventDetailsPage>();
+            var vm = (EventDetailsPageViewModel)page.BindingContext;
+            WaitUntil(() => vm.EventPricingTabVisible && vm.EventDetails != null && !vm.ShowLoader, () => "The pricing did not open.");
 
-            // The featured event, and the upcoming ones (soonest first) without it; the past ones, latest first.
-            Assert.Equal("Global Volunteer Summit", vm.FeaturedEvent.Title);
-            var upcoming = new[] { "Volunteer Lounge", "Clean Water Day", "Reading Festival for Kids", "Mission Training Weekend" };
-            Assert.Equal(upcoming, Titles(vm.UpcomingEvents));
-            Assert.Equal(upcoming, Descendants(Header(tab)).OfType<UpcomingEventCard>().Select(c => c.Name));
-            Assert.Equal(8, vm.PastEvents.Count);
-            Assert.Equal("Fundraising Masterclass", vm.PastEvents[0].Title);
+            // The virtual pass's REGISTER: a fresh web token in the sign-in address that returns to the registration.
+            Tap(page, vm.RegisterForEventCommand, Enums.EventType.VirtualOnly);
+            WaitUntil(() => vm.ShowWebView);
+            var web = _fixture.Api.BaseAddress + "web/";
+            Assert.StartsWith(web + "account/crosssiteauthenticate?accessToken=", vm.EventWebViewSource);
+            Assert.EndsWith("&returnUrl=/events/volunteer-lounge/register?availableToEventVenueType=VirtualOnly&id=7", vm.EventWebViewSource);
+            var view = WebView(page);
+            Assert.Equal(vm.EventWebViewSource, view.Url);
+            WaitUntil(() => view.Title == "Registered", () => "The registration page did not open: " + view.Title);
+            Assert.True(OnServer(s => System.Text.Json.JsonSerializer.SerializeToElement(
+                s.EventDetails(new Api.Caller(s.CheckPassword(email, NewUserPassword), ""), 7))).GetProperty("IsCurrentUserRegistered").GetBoolean());
+            Tap(page, vm.CloseWebViewCommand);
+            Assert.False(vm.ShowWebView);
 
-            // All past events: eight a page, the end of the list brings the ninth; sorted oldest first.
-            var all = OpenAll(tab, vm.ViewAllPastEventsCommand, 8);
-            var allVm = (AllEventsPageViewModel)all.BindingContext;
-            Assert.Equal("PAST EVENTS", allVm.Name);
-            var list = Descendants(all).OfType<ListView>().Single(l => l.IsVisible);
-            ScrollToEnd(list);
-            WaitUntil(() => allVm.Items.Count == 9);
-            Tap(list.HeaderElement, allVm.SetOrderingCommand);
-            var popup = WaitForTopPage<SelectOrderingPopup>();
-            Tap(popup, ((SelectOrderingPopupViewModel)popup.BindingContext).SelectOrderingCommand, "Oldest");
-            WaitUntil(() => allVm.CurrentOrdering == "Oldest" && allVm.Items[0].Title == "Spring Food Drive");
-            Assert.Equal(8, allVm.Items.Count);
-            ScrollToEnd(list);
-            WaitUntil(() => allVm.Items.Count == 9);
-            Assert.Equal("Fundraising Masterclass", allVm.Items[8].Title);
+            // The event is live: JOIN LIVE opens its live page.
+            Assert.True(vm.EnableVirtualEventSpace);
+            Tap(page, vm.OpenLiveEventCommand);
+            Assert.True(vm.ShowWebView);
+            Assert.Equal(web + "live/volunteer-lounge", view.Url);
+            WaitUntil(() => view.Title == "Volunteer Lounge", () => "The live page did not open: " + view.Title);
+        }
 
-            // All upcoming events, the featured one among them.
-            Tap(all, allVm.GoBackCommand);
-            WaitForTopPage<EventsPage>();
-            all = OpenAll(tab, vm.ViewAllUpcomingEventsCommand, 5);
-            allVm = (AllEventsPageViewModel)all.BindingContext;
-            Assert.Equal("UPCOMING EVENTS", allVm.Name);
-            Assert.Contains("Global Volunteer Summit", Titles(allVm.Items));
+        // A guest has no web token: REGISTER shows the error and opens no web view.
+        [Fact]
+        public void AGuestCannotRegister()
+        {
+            Xamarin.Essentials.SecureStorage.SetAsync("onboarding", "yes").Wait();
+            Launch();
+            var login = WaitForTopPage<LoginPage>();
+            Tap(login, ((LoginPageViewModel)login.BindingContext).GuestLoginCommand);
+            WaitForTopPage<HomePage>();
+            var tab = OpenTab<EventsPage>(3);
+            CloseHelp();
+            var tabVm = (EventTabPageViewModel)tab.BindingContext;
+            WaitUntil(() => tabVm.UpcomingEvents != null && !tabVm.ShowLoader);
+            Tap(Header(tab), tabVm.NavigateToRegisterEvent, 7);
+            var page = WaitForTopPage<EventDetailsPage>();
+            var vm = (EventDetailsPageViewModel)page.BindingContext;
+            WaitUntil(() => vm.EventPricingTabVisible && vm.EventDetails != null && !vm.ShowLoader);
+            var toasts = new System.Collections.Generic.List<string>();
+            Resolve<Prism.Events.IEventAggregator>().GetEvent<Events.ShowToastEvent>().Subscribe(t => toasts.Add(t.Description));
+
+            Tap(page, vm.RegisterForEventCommand, Enums.EventType.VirtualOnly);
+
+            WaitUntil(() => toasts.Count > 0);
+            Assert.Equal(new[] { "Error registering for an event!" }, toasts);
+            Assert.False(vm.ShowWebView);
+            Assert.Same(page, WaitForTopPage<EventDetailsPage>());
         }
     }
 }

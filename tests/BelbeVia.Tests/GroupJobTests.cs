@@ -41,6 +41,64 @@ namespace BelbeVia.Tests
             return page;
         }
 
+        // Job 1: discover and my groups, search, interest filters (apply, reset), sort, see all.
+        [Fact]
+        public void GroupsTab()
+        {
+            SignIn();
+            var page = OpenGroupsTab();
+            var vm = (GroupsPageViewModel)page.BindingContext;
+
+            // The demo user's groups, newest first, open on "My groups"; the filters are the group-search interests.
+            Assert.Equal(new[] { "Clean Water Field Crew", "Weekend Volunteers" }, Names(vm.MyGroups));
+            Assert.Equal(0, vm.SelectedIndex);
+            Assert.Equal(new[] { "Topics", "Regions" }, vm.Interests.Select(i => i.Name));
+            Assert.NotEmpty(vm.RecentGroups);
+
+            // Discover, and back to my groups.
+            Tap(page, vm.SeeAllGroupsCommand);
+            Assert.Equal(1, vm.SelectedIndex);
+            Tap(page, vm.ChangeSelectedIndexCommand, 0);
+            Assert.Equal(0, vm.SelectedIndex);
+
+            // Interest filter: Health narrows my groups; reset brings them back.
+            Tap(page, vm.ToggleFiltersCommand);
+            Assert.True(vm.FiltersShown);
+            var health = vm.Interests[0].Interests.Single(i => i.Name == "Health");
+            Tap(page, vm.ToggleSpecificInterestCommand, health);
+            Tap(page, vm.ApplyFiltersCommand);
+            WaitUntil(() => vm.MyGroups.Count == 1);
+            Assert.Equal(new[] { "Clean Water Field Crew" }, Names(vm.MyGroups));
+            Assert.Equal("1 Filter", vm.FiltersText);
+            Assert.False(vm.FiltersShown);
+            Tap(page, vm.ToggleFiltersCommand);
+            Tap(page, vm.ResetFiltersCommand);
+            WaitUntil(() => vm.MyGroups.Count == 2);
+            Assert.Equal("Filters", vm.FiltersText);
+
+            // Sort: Oldest from the ordering popup reloads my groups in that order.
+            Tap(page, vm.SetOrderingCommand);
+            var popup = WaitForTopPage<SelectOrderingPopup>();
+            Tap(popup, ((SelectOrderingPopupViewModel)popup.BindingContext).SelectOrderingCommand, "Oldest");
+            WaitUntil(() => vm.CurrentOrdering == "Oldest" && vm.MyGroups[0].Name == "Weekend Volunteers");
+
+            // Search by keyword, as the search entry's return key sends it.
+            Tap(page, vm.ToggleSearchCommand);
+            Assert.True(vm.IsSearchOn);
+            EnterText(page, "Search groups", "water");
+            Instrumentation.RunOnMainSync(() => Descendants(page).OfType<Entry>().First(e => e.Placeholder == "Search groups").SendCompleted());
+            WaitUntil(() => vm.SearchedGroups?.Count == 1);
+            Assert.Equal("Clean Water Field Crew", vm.SearchedGroups[0].Name);
+
+            // See all: the top groups' title opens all groups.
+            Tap(page, vm.ToggleSearchCommand);
+            Tap(page, vm.NavigateToAllGroups, "RELEVANT");
+            var all = WaitForTopPage<AllGroupsPage>();
+            var allVm = (AllGroupsPageViewModel)all.BindingContext;
+            Assert.Equal("ALL GROUPS", allVm.Name);
+            WaitUntil(() => allVm.Items?.Count > 0);
+        }
+
         // Job 2: all groups with filters and paging; open a group.
         [Fact]
         public void AllGroups()
@@ -200,15 +258,6 @@ namespace BelbeVia.Tests
             Assert.Equal(0, StatusOnServer(email, 2));
         }
 
-        static string Jpeg()
-        {
-            var path = System.IO.Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, System.Guid.NewGuid().ToString("N") + ".jpg");
-            using (var bitmap = new SkiaSharp.SKBitmap(64, 48))
-            using (var image = SkiaSharp.SKImage.FromBitmap(bitmap))
-                System.IO.File.WriteAllBytes(path, image.Encode(SkiaSharp.SKEncodedImageFormat.Jpeg, 80).ToArray());
-            return path;
-        }
-
         // A reload (here after joining) starts the members' paging again at page 1: the end of the list brings the rest.
         [Fact]
         public void MembersPagingAfterAReloadReachesTheLastMember()
@@ -229,6 +278,35 @@ namespace BelbeVia.Tests
             Instrumentation.RunOnMainSync(list.SendRemainingItemsThresholdReached);
 
             WaitUntil(() => vm.Items.Count == 12, () => "Paging after the reload brought " + vm.Items.Count + " members.");
+        }
+
+        // After a join, going back reloads the Groups tab: the group is among my groups.
+        [Fact]
+        public void AJoinedGroupIsAmongMyGroupsBackOnTheTab()
+        {
+            SignInAsNewUser();
+            var page = OpenGroup(4);
+            var vm = (GroupDetailsPageViewModel)page.BindingContext;
+            var groups = (GroupsPageViewModel)Descendants(Application.Current.MainPage).OfType<GroupsPage>().Single().BindingContext;
+            Assert.True(groups.IsMyGroupsEmpty);
+            Tap(page, vm.PrimaryButtonCommand);
+            WaitUntil(() => vm.GroupJoinButtonText == "LEAVE THIS GROUP");
+
+            Tap(page, vm.GoBackCommand);
+
+            WaitForTopPage<GroupsPage>();
+            WaitUntil(() => groups.MyGroups?.Count == 1, () => "My groups were not reloaded.");
+            Assert.Equal("Green Teams", groups.MyGroups[0].Name);
+            Assert.Equal(0, groups.SelectedIndex);
+        }
+
+        static string Jpeg()
+        {
+            var path = System.IO.Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, System.Guid.NewGuid().ToString("N") + ".jpg");
+            using (var bitmap = new SkiaSharp.SKBitmap(64, 48))
+            using (var image = SkiaSharp.SKImage.FromBitmap(bitmap))
+                System.IO.File.WriteAllBytes(path, image.Encode(SkiaSharp.SKEncodedImageFormat.Jpeg, 80).ToArray());
+            return path;
         }
 
         // Job 4: start a discussion with text and photos; it appears in the group.
@@ -385,64 +463,6 @@ namespace BelbeVia.Tests
             WaitUntil(() => !vm.Discussions.Contains(discussion) && !vm.Items.Contains(discussion));
             Assert.Contains("Discussion deleted!", toasts);
             Assert.DoesNotContain(Mine((s, c) => s.GroupDiscussions(c, 4, AllOnOnePage())).GetProperty("Results").EnumerateArray(), d => d.GetProperty("Id").GetInt32() == id);
-        }
-
-        // Job 1: discover and my groups, search, interest filters (apply, reset), sort, see all.
-        [Fact]
-        public void GroupsTab()
-        {
-            SignIn();
-            var page = OpenGroupsTab();
-            var vm = (GroupsPageViewModel)page.BindingContext;
-
-            // The demo user's groups, newest first, open on "My groups"; the filters are the group-search interests.
-            Assert.Equal(new[] { "Clean Water Field Crew", "Weekend Volunteers" }, Names(vm.MyGroups));
-            Assert.Equal(0, vm.SelectedIndex);
-            Assert.Equal(new[] { "Topics", "Regions" }, vm.Interests.Select(i => i.Name));
-            Assert.NotEmpty(vm.RecentGroups);
-
-            // Discover, and back to my groups.
-            Tap(page, vm.SeeAllGroupsCommand);
-            Assert.Equal(1, vm.SelectedIndex);
-            Tap(page, vm.ChangeSelectedIndexCommand, 0);
-            Assert.Equal(0, vm.SelectedIndex);
-
-            // Interest filter: Health narrows my groups; reset brings them back.
-            Tap(page, vm.ToggleFiltersCommand);
-            Assert.True(vm.FiltersShown);
-            var health = vm.Interests[0].Interests.Single(i => i.Name == "Health");
-            Tap(page, vm.ToggleSpecificInterestCommand, health);
-            Tap(page, vm.ApplyFiltersCommand);
-            WaitUntil(() => vm.MyGroups.Count == 1);
-            Assert.Equal(new[] { "Clean Water Field Crew" }, Names(vm.MyGroups));
-            Assert.Equal("1 Filter", vm.FiltersText);
-            Assert.False(vm.FiltersShown);
-            Tap(page, vm.ToggleFiltersCommand);
-            Tap(page, vm.ResetFiltersCommand);
-            WaitUntil(() => vm.MyGroups.Count == 2);
-            Assert.Equal("Filters", vm.FiltersText);
-
-            // Sort: Oldest from the ordering popup reloads my groups in that order.
-            Tap(page, vm.SetOrderingCommand);
-            var popup = WaitForTopPage<SelectOrderingPopup>();
-            Tap(popup, ((SelectOrderingPopupViewModel)popup.BindingContext).SelectOrderingCommand, "Oldest");
-            WaitUntil(() => vm.CurrentOrdering == "Oldest" && vm.MyGroups[0].Name == "Weekend Volunteers");
-
-            // Search by keyword, as the search entry's return key sends it.
-            Tap(page, vm.ToggleSearchCommand);
-            Assert.True(vm.IsSearchOn);
-            EnterText(page, "Search groups", "water");
-            Instrumentation.RunOnMainSync(() => Descendants(page).OfType<Entry>().First(e => e.Placeholder == "Search groups").SendCompleted());
-            WaitUntil(() => vm.SearchedGroups?.Count == 1);
-            Assert.Equal("Clean Water Field Crew", vm.SearchedGroups[0].Name);
-
-            // See all: the top groups' title opens all groups.
-            Tap(page, vm.ToggleSearchCommand);
-            Tap(page, vm.NavigateToAllGroups, "RELEVANT");
-            var all = WaitForTopPage<AllGroupsPage>();
-            var allVm = (AllGroupsPageViewModel)all.BindingContext;
-            Assert.Equal("ALL GROUPS", allVm.Name);
-            WaitUntil(() => allVm.Items?.Count > 0);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace BelbeVia.Tests
             Tap(page, vm.ToggleFiltersCommand);
             TapOn(page, v => v.BindingContext is Membership m && m.Name == "Member");
             Tap(page, vm.ApplyFiltersCommand);
-            WaitUntil(() => Names(vm).SequenceEqual(new[] { "Green Futures", "Open Books Foundation" }), () => string.Join(", ", Names(vm)));
+            WaitForNames(vm, "Green Futures", "Open Books Foundation");
             Assert.Equal("1 Filter(s)", vm.FilterText);
             Assert.False(vm.FiltersShown);
 
@@ -46,18 +46,18 @@ namespace BelbeVia.Tests
             Tap(page, vm.ToggleFiltersCommand);
             TapOn(page, v => v is CheckBox && v.BindingContext is Interest i && i.Name == "Africa");
             Tap(page, vm.ApplyFiltersCommand);
-            WaitUntil(() => Names(vm).SequenceEqual(new[] { "Clear Water Alliance" }), () => string.Join(", ", Names(vm)));
+            WaitForNames(vm, "Clear Water Alliance");
 
             // Search, then sort the results.
             Tap(page, vm.ToggleSearchCommand);
             EnterText(page, "Search organizations", "missions");
             Instrumentation.RunOnMainSync(() => ((IEntryController)Descendants(page).OfType<Entry>().Single()).SendCompleted());
-            WaitUntil(() => Names(vm).SequenceEqual(new[] { "Smile Dental Missions", "Health Bridges" }), () => string.Join(", ", Names(vm)));
+            WaitForNames(vm, "Smile Dental Missions", "Health Bridges");
 
             Tap(page, vm.SetOrderingCommand);
             var popup = WaitForTopPage<SelectOrderingPopup>();
             Tap(popup, ((SelectOrderingPopupViewModel)popup.BindingContext).SelectOrderingCommand, "Alphabetical");
-            WaitUntil(() => Names(vm).SequenceEqual(new[] { "Health Bridges", "Smile Dental Missions" }), () => string.Join(", ", Names(vm)));
+            WaitForNames(vm, "Health Bridges", "Smile Dental Missions");
             Assert.Equal("Alphabetical", vm.CurrentOrdering);
         }
 
@@ -130,6 +130,10 @@ namespace BelbeVia.Tests
         }
 
         bool Liked(int id) => OnServerAsDemo((s, me) => s.OrganizationDetails(me, id)).GetProperty("Liked").GetBoolean();
+
+        // The list as shown once the page has done what it was asked.
+        static void WaitForNames(OrganizationsPageViewModel vm, params string[] names) =>
+            WaitUntil(() => !vm.IsBusy && Names(vm).SequenceEqual(names), () => "listed: " + string.Join(", ", Names(vm)));
 
         static List<string> Names(OrganizationsPageViewModel vm)
         {

@@ -101,9 +101,8 @@ namespace BelbeVia.Tests
             WaitUntil(() => addVm.ImagesSet, () => "The photo was not added.");
             ChooseTag(add, addVm.AddTags, "Health");
             WaitUntil(() => addVm.InterestsSet, () => "The tag was not added.");
-            // Without a title the story is not sent.
-            Tap(add, addVm.SubmitStoryCommand);
-            Assert.Same(add, WaitForTopPage<AddStoryPage>());
+            // Without a title the story cannot be sent.
+            Assert.False(addVm.SubmitStoryCommand.CanExecute(null));
             EnterText(add, "Add title here", title);
             Tap(add, addVm.SubmitStoryCommand);
 
@@ -210,11 +209,13 @@ namespace BelbeVia.Tests
             WaitUntil(() => story.Story != null && story.OptionsButtonVisible, () => "The story did not load as mine.");
 
             Tap(details, story.LikeStoryCommand);
-            WaitUntil(() => OnServerAsDemo((s, c) => s.StoryDetails(c, id)).GetProperty("Liked").GetBoolean(), () => "The like did not reach the server.");
+            WaitUntil(() => !story.IsBusy, () => "The like did not finish.");
+            Assert.True(OnServerAsDemo((s, c) => s.StoryDetails(c, id)).GetProperty("Liked").GetBoolean());
 
             Tap(details, story.OpenCommentsCommand);
             var comments = WaitForTopPage<CommentsPopup>();
             var commentsVm = (CommentsPopupViewModel)comments.BindingContext;
+            WaitUntil(() => commentsVm.UserImage != null, () => "The comments did not load.");
             Write(comments, "Say something...", "Well done!");
             Tap(comments, commentsVm.SaveCommentCommand);
             WaitUntil(() => commentsVm.Count == 1, () => "The comment was not posted.");

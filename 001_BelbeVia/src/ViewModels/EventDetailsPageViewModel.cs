@@ -558,10 +558,12 @@ namespace BelbeVia.ViewModels
                 SessionsOnSelectedDate = dateTime;
 
                 // The time picker is offered only when some schedule on this date holds two or
-                // more sessions. With at most one session per schedule, PickerScheduledTimes and
-                // SelectedSessionTime keep their previous values.
+                // more sessions. With at most one session per schedule, PickerScheduledTimes keeps
+                // its previous values and the time filter goes back to all times.
                 HasMoreSessions = SessionsOnSelectedDate?.Any(x => x.Sessions != null 
                 && x.Sessions.Count > 1) ?? false;
+                if (!HasMoreSessions)
+                    SelectedSessionTime = new EventScheduleTime { IsDefault = true };
                 
                 // A date change resets the type filter to the first picker entry, which the
                 // sessions tab builds as "All". Setting EventType changes that shared picker item
