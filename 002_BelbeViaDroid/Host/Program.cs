@@ -107,7 +107,7 @@ namespace BelbeVia.Droid.Host
     }
 
     // What the app shows: the page on top (popup, modal page, or the main page down through its current pages),
-    // with the visible texts of its visual tree, and any dialog.
+    // with the visible texts of its visual tree.
     public static class Screen
     {
         public static Page TopPage()
@@ -144,9 +144,6 @@ namespace BelbeVia.Droid.Host
             var texts = new List<string>();
             Walk(page, texts, 0);
             lines.AddRange(texts.Select(t => "  " + t));
-            foreach (var dialog in Instrumentation.ShowingDialogs)
-                if (dialog is AlertDialog alert)
-                    lines.Add("dialog: " + alert.Title + " - " + alert.Message);
             return string.Join(Environment.NewLine, lines);
         }
 

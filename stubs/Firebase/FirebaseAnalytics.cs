@@ -1,6 +1,5 @@
 // Stand-in for Firebase.Analytics.FirebaseAnalytics: logged events and the user id, kept in memory.
 using System.Collections.Generic;
-using System.Linq;
 using Android.Content;
 using Android.OS;
 
@@ -16,12 +15,6 @@ namespace Firebase.Analytics
         }
 
         public static FirebaseAnalytics GetInstance(Context context) => instance;
-
-        // The events logged so far, oldest first, each with a copy of its parameters.
-        public IReadOnlyList<KeyValuePair<string, Bundle>> LoggedEvents
-        {
-            get { lock (events) return events.ToList(); }
-        }
 
         public string UserId { get; private set; }
 

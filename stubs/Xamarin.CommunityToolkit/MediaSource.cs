@@ -1,5 +1,4 @@
 // Stand-in for Xamarin.CommunityToolkit.UI.Views.MediaSource: the media path or address a MediaElement is given; a bound string converts to it.
-using System;
 
 namespace Xamarin.CommunityToolkit.UI.Views
 {
@@ -12,7 +11,5 @@ namespace Xamarin.CommunityToolkit.UI.Views
         public override string ToString() => Path;
 
         public static implicit operator MediaSource(string source) => source == null ? null : new MediaSource(source);
-
-        public static implicit operator MediaSource(Uri uri) => uri == null ? null : new MediaSource(uri.OriginalString);
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for Xamarin.Essentials.MediaPicker and FileResult: picks come from a queue a test or host fills; an empty queue means the user cancelled.
 using System.Collections.Concurrent;
-using System.IO;
 using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
@@ -22,12 +21,8 @@ namespace Xamarin.Essentials
         public FileResult(string fullPath)
         {
             FullPath = fullPath;
-            FileName = Path.GetFileName(fullPath);
         }
 
         public string FullPath { get; }
-        public string FileName { get; }
-
-        public Task<Stream> OpenReadAsync() => Task.FromResult<Stream>(File.OpenRead(FullPath));
     }
 }

@@ -7,9 +7,9 @@ namespace Xamarin.Facebook
     {
         public static string ClientToken { get; set; }
 
-        public static bool IsInitialized { get; private set; }
-
-        public static void SdkInitialize(Context applicationContext) => IsInitialized = true;
+        public static void SdkInitialize(Context applicationContext)
+        {
+        }
     }
 
     public sealed class AccessToken : Java.Lang.Object

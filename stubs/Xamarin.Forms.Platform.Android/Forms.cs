@@ -8,8 +8,6 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
-
         public static void Init(Context activity, Bundle bundle)
         {
             Device.PlatformServices = new AndroidPlatformServices(activity);
@@ -20,7 +18,6 @@ namespace Xamarin.Forms
             DependencyService.Register<ISystemResourcesProvider, ResourcesProvider>();
             // Finds the [assembly: ExportRenderer] registrations of the loaded assemblies.
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
-            IsInitialized = true;
         }
     }
 }

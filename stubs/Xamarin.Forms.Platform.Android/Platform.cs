@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Platform.Android.Platform: renders main and modal pages, sends Appearing/Disappearing, shows alerts, handles Back.
+// Stand-in for Xamarin.Forms.Platform.Android.Platform: renders main and modal pages, sends Appearing/Disappearing, handles Back.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -42,7 +42,6 @@ namespace Xamarin.Forms.Platform.Android
             RootView = new FrameLayout(context);
             application.ModalPushed += (s, e) => { Render(e.Modal); UpdateShownPages(); };
             application.ModalPopped += (s, e) => { Unrender(e.Modal); UpdateShownPages(); };
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, OnAlertRequested);
         }
 
         internal ViewGroup RootView { get; }
@@ -50,7 +49,7 @@ namespace Xamarin.Forms.Platform.Android
         public static IVisualElementRenderer GetRenderer(VisualElement bindable) =>
             bindable != null && renderers.TryGetValue(bindable, out var renderer) ? renderer : null;
 
-        // An element with a renderer is platform-enabled: it measures and runs the actions (alerts) it held back.
+        // An element with a renderer is platform-enabled: it measures and runs the actions it held back.
         public static void SetRenderer(VisualElement bindable, IVisualElementRenderer value)
         {
             renderers.Remove(bindable);
@@ -155,27 +154,6 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (e.PropertyName == nameof(NavigationPage.CurrentPage) || e.PropertyName == nameof(FlyoutPage.Detail))
                 UpdateShownPages();
-        }
-
-        // An alert from a page of this app is an alert dialog; its buttons give the answer.
-        void OnAlertRequested(Page sender, AlertArguments arguments)
-        {
-            if (!BelongsToApplication(sender))
-                return;
-            var dialog = new global::Android.App.AlertDialog(context);
-            dialog.SetTitle(arguments.Title);
-            dialog.SetMessage(arguments.Message);
-            if (arguments.Accept != null)
-                dialog.SetButton((int)global::Android.App.DialogButtonType.Positive, arguments.Accept, (s, e) => arguments.SetResult(true));
-            dialog.SetButton((int)global::Android.App.DialogButtonType.Negative, arguments.Cancel, (s, e) => arguments.SetResult(false));
-            dialog.Show();
-        }
-
-        bool BelongsToApplication(Element element)
-        {
-            while (element != null && !(element is Application))
-                element = element.Parent;
-            return element == application;
         }
     }
 }

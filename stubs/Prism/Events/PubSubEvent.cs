@@ -27,39 +27,24 @@ namespace Prism.Events
 
     public abstract class EventBase { }
 
-    public class SubscriptionToken : IEquatable<SubscriptionToken>
-    {
-        readonly Guid _id = Guid.NewGuid();
-        public bool Equals(SubscriptionToken other) => other != null && other._id == _id;
-        public override bool Equals(object obj) => Equals(obj as SubscriptionToken);
-        public override int GetHashCode() => _id.GetHashCode();
-    }
-
     public class PubSubEvent<TPayload> : EventBase
     {
-        readonly List<(SubscriptionToken Token, Action<TPayload> Action)> _subscribers = new List<(SubscriptionToken, Action<TPayload>)>();
+        readonly List<Action<TPayload>> _subscribers = new List<Action<TPayload>>();
 
-        public SubscriptionToken Subscribe(Action<TPayload> action)
+        public void Subscribe(Action<TPayload> action)
         {
-            var token = new SubscriptionToken();
-            lock (_subscribers) _subscribers.Add((token, action));
-            return token;
+            lock (_subscribers) _subscribers.Add(action);
         }
 
         public void Unsubscribe(Action<TPayload> action)
         {
-            lock (_subscribers) _subscribers.RemoveAll(s => s.Action == action);
-        }
-
-        public void Unsubscribe(SubscriptionToken token)
-        {
-            lock (_subscribers) _subscribers.RemoveAll(s => s.Token.Equals(token));
+            lock (_subscribers) _subscribers.RemoveAll(s => s == action);
         }
 
         public void Publish(TPayload payload)
         {
             List<Action<TPayload>> actions;
-            lock (_subscribers) actions = _subscribers.Select(s => s.Action).ToList();
+            lock (_subscribers) actions = _subscribers.ToList();
             foreach (var action in actions)
                 action(payload);
         }

@@ -7,14 +7,11 @@ using System.Linq;
 
 namespace Prism.Navigation
 {
-    public enum NavigationMode { Back, New, Forward, Refresh }
+    public enum NavigationMode { Back, New }
 
     public interface INavigationParameters : IEnumerable<KeyValuePair<string, object>>
     {
         void Add(string key, object value);
-        bool ContainsKey(string key);
-        object this[string key] { get; }
-        T GetValue<T>(string key);
         bool TryGetValue<T>(string key, out T value);
     }
 
@@ -38,12 +35,6 @@ namespace Prism.Navigation
 
         // Repeated keys are kept; the first one is read.
         public void Add(string key, object value) => _entries.Add(new KeyValuePair<string, object>(key, value));
-
-        public bool ContainsKey(string key) => _entries.Any(e => e.Key == key);
-
-        public object this[string key] => _entries.FirstOrDefault(e => e.Key == key).Value;
-
-        public T GetValue<T>(string key) => TryGetValue(key, out T value) ? value : default;
 
         public bool TryGetValue<T>(string key, out T value)
         {

@@ -22,5 +22,5 @@ namespace Rg.Plugins.Popup.Animations
 
 namespace Rg.Plugins.Popup.Enums
 {
-    public enum MoveAnimationOptions { Center, Left, Right, Top, Bottom }
+    public enum MoveAnimationOptions { Center, Top, Bottom }
 }

@@ -40,13 +40,6 @@ namespace Rg.Plugins.Popup.Pages
             set => SetValue(BackgroundClickedCommandProperty, value);
         }
 
-        // What a tap outside the popup's content does: runs BackgroundClickedCommand.
-        public void SendBackgroundClick()
-        {
-            if (BackgroundClickedCommand?.CanExecute(null) == true)
-                BackgroundClickedCommand.Execute(null);
-        }
-
         // A popup is not on Xamarin.Forms' modal stack, so back is left to Popup.SendBackPressed.
         protected override bool OnBackButtonPressed() => false;
     }

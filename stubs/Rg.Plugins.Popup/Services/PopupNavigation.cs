@@ -13,7 +13,6 @@ namespace Rg.Plugins.Popup.Contracts
     {
         IReadOnlyList<PopupPage> PopupStack { get; }
         Task PushAsync(PopupPage page, bool animate = true);
-        Task PopAsync(bool animate = true);
         Task PopAllAsync(bool animate = true);
         Task RemovePageAsync(PopupPage page, bool animate = true);
     }
@@ -42,13 +41,6 @@ namespace Rg.Plugins.Popup.Services
                 page.Parent = Application.Current;
             page.SendAppearing();
             return Task.CompletedTask;
-        }
-
-        public Task PopAsync(bool animate = true)
-        {
-            if (_stack.Count == 0)
-                throw new IndexOutOfRangeException("No Page in PopupStack");
-            return RemovePageAsync(_stack[_stack.Count - 1], animate);
         }
 
         public async Task PopAllAsync(bool animate = true)

@@ -9,7 +9,6 @@ namespace Android.App
     public enum Result
     {
         Canceled = 0,
-        FirstUser = 1,
         Ok = -1,
     }
 
@@ -29,21 +28,17 @@ namespace Android.App
         // Starts as the manifest's screenOrientation ([Activity] ScreenOrientation).
         public ScreenOrientation RequestedOrientation { get; set; }
 
-        public bool IsFinishing { get; private set; }
-
         public void SetContentView(View view) => Window.SetContentView(view);
 
-        public void Finish() => IsFinishing = true;
+        public void Finish()
+        {
+        }
 
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
         }
 
         protected virtual void OnStart()
-        {
-        }
-
-        protected virtual void OnResume()
         {
         }
 
@@ -67,7 +62,6 @@ namespace Android.App
             Intent = intent;
             OnCreate(null);
             OnStart();
-            OnResume();
         }
 
         internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);

@@ -15,14 +15,11 @@ namespace Android.App
         {
             Id = id;
             Name = name;
-            Importance = importance;
         }
 
         public string Id { get; }
 
         public string Name { get; set; }
-
-        public NotificationImportance Importance { get; set; }
 
         public string Description { get; set; }
     }

@@ -28,8 +28,6 @@ namespace Android.Content
             return this;
         }
 
-        public Bundle Extras => extras == null ? null : new Bundle(extras);
-
         public bool HasExtra(string name) => extras != null && extras.ContainsKey(name);
 
         public string GetStringExtra(string name) => extras?.GetString(name);

@@ -19,8 +19,6 @@ namespace Android.OS
 
         public bool ContainsKey(string key) => values.ContainsKey(key);
 
-        public ICollection<string> KeySet() => new List<string>(values.Keys);
-
         public void PutString(string key, string value) => values[key] = value;
 
         public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;

@@ -1,12 +1,8 @@
 // Stand-in for Android.Util.Log: logcat, written to the debug output.
 namespace Android.Util
 {
+    // MainActivity imports this namespace; none of its members is called.
     public static class Log
     {
-        public static int Debug(string tag, string msg)
-        {
-            System.Diagnostics.Debug.WriteLine(tag + ": " + msg);
-            return 0;
-        }
     }
 }

@@ -11,7 +11,6 @@ namespace Android.Views
 
         void Clear();
 
-        IMenuItem FindItem(int id);
 
         IMenuItem GetItem(int index);
 
@@ -25,7 +24,6 @@ namespace Android.Views
     {
         int ItemId { get; }
 
-        string TitleFormatted { get; }
 
         bool IsChecked { get; }
 
@@ -76,12 +74,9 @@ namespace Android.Views
             {
                 this.menu = menu;
                 ItemId = itemId;
-                TitleFormatted = title;
             }
 
             public int ItemId { get; }
-
-            public string TitleFormatted { get; }
 
             public bool IsChecked { get; set; }
 

@@ -9,8 +9,6 @@ namespace Android.Views
 {
     public enum ViewStates
     {
-        Visible = 0,
-        Invisible = 4,
         Gone = 8,
     }
 
@@ -31,14 +29,6 @@ namespace Android.Views
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
 
         public Drawable Background { get; private set; }
-
-        public int PaddingLeft { get; private set; }
-
-        public int PaddingTop { get; private set; }
-
-        public int PaddingRight { get; private set; }
-
-        public int PaddingBottom { get; private set; }
 
         public int Left { get; private set; }
 
@@ -64,10 +54,6 @@ namespace Android.Views
 
         public void SetPadding(int left, int top, int right, int bottom)
         {
-            PaddingLeft = left;
-            PaddingTop = top;
-            PaddingRight = right;
-            PaddingBottom = bottom;
         }
 
         // A tap on the view: runs its click listener, if any.

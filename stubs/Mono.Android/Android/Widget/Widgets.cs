@@ -29,11 +29,11 @@ namespace Android.Widget
 
         public IMovementMethod MovementMethod { get; set; }
 
-        public Color LinkTextColor { get; private set; }
-
         public int TextCursorDrawable { get; private set; }
 
-        public void SetLinkTextColor(Color color) => LinkTextColor = color;
+        public void SetLinkTextColor(Color color)
+        {
+        }
 
         public void SetTextCursorDrawable(int drawable) => TextCursorDrawable = drawable;
     }
@@ -67,9 +67,9 @@ namespace Android.Widget
         {
         }
 
-        public int FirstVisiblePosition { get; private set; }
-
-        public void SmoothScrollToPositionFromTop(int position, int offset) => FirstVisiblePosition = position;
+        public void SmoothScrollToPositionFromTop(int position, int offset)
+        {
+        }
     }
 
     public class FrameLayout : ViewGroup
@@ -111,9 +111,9 @@ namespace Android.Widget
             {
             }
 
-            public System.Collections.Generic.List<LayoutRules> Rules { get; } = new System.Collections.Generic.List<LayoutRules>();
-
-            public void AddRule(LayoutRules verb) => Rules.Add(verb);
+            public void AddRule(LayoutRules verb)
+            {
+            }
         }
     }
 }
