@@ -9,7 +9,6 @@ using Android.Content;
 using Android.Widget;
 using BelbeVia.Api;
 using BelbeVia.Droid;
-using BelbeVia.Droid.Renderers;
 using BelbeVia.Events;
 using BelbeVia.Infrastructure;
 using BelbeVia.Interfaces;
@@ -19,11 +18,8 @@ using BelbeVia.Views;
 using Google.Android.Material.BottomNavigation;
 using Google.Android.Material.BottomSheet;
 using Prism;
-using Prism.Events;
 using Prism.Ioc;
-using Prism.Navigation;
 using Rg.Plugins.Popup.Services;
-using SkiaSharp;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -31,7 +27,6 @@ using Xunit;
 using AView = Android.Views.View;
 using AViewGroup = Android.Views.ViewGroup;
 using Instrumentation = Android.App.Instrumentation;
-using NotificationManager = Android.App.NotificationManager;
 using XPlatform = Xamarin.Forms.Platform.Android.Platform;
 
 

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using BelbeVia.Enums;
 using BelbeVia.Helpers;
 using BelbeVia.Models.Api;
-using BelbeVia.Models.Ui;
 using Newtonsoft.Json;
 using Xunit;
 

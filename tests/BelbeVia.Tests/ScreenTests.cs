@@ -8,7 +8,6 @@ using BelbeVia.ViewModels;
 using BelbeVia.Views;
 using Prism.Navigation;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xunit;
 using Instrumentation = Android.App.Instrumentation;
 

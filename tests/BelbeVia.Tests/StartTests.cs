@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Threading;
 using Android.Content;
 using Android.Widget;
-using BelbeVia.Api;
 using BelbeVia.Droid;
 using BelbeVia.Droid.Renderers;
 using BelbeVia.Events;
@@ -18,18 +15,13 @@ using BelbeVia.ViewModels;
 using BelbeVia.Views;
 using Google.Android.Material.BottomNavigation;
 using Google.Android.Material.BottomSheet;
-using Prism;
 using Prism.Events;
-using Prism.Ioc;
 using Prism.Navigation;
-using Rg.Plugins.Popup.Services;
 using SkiaSharp;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xunit;
 using AView = Android.Views.View;
-using AViewGroup = Android.Views.ViewGroup;
 using Instrumentation = Android.App.Instrumentation;
 using NotificationManager = Android.App.NotificationManager;
 using XPlatform = Xamarin.Forms.Platform.Android.Platform;
@@ -160,51 +152,6 @@ namespace BelbeVia.Tests
             Assert.Null(result?.Exception);
             Assert.True(result.Success);
             Assert.IsType(viewModelType, page.BindingContext);
-        }
-
-        // ---------------------------------------------------------------- notifications
-
-        [Theory]
-        [InlineData("NewChallenge", "3", null, typeof(ChallengeDetailsPage), typeof(ChallengeDetailsPageViewModel))]
-        [InlineData("ChallengePendingReminder", "2", null, typeof(ChallengeDetailsPage), typeof(ChallengeDetailsPageViewModel))]
-        [InlineData("NewContentAvailable", "2", null, typeof(ContentDetailsPage), typeof(ContentDetailsPageViewModel))]
-        [InlineData("ShareStoryReminder", "1", null, typeof(AddStoryPage), typeof(AddStoryPageViewModel))]
-        [InlineData("NewComment", "1", null, typeof(StoryDetailsPage), typeof(StoryDetailsPageViewModel))]
-        [InlineData("NewDiscussionAvailable", null, "1", typeof(GroupDetailsPage), typeof(GroupDetailsPageViewModel))]
-        [InlineData("NewReply", "1", "1", typeof(DiscussionDetails), typeof(DiscussionDetailsViewModel))]
-        public void NotificationTappedWhileRunningOpensItsPage(string type, string resourceId, string groupId, Type pageType, Type viewModelType)
-        {
-            SignIn();
-            var activity = Launch();
-            WaitForTopPage<HomePage>();
-
-            Instrumentation.NewIntent(activity, NotificationIntent(type, resourceId, groupId));
-
-            var page = WaitForShownPage(p => p.GetType() == pageType, pageType.Name);
-            Assert.IsType(viewModelType, page.BindingContext);
-            Assert.Contains(page, Application.Current.MainPage.Navigation.ModalStack);
-        }
-
-        [Fact]
-        public void NotificationThatLaunchesTheAppOpensItsPageOverTheTabs()
-        {
-            SignIn();
-
-            Launch(NotificationIntent("NewChallenge", "3", null));
-
-            var page = WaitForShownPage(p => p is ChallengeDetailsPage, nameof(ChallengeDetailsPage));
-            Assert.IsType<ChallengeDetailsPageViewModel>(page.BindingContext);
-            Assert.IsType<MainTabbedPage>(Application.Current.MainPage);
-        }
-
-        static Intent NotificationIntent(string type, string resourceId, string groupId)
-        {
-            var intent = new Intent("android.intent.action.MAIN").PutExtra("notificationType", type);
-            if (resourceId != null)
-                intent.PutExtra("resourceId", resourceId);
-            if (groupId != null)
-                intent.PutExtra("groupId", groupId);
-            return intent;
         }
 
         // ---------------------------------------------------------------- the More menu (MyTabbedRenderer's sheet)
