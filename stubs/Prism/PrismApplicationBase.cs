@@ -35,6 +35,7 @@ namespace Prism
             RegisterTypes(container);
             platformInitializer?.RegisterTypes(container);
             NavigationService = container.Resolve<INavigationService>();
+            PageNavigationService.WireSystemGoBack(this);
             OnInitialized();
         }
 

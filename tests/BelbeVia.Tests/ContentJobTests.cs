@@ -111,11 +111,11 @@ namespace BelbeVia.Tests
         }
 
         // Job 3: a category's list pages on to the server's second page and then stops; an item seen in it is liked and
-        // opened, and its like comes back to the list.
+        // opened, and its like comes back to the list through the device's Back.
         [Fact]
         public void ContentListWithPaging()
         {
-            var (_, _, tabVm) = OpenContentTab();
+            var (activity, _, tabVm) = OpenContentTab();
             Run(tabVm.CategorySelectedCommand, tabVm.Categories.Single(c => c.Text == "Newest"));
             var page = WaitForTopPage<ContentListPage>();
             var vm = Vm<ContentListPageViewModel>(page);
@@ -142,7 +142,7 @@ namespace BelbeVia.Tests
             WaitUntil(() => detailsVm.ContentDetails?.Id == item.Id && !detailsVm.ShowLoader);
             Tap(details, detailsVm.LikeCommand);
             WaitUntil(() => !detailsVm.IsBusy);
-            Tap(details, detailsVm.GoBackCommand);
+            Instrumentation.PressBack(activity);
             WaitForTopPage<ContentListPage>();
             Assert.Equal(detailsVm.ContentDetails.IsLiked, item.IsLiked);
             Assert.Equal(likes + (item.IsLiked ? 1 : -1), item.StatsModel.Likes);

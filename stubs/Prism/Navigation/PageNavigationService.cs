@@ -31,12 +31,30 @@ namespace Prism.Navigation
 
         public Page Page { get; }
 
+        // Navigation of the service's own under way; a page popped while none is was popped by the device's Back.
+        static int busy;
+
+        // As Prism does for the device's Back: the popped page and the one it reveals get their navigation calls.
+        internal static void WireSystemGoBack(Application app) =>
+            app.ModalPopped += (s, e) => SystemGoBack(e.Modal, ModalStack.LastOrDefault() ?? App.MainPage);
+
+        static void SystemGoBack(Page removed, Page revealed)
+        {
+            if (busy > 0)
+                return;
+            var p = NavigationParameters.For(null, null, NavigationMode.Back);
+            Invoke<INavigatedAware>(Chain(removed), x => x.OnNavigatedFrom(p));
+            Invoke<INavigatedAware>(Chain(revealed), x => x.OnNavigatedTo(p));
+            Invoke<IDestructible>(Subtree(removed), x => x.Destroy());
+        }
+
         static Application App => Application.Current;
         static IReadOnlyList<Page> ModalStack => App?.MainPage?.Navigation.ModalStack ?? (IReadOnlyList<Page>)new Page[0];
         IReadOnlyList<PopupPage> Popups => _container.PopupNavigation ? PopupNavigation.Instance.PopupStack : new PopupPage[0];
 
         public async Task<INavigationResult> NavigateAsync(string name, INavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true)
         {
+            busy++;
             try
             {
                 var segments = name.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
@@ -93,10 +111,15 @@ namespace Prism.Navigation
             {
                 return new NavigationResult { Exception = ex };
             }
+            finally
+            {
+                busy--;
+            }
         }
 
         public async Task<INavigationResult> GoBackAsync(INavigationParameters parameters = null, bool? useModalNavigation = null, bool animated = true)
         {
+            busy++;
             try
             {
                 var p = NavigationParameters.For(parameters, null, NavigationMode.Back);
@@ -131,10 +154,15 @@ namespace Prism.Navigation
             {
                 return new NavigationResult { Exception = ex };
             }
+            finally
+            {
+                busy--;
+            }
         }
 
         public async Task<INavigationResult> GoBackToRootAsync(INavigationParameters parameters = null)
         {
+            busy++;
             try
             {
                 var p = NavigationParameters.For(parameters, null, NavigationMode.Back);
@@ -154,10 +182,15 @@ namespace Prism.Navigation
             {
                 return new NavigationResult { Exception = ex };
             }
+            finally
+            {
+                busy--;
+            }
         }
 
         internal async Task<INavigationResult> ClearPopupStackAsync(INavigationParameters parameters, bool animated)
         {
+            busy++;
             try
             {
                 var p = NavigationParameters.For(parameters, null, NavigationMode.Back);
@@ -174,6 +207,10 @@ namespace Prism.Navigation
             catch (Exception ex)
             {
                 return new NavigationResult { Exception = ex };
+            }
+            finally
+            {
+                busy--;
             }
         }
 
@@ -313,6 +350,7 @@ namespace Prism.Navigation
                 };
                 nav.Popped += (s, e) =>
                 {
+                    SystemGoBack(e.Page, nav.CurrentPage);
                     if (tabs.CurrentPage != nav) return;
                     SetActive(e.Page, false);
                     SetActive(nav.CurrentPage, true);
