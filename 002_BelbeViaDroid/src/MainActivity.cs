@@ -8,7 +8,6 @@ using Android.Runtime;
 using Android.Util;
 using AndroidX.Core.Content;
 using BelbeVia.Droid.Services;
-using BelbeVia.Helpers;
 using BelbeVia.Infrastructure;
 using BelbeVia.Interfaces;
 using BelbeVia.Models.Infrastructure;

@@ -587,7 +587,7 @@ namespace BelbeVia.ViewModels
 
             try
             {
-                // Only NotJoinedYet joins. Any other status, including WaitingApproval, goes to
+                // Only NotJoined joins. Any other status, including WaitingApproval, goes to
                 // LeaveGroup, which is how a pending request is cancelled.
                 if (Group.Status == UserGroupStatus.NotJoined)
                 {

@@ -12,6 +12,8 @@ namespace BelbeVia.Views
         public GroupsPage()
         {
             InitializeComponent();
+            myGroupsList.ItemTemplate = CreateGroupTemplate();
+            searchedGroupsList.ItemTemplate = CreateGroupTemplate();
         }
 
         void ListView_ItemAppearing(System.Object sender, Xamarin.Forms.ItemVisibilityEventArgs e)
