@@ -14,15 +14,16 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    public class EntryRenderer : ViewRenderer<Entry, FormsEditText>
+    // Entry and Editor: their text in a FormsEditText.
+    public abstract class InputViewRenderer<TElement> : ViewRenderer<TElement, FormsEditText> where TElement : InputView
     {
-        public EntryRenderer(Context context) : base(context)
+        protected InputViewRenderer(Context context) : base(context)
         {
         }
 
         protected override FormsEditText CreateNativeControl() => new FormsEditText(Context);
 
-        protected override void OnElementChanged(ElementChangedEventArgs<Entry> e)
+        protected override void OnElementChanged(ElementChangedEventArgs<TElement> e)
         {
             base.OnElementChanged(e);
             if (e.NewElement != null)
@@ -32,31 +33,22 @@ namespace Xamarin.Forms.Platform.Android
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             base.OnElementPropertyChanged(sender, e);
-            if (e.PropertyName == Entry.TextProperty.PropertyName)
+            if (e.PropertyName == InputView.TextProperty.PropertyName)
                 Control.Text = Element.Text;
         }
     }
 
-    public class EditorRenderer : ViewRenderer<Editor, FormsEditText>
+    public class EntryRenderer : InputViewRenderer<Entry>
+    {
+        public EntryRenderer(Context context) : base(context)
+        {
+        }
+    }
+
+    public class EditorRenderer : InputViewRenderer<Editor>
     {
         public EditorRenderer(Context context) : base(context)
         {
-        }
-
-        protected override FormsEditText CreateNativeControl() => new FormsEditText(Context);
-
-        protected override void OnElementChanged(ElementChangedEventArgs<Editor> e)
-        {
-            base.OnElementChanged(e);
-            if (e.NewElement != null)
-                Control.Text = e.NewElement.Text;
-        }
-
-        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            base.OnElementPropertyChanged(sender, e);
-            if (e.PropertyName == Editor.TextProperty.PropertyName)
-                Control.Text = Element.Text;
         }
     }
 
