@@ -26,10 +26,14 @@ namespace BelbeVia.Tests
         static T Vm<T>(Page page) => (T)page.BindingContext;
 
         // Job 5: Home's "accepted" stat opens the challenges on My Challenges (its help popup first): each filter, then
-        // Fresh with the newest on top, a search and its sort, as the server has them.
+        // Fresh with the newest on top and, scrolled, the rest of the server's, a search and its sort, as the server has them.
         [Fact]
         public void BrowseChallenges()
         {
+            // More challenges than one page holds (personal ones, which only their owner sees).
+            int Total() => OnServerAsDemo((s, me) => s.Challenges(me, new ListQuery(1, 10, null, new(), null, null, new()))).GetProperty("Total").GetInt32();
+            while (Total() < 11)
+                OnServerAsDemo((s, me) => s.CreateChallenge(me, new System.Text.Json.Nodes.JsonObject { ["Title"] = "Personal " + Guid.NewGuid().ToString("N") }));
             var (page, vm) = OpenChallenges();
             Assert.Equal(1, vm.SelectedIndex);
             var mine = Challenges(null, null, mine: true).ToList();
@@ -49,6 +53,8 @@ namespace BelbeVia.Tests
             var newest = Challenges("Newest", null).ToList();
             Assert.Equal(Title(newest[0]), vm.TopChallenge.Title);
             Assert.Equal(newest.Skip(1).Select(Title), Shown(list));
+            ScrollToEnd(list);
+            WaitUntil(() => vm.ShownChallenges.Count + 1 == Total(), () => "Scrolling did not load the rest.");
 
             Tap(page, vm.ToggleSearchCommand);
             EnterText(fresh, "Search content", "a");
@@ -64,16 +70,34 @@ namespace BelbeVia.Tests
             WaitUntil(() => Shown(list).SequenceEqual(sorted), () => "The search is not sorted.");
         }
 
-        // Job 6: on a challenge nobody else takes: accept and undo it (the toast's Undo), skip and undo it (and by Begin),
-        // complete it (on to more challenges), mark it incomplete (confirmed), complete it again (on to a story); the
-        // server holds each state.
+        // Job 6: a related story's card opens the story; on a challenge nobody else takes: accept and undo it (the toast's
+        // Undo), skip and undo it (and by Begin), complete it (on to more challenges), mark it incomplete (confirmed),
+        // complete it again (on to a story); the server holds each state.
         [Fact]
         public void TakeAChallenge()
         {
             var (_, listVm) = OpenChallenges();
-            Instrumentation.RunOnMainSync(() => listVm.NavigateToChallengeDetailsCommand.Execute(8));
+            Instrumentation.RunOnMainSync(() => listVm.NavigateToChallengeDetailsCommand.Execute(1));
             var page = WaitForTopPage<ChallengeDetailsPage>();
             var vm = Vm<ChallengeDetailsPageViewModel>(page);
+            WaitUntil(() => vm.HasRelatedStories, () => "No related stories.");
+            // The card the platform makes when the story comes on screen.
+            View card = null;
+            Instrumentation.RunOnMainSync(() =>
+            {
+                card = (View)Descendants(page).OfType<CollectionView>().Single(c => c.ItemsSource == vm.RelatedStories).ItemTemplate.CreateContent();
+                card.BindingContext = vm.RelatedStories[0];
+            });
+            TapOn(card, v => true);
+            var story = Vm<StoryDetailsPageViewModel>(WaitForTopPage<StoryDetailsPage>());
+            WaitUntil(() => story.Story?.Id == vm.RelatedStories[0].Id, () => "The story did not open.");
+            Tap(WaitForTopPage<StoryDetailsPage>(), story.GoBackCommand);
+            Tap(WaitForTopPage<ChallengeDetailsPage>(), vm.GoBackCommand);
+            WaitForTopPage<ChallengesPage>();
+
+            Instrumentation.RunOnMainSync(() => listVm.NavigateToChallengeDetailsCommand.Execute(8));
+            page = WaitForTopPage<ChallengeDetailsPage>();
+            vm = Vm<ChallengeDetailsPageViewModel>(page);
             WaitUntil(() => vm.Challenge?.Id == 8 && !vm.ShowLoader, () => "The challenge did not load.");
             var toasts = new List<ToastEventModel>();
             Resolve<IEventAggregator>().GetEvent<ShowToastEvent>().Subscribe(toasts.Add);
@@ -83,11 +107,13 @@ namespace BelbeVia.Tests
                 Tap(page, command);
                 WaitUntil(() => State(flag) == state && !vm.IsBusy && !vm.ShowLoading, () => $"{flag} is not {state} on the server.");
             }
-            // The toast's Undo link runs its right button command (this page's own layout replaces the toast frame).
+            // The toast slides in on the page; a tap on its Undo link takes the step back.
             void Undo(string flag)
             {
-                WaitUntil(() => toasts.Count > 0);
-                Instrumentation.RunOnMainSync(() => toasts[^1].RightButtonCommand.Execute(null));
+                Frame toast = null;
+                WaitUntil(() => toasts.Count > 0 && (toast = Descendants(page).OfType<Frame>().FirstOrDefault(f => Descendants(f).OfType<Label>().Any(l => l.Text == toasts[^1].Title))) != null
+                                && toast.TranslationY == 8, () => "The toast is not on the page.");
+                TapOn(toast, v => v is Label { Text: "Undo" });
                 WaitUntil(() => !State(flag), () => flag + " was not undone on the server.");
             }
 

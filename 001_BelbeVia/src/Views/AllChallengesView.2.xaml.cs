@@ -47,6 +47,7 @@ namespace BelbeVia.Views
             challengesList.SetBinding(ListView.ItemsSourceProperty, "ShownChallenges");
             challengesList.SetBinding(ListView.RefreshCommandProperty, "ReloadCommand");
             challengesList.Header = CreateHeader(inverter);
+            challengesList.ItemAppearing += ListView_ItemAppearing;
 
             var itemTemplate = CreateChallengeItemTemplate();
             challengesList.ItemTemplate = itemTemplate;

@@ -75,13 +75,13 @@ namespace BelbeVia.Views
             };
             statsLayout.SetBinding(VisualElement.IsVisibleProperty, "Challenge.IsPersonalChallenge");
 
-            var relatedContentView = new CollectionView();
+            var relatedContentView = new CollectionView { ItemTemplate = CreateContentCardTemplate() };
             relatedContentView.SetBinding(ItemsView.ItemsSourceProperty, "RelatedContentList");
 
             var relatedContentLayout = new StackLayout { Children = { relatedContentView } };
             relatedContentLayout.SetBinding(VisualElement.IsVisibleProperty, "HasRelatedContent");
 
-            var relatedStoriesView = new CollectionView();
+            var relatedStoriesView = new CollectionView { ItemTemplate = new DataTemplate(CreateStoryControl) };
             relatedStoriesView.SetBinding(ItemsView.ItemsSourceProperty, "RelatedStories");
 
             var relatedStoriesLayout = new StackLayout { Children = { relatedStoriesView } };
@@ -150,7 +150,7 @@ namespace BelbeVia.Views
             topGrid.Children.Add(fullscreenLabel, 0, 0);
             topGrid.Children.Add(footer, 0, 1);
 
-            Content = topGrid;
+            SetValue(PageContentProperty, topGrid);
         }
     }
 }
