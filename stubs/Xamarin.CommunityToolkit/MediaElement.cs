@@ -1,5 +1,8 @@
-// Stand-in for Xamarin.CommunityToolkit.UI.Views.MediaElement: a plain view holding what AddStoryPage sets; no player runs here, so Duration stays unknown.
+// Stand-in for Xamarin.CommunityToolkit.UI.Views.MediaElement: a plain view holding what AddStoryPage sets; no player or picture
+// runs here. When its Source is set to a local video file, it reads the video's length from the file with TagLibSharp (an MP4's
+// moov/mvhd box) and raises MediaOpened, as the real element does once the media is loaded.
 using System;
+using System.IO;
 using Xamarin.Forms;
 
 namespace Xamarin.CommunityToolkit.UI.Views
@@ -7,7 +10,7 @@ namespace Xamarin.CommunityToolkit.UI.Views
     public class MediaElement : ContentView
     {
         public static readonly BindableProperty SourceProperty =
-            BindableProperty.Create(nameof(Source), typeof(MediaSource), typeof(MediaElement));
+            BindableProperty.Create(nameof(Source), typeof(MediaSource), typeof(MediaElement), propertyChanged: (b, o, n) => ((MediaElement)b).Open());
 
         public static readonly BindableProperty AutoPlayProperty =
             BindableProperty.Create(nameof(AutoPlay), typeof(bool), typeof(MediaElement), true);
@@ -52,5 +55,24 @@ namespace Xamarin.CommunityToolkit.UI.Views
         }
 
         public TimeSpan? Duration { get; private set; }
+
+        public event EventHandler MediaOpened;
+
+        void Open()
+        {
+            Duration = null;
+            if (!File.Exists(Source?.Path))
+                return;
+            try
+            {
+                using (var file = TagLib.File.Create(Source.Path))
+                    Duration = file.Properties.Duration;
+            }
+            catch (Exception e) when (e is TagLib.CorruptFileException || e is TagLib.UnsupportedFormatException)
+            {
+                return;
+            }
+            MediaOpened?.Invoke(this, EventArgs.Empty);
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Windows.Input;
@@ -116,19 +117,25 @@ namespace BelbeVia.Tests
             Assert.DoesNotContain(title, PublishedTitles());
         }
 
-        // Job 10: a video story: pick, trim, then the upload runs over tus in the background and the story carries the video.
+        // Job 10: a video story from a challenge's Share story: pick (the page reads its length), trim under three minutes,
+        // then the upload runs over tus in the background and the story carries the trimmed video.
         [Fact]
         public void PostAVideoStoryUploadsTheVideoInTheBackground()
         {
-            var stories = OpenStories();
-            Tap(stories, ((StoriesPageViewModel)stories.BindingContext).AddStoryCommand);
-            var add = Choose<AddStoryPage>(2);
+            var challenges = OpenMyChallenges();
+            var vm = (ChallengesPageViewModel)challenges.BindingContext;
+            WaitUntil(() => vm.ShownChallenges?.Any() == true, () => "My Challenges is empty.");
+            Instrumentation.RunOnMainSync(() => vm.NavigateToChallengeDetailsCommand.Execute(vm.ShownChallenges[0].Id));
+            var add = ShareStory(OpenedChallenge(), 2);
             var addVm = (AddStoryPageViewModel)add.BindingContext;
             Assert.True(addVm.IsStoryTypeVideo);
+            // A 200-second MP4: its header (ftyp, then moov/mvhd with timescale 1000), then 1.5 MB of media data.
             var video = Path.Combine(FileSystem.AppDataDirectory, "clip.mp4");
-            var bytes = new byte[3 * 1024 * 1024 / 2];
-            new Random(7).NextBytes(bytes);
-            File.WriteAllBytes(video, bytes);
+            var media = new byte[3 * 1024 * 1024 / 2];
+            new Random(7).NextBytes(media);
+            File.WriteAllBytes(video, Box("ftyp", Encoding.ASCII.GetBytes("isom\0\0\0\0isom"))
+                .Concat(Box("moov", Box("mvhd", new byte[12], BigEndian(1000), BigEndian(200_000), new byte[80])))
+                .Concat(Box("mdat", media)).ToArray());
             var title = "Our first mission video " + Guid.NewGuid().ToString("N");
 
             Assert.True(Shown(Descendants(add).OfType<Xamarin.Forms.Button>().Single(b => b.Command == addVm.AddVideoCommand)));
@@ -137,25 +144,29 @@ namespace BelbeVia.Tests
             var popup = WaitForTopPage<SelectionPopup>();
             Assert.Equal("Add video", ((SelectionPopupViewModel)popup.BindingContext).Title);
             Tap(popup, ((SelectionPopupViewModel)popup.BindingContext).OptionSelectedCommand, 2);
-            WaitUntil(() => addVm.VideoSet, () => "No video was picked.");
-            EnterText(add, "Add title here", title);
-            Tap(add, addVm.EditVideoCommand);
-            // Longer than three minutes the story cannot be sent.
             var range = Descendants(add).OfType<RangeSlider>().Single();
-            Instrumentation.RunOnMainSync(() => range.UpperValue = 200);
+            WaitUntil(() => addVm.VideoSet && range.MaximumValue == 200 && range.UpperValue == 200, () => "The video's length is not on the page.");
+            EnterText(add, "Add title here", title);
+            // Longer than three minutes the story cannot be sent.
             Assert.False(addVm.SubmitStoryCommand.CanExecute(null));
+            Tap(add, addVm.EditVideoCommand);
             Instrumentation.RunOnMainSync(() => range.UpperValue = 42);
             Tap(add, addVm.TrimVideoCommand);
-            WaitUntil(() => addVm.Video != video && addVm.VideoSet && !addVm.EditMode, () => "The video was not trimmed.");
+            WaitUntil(() => addVm.Video != video && addVm.VideoSet && !addVm.EditMode && range.MaximumValue == 42, () => "The video was not trimmed.");
             Tap(add, addVm.SubmitStoryCommand);
 
-            Assert.Same(stories, WaitForTopPage<StoriesPage>());
-            WaitUntil(() => Texts(stories).Contains("Your story is being submitted. You can continue browsing or exit the app."), () => "No upload toast.");
+            Assert.Same(challenges, WaitForTopPage<ChallengesPage>());
+            WaitUntil(() => Texts(challenges).Contains("Your story is being submitted. You can continue browsing or exit the app."), () => "No upload toast.");
             JsonElement story = default;
             WaitUntil(() => (story = MyStory(title)).ValueKind == JsonValueKind.Object, () => "The video story was not saved.");
             Assert.Equal("Pending", story.GetProperty("Status").GetString());
             using (var http = new HttpClient())
-                Assert.Equal(bytes, http.GetByteArrayAsync(story.GetProperty("VideoStreamingUrl").GetString()).Result);
+            {
+                var uploaded = http.GetByteArrayAsync(story.GetProperty("VideoStreamingUrl").GetString()).Result;
+                Assert.Equal(media, uploaded[^media.Length..]);
+                // The trimmed length in mvhd's duration (after ftyp, the moov and mvhd headers, and 16 bytes of mvhd).
+                Assert.Equal(42_000, System.Buffers.Binary.BinaryPrimitives.ReadInt32BigEndian(uploaded.AsSpan(52)));
+            }
         }
 
         // Job 11: the stories list: the first page, the next page, a like, then a search sorted newest first and A–Z.
@@ -341,6 +352,12 @@ namespace BelbeVia.Tests
             Instrumentation.RunOnMainSync(() => texts = Descendants(root).OfType<Label>().Select(l => l.Text).ToList());
             return texts;
         }
+
+        // An MP4 box: its size, its type, its contents.
+        static byte[] Box(string type, params byte[][] contents) =>
+            BigEndian(8 + contents.Sum(c => c.Length)).Concat(Encoding.ASCII.GetBytes(type)).Concat(contents.SelectMany(c => c)).ToArray();
+
+        static byte[] BigEndian(int value) => BitConverter.GetBytes(value).Reverse().ToArray();
 
         // A small JPEG on disk, as the gallery hands it over.
         static string Jpeg()
