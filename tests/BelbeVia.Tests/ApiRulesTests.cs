@@ -24,14 +24,14 @@ namespace BelbeVia.Tests
             var auth = Resolve<IAuthenticationService>();
 
             // Another account's password is wrong for this one.
-            var wrong = OnMain(() => auth.LoginWithEmailPassword("demo@belbevia.test", "Maria#2024"));
+            var wrong = OnMain(() => auth.LoginWithEmailPassword("demo@example.org", "Maria#2024"));
             Assert.False(wrong.IsRequestSuccessful);
             Assert.Equal("The user name or password is incorrect.", wrong.ResponseMessage);
             Assert.Null(OnMain(() => SecureStorage.GetAsync("cm_token")));
 
-            Assert.True(OnMain(() => auth.LoginWithEmailPassword("demo@belbevia.test", "Demo#2024")).IsRequestSuccessful);
+            Assert.True(OnMain(() => auth.LoginWithEmailPassword("demo@example.org", "Demo#2024")).IsRequestSuccessful);
             var profile = OnMain(() => Resolve<IAccountService>().GetUserProfile());
-            Assert.Equal("demo@belbevia.test", profile.Data.Email);
+            Assert.Equal("demo@example.org", profile.Data.Email);
         }
 
         [Theory]
@@ -87,10 +87,10 @@ namespace BelbeVia.Tests
 
             var taken = OnMain(() => Resolve<IAccountService>().CreateAccount(new CreateUserDto
             {
-                Email = "demo@belbevia.test", Username = "another", Password = "Other#2024", AgreeToTerms = true, FirstName = "A", LastName = "B",
+                Email = "demo@example.org", Username = "another", Password = "Other#2024", AgreeToTerms = true, FirstName = "A", LastName = "B",
             }));
             Assert.False(taken.IsRequestSuccessful);
-            Assert.Equal("Email 'demo@belbevia.test' is already taken.", taken.ResponseMessage);
+            Assert.Equal("Email 'demo@example.org' is already taken.", taken.ResponseMessage);
 
             // Group 2 is private and the demo user is not a member.
             var notMember = OnMain(() => Resolve<IGroupsService>().CreateDiscussion(2, new CreateDiscussionDto { Message = "Hello" }));

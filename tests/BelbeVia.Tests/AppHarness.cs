@@ -99,7 +99,7 @@ namespace BelbeVia.Tests
                 {
                     Content = new FormUrlEncodedContent(new Dictionary<string, string>
                     {
-                        ["grant_type"] = "password", ["Username"] = "demo@belbevia.test", ["Password"] = "Demo#2024",
+                        ["grant_type"] = "password", ["Username"] = "demo@example.org", ["Password"] = "Demo#2024",
                     }),
                 };
                 request.Headers.Add("Community", "test");
@@ -242,7 +242,7 @@ namespace BelbeVia.Tests
 
         // The backend's answer to the seeded demo user (as the app would read it), as JSON.
         protected System.Text.Json.JsonElement OnServerAsDemo(Func<Store, Caller, object> read) =>
-            OnServer(s => System.Text.Json.JsonSerializer.SerializeToElement(read(s, new Caller(s.CheckPassword("demo@belbevia.test", "Demo#2024"), _fixture.Api.BaseAddress))));
+            OnServer(s => System.Text.Json.JsonSerializer.SerializeToElement(read(s, new Caller(s.CheckPassword("demo@example.org", "Demo#2024"), _fixture.Api.BaseAddress))));
 
         // Opens a row of the More tab's sheet as the user does (the bar's fifth item, then the row) and returns its page.
         protected static Page OpenFromMoreMenu(string title)

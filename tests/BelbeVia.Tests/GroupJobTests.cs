@@ -167,7 +167,7 @@ namespace BelbeVia.Tests
         {
             for (var i = 0; i < count; i++)
             {
-                var email = "m" + System.Guid.NewGuid().ToString("N").Substring(0, 10) + "@belbevia.test";
+                var email = "m" + System.Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.org";
                 var token = (string)((System.Collections.Generic.Dictionary<string, object>)s.CreateAccount(
                     new System.Text.Json.Nodes.JsonObject { ["Email"] = email, ["Password"] = "Member#1", ["FirstName"] = "Member" }, ""))["access_token"];
                 s.JoinGroup(new Api.Caller(s.UserForToken(token), ""), groupId);
@@ -342,8 +342,8 @@ namespace BelbeVia.Tests
         // A discussion of the demo user's in group 1, with comments (oldest first) by another member; returns its id.
         int DiscussionWithComments(int comments) => OnServer(s =>
         {
-            var demo = new Api.Caller(s.CheckPassword("demo@belbevia.test", "Demo#2024"), "");
-            var maria = new Api.Caller(s.CheckPassword("maria@belbevia.test", "Maria#2024"), "");
+            var demo = new Api.Caller(s.CheckPassword("demo@example.org", "Demo#2024"), "");
+            var maria = new Api.Caller(s.CheckPassword("maria@example.org", "Maria#2024"), "");
             var id = System.Text.Json.JsonSerializer.SerializeToElement(
                 s.CreateDiscussion(demo, 1, new System.Text.Json.Nodes.JsonObject { ["Message"] = "Carpool to the food bank?" })).GetProperty("Id").GetInt32();
             for (var i = 1; i <= comments; i++)

@@ -134,7 +134,7 @@ namespace BelbeVia.Tests
 
                     // Signing in now goes to the QA server.
                     var page = OpenUserLogin(login);
-                    EnterText(page, "Email", "demo@belbevia.test");
+                    EnterText(page, "Email", "demo@example.org");
                     EnterText(page, "Password", "Demo#2024");
                     Tap(page, Vm<UserLoginPageViewModel>(page).LoginCommand);
 

@@ -383,7 +383,7 @@ namespace BelbeVia.Tests
         // A story of the demo user that the moderators have published; returns its id.
         int PublishedStory(string title, int? challengeId) => OnServer(s =>
         {
-            var caller = new Caller(s.CheckPassword("demo@belbevia.test", "Demo#2024"), _fixture.Api.BaseAddress);
+            var caller = new Caller(s.CheckPassword("demo@example.org", "Demo#2024"), _fixture.Api.BaseAddress);
             var body = new JsonObject { ["Title"] = title, ["Description"] = "<p>" + title + "</p>", ["ChallengeId"] = challengeId };
             var id = JsonSerializer.SerializeToElement(s.CreateStory(caller, body, uid => null)).GetProperty("Id").GetInt32();
             s.ApproveStory(id);
