@@ -137,6 +137,12 @@ namespace BelbeVia.Tests
             WaitForText(popup, "Enter a valid email address");
             Assert.False(vm.SaveCommand.CanExecute(null));
 
+            // An email another account holds is refused by the server: the popup shows its message and stays open.
+            EnterText(popup, "Email", "demo@example.org");
+            Tap(popup, vm.SaveCommand);
+            WaitForText(popup, "Email 'demo@example.org' is already taken.");
+            Assert.Same(popup, WaitForTopPage<AccountInfoPopup>());
+
             var email = "renata." + _email;
             EnterText(popup, "First Name", "Renata");
             EnterText(popup, "Last Name", "Edited");

@@ -204,6 +204,7 @@ namespace BelbeVia.Tests
             Instrumentation.RunOnMainSync(() => Descendants(page).OfType<CollectionView>().Single().SendRemainingItemsThresholdReached());
             WaitUntil(() => vm.Items.Count == 12);
             Assert.All(vm.Items, i => Assert.IsType<Models.Ui.Member>(i));
+            Assert.Equal("12 Members", vm.MembersTitle);
 
             // Organizations: a tap opens the organization.
             Assert.True(vm.HasOrganizations);
@@ -322,6 +323,7 @@ namespace BelbeVia.Tests
             var add = WaitForTopPage<AddStoryPage>();
             var addVm = (AddStoryPageViewModel)add.BindingContext;
             Assert.False(addVm.SubmitStoryCommand.CanExecute(null));
+            Assert.False(Descendants(add).OfType<Entry>().Single(e => e.Placeholder == "Add title here").IsVisible);
             var text = "Who can drive on Sunday? " + System.Guid.NewGuid().ToString("N");
             Instrumentation.RunOnMainSync(() => add.FindByName<Editor>("editor").Text = text);
             NativeMedia.MediaGallery.Queue.Enqueue(new[] { Jpeg(), Jpeg() });

@@ -30,6 +30,7 @@ namespace BelbeVia.Tests
                 Names(vm).Take(6));
             ScrollToEnd(list);
             WaitUntil(() => vm.Organizations.Count == 12, () => "page 2: " + string.Join(", ", Names(vm)));
+            var all = Names(vm);
 
             // A membership filter, then reset, then an interest filter.
             Tap(page, vm.ToggleFiltersCommand);
@@ -47,6 +48,15 @@ namespace BelbeVia.Tests
             TapOn(page, v => v is CheckBox && v.BindingContext is Interest i && i.Name == "Africa");
             Tap(page, vm.ApplyFiltersCommand);
             WaitForNames(vm, "Clear Water Alliance");
+
+            // Interests that more than a page holds (all but Open Books Foundation): the next page keeps them.
+            Tap(page, vm.ToggleFiltersCommand);
+            foreach (var name in new[] { "Health", "Environment", "Community Service" })
+                TapOn(page, v => v is CheckBox && v.BindingContext is Interest i && i.Name == name);
+            Tap(page, vm.ApplyFiltersCommand);
+            WaitUntil(() => !vm.IsBusy && vm.Organizations.Count == 10);
+            ScrollToEnd(list);
+            WaitForNames(vm, all.Where(n => n != "Open Books Foundation").ToArray());
 
             // Search, then sort the results.
             Tap(page, vm.ToggleSearchCommand);

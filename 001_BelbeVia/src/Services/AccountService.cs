@@ -197,16 +197,15 @@ namespace BelbeVia.Services
         {
             try
             {
-                // The response is neither checked nor read, so success here only means the call
-                // did not throw.
-                await _taldeRexHttpClient.Post<string>(
+                var response = await _taldeRexHttpClient.Post<string>(
                     route: "v1/accounts",
                     subroute: "/profile",
                     content: new StringContent(JsonConvert.SerializeObject(accountInfoDto), Encoding.UTF8, "application/json"));
 
                 return new RequestResult<object>
                 {
-                    IsRequestSuccessful = true
+                    IsRequestSuccessful = response.IsSuccessful,
+                    ResponseMessage = response.ErrorMessage
                 };
             }
             catch (Exception ex)
@@ -225,8 +224,8 @@ namespace BelbeVia.Services
         {
             try
             {
-                // As with the profile update, only an exception is reported as a failure. A
-                // non-successful response still counts as saved.
+                // Only an exception is reported as a failure. A non-successful response still
+                // counts as saved.
                 await _taldeRexHttpClient.Post<string>(
                     route: "v1/accounts",
                     subroute: "/notificationsettings",

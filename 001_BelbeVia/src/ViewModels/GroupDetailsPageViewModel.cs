@@ -463,7 +463,7 @@ namespace BelbeVia.ViewModels
                     Members = groupMembersResult.Data.Results;
                     _totalMembers = groupMembersResult.Data.Total;
                     _membersCurrentPage = 1;
-                    MembersTitle = Members.Count == 1 ? "1 Member" : $"{Members.Count} Members";
+                    MembersTitle = _totalMembers == 1 ? "1 Member" : $"{_totalMembers} Members";
                 }
 
                 var groupOrganizationsResult = await groupOrganizationsTask;

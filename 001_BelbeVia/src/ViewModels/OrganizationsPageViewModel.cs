@@ -378,7 +378,9 @@ namespace BelbeVia.ViewModels
 
                 // The next page is _currentPage + 1. The counter advances only after a successful
                 // response, so a failed page is requested again next time.
-                var organizations = await _organizationsService.GetOrganizations(pg: _currentPage + 1,
+                var organizations = await _organizationsService.GetOrganizations(de: IsInterestsFilterOn ? InterestGroups.SelectMany(ig => ig.Interests).Where(i => i.IsSelected).Select(i => i.Id).ToList().Concat(InterestGroups.SelectMany(ig => ig.Interests).SelectMany(i => i.SubInterests).Where(si => si.IsSelected).Select(si => si.Id)).ToArray() : null,
+                                                                                 me: IsMembershipFilterOn ? Memberships.Where(m => m.Selected).Select(m => m.Id).ToArray() : null,
+                                                                                 pg: _currentPage + 1,
                                                                                  pgSz: _pageSize,
                                                                                  so: IsSearchOn ? CurrentOrdering : "Newest", 
                                                                                  se: SearchText);
