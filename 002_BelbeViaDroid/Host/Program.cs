@@ -19,7 +19,9 @@ namespace BelbeVia.Droid.Host
         const string Usage =
             "usage: BelbeVia.Droid.Host [--data-dir DIR] [--api URL] [--extra name=value]... [--timeout SECONDS]\n" +
             "  --data-dir  the app's data folder (its SecureStorage); default: a new temp folder\n" +
-            "  --api       the backend address (sets BELBEVIA_API_ADDRESS and BELBEVIA_PROD_API_ADDRESS)\n" +
+            "  --api       the backend address: every address the app uses points at that server (BELBEVIA_API_ADDRESS and\n" +
+            "              BELBEVIA_PROD_API_ADDRESS; its web/ for BELBEVIA_WEB_ADDRESS and BELBEVIA_PROD_WEB_ADDRESS; its stream for\n" +
+            "              BELBEVIA_STREAM_ADDRESS)\n" +
             "  --extra     an extra of the launch intent, as a tapped notification carries (notificationType, resourceId, groupId)\n" +
             "  --timeout   how long to wait for the page to settle; default 30";
 
@@ -56,8 +58,12 @@ namespace BelbeVia.Droid.Host
             Environment.SetEnvironmentVariable("BELBEVIA_DATA_DIR", Path.GetFullPath(dataDir));
             if (api != null)
             {
+                api = api.TrimEnd('/') + "/";
                 Environment.SetEnvironmentVariable("BELBEVIA_API_ADDRESS", api);
                 Environment.SetEnvironmentVariable("BELBEVIA_PROD_API_ADDRESS", api);
+                Environment.SetEnvironmentVariable("BELBEVIA_WEB_ADDRESS", api + "web/");
+                Environment.SetEnvironmentVariable("BELBEVIA_PROD_WEB_ADDRESS", api + "web/");
+                Environment.SetEnvironmentVariable("BELBEVIA_STREAM_ADDRESS", api + "stream");
             }
             Console.WriteLine("data folder: " + Path.GetFullPath(dataDir));
 

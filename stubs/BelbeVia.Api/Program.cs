@@ -58,7 +58,8 @@ public static class ApiServer
         builder.WebHost.ConfigureKestrel(k => k.Limits.MaxRequestBodySize = 256L * 1024 * 1024);
         builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
         builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.PropertyNamingPolicy = null);
-        builder.Services.AddSingleton(Store.Load(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+        builder.Services.AddSingleton(services => Store.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"),
+            services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First().TrimEnd('/') + "/"));
         builder.Services.AddSingleton<TusUploads>();
 
         var app = builder.Build();

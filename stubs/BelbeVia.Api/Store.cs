@@ -54,8 +54,10 @@ public sealed class Store
             }
     }
 
-    public static Store Load(string path) =>
-        new(JsonSerializer.Deserialize<SeedData>(File.ReadAllText(path), new JsonSerializerOptions { PropertyNameCaseInsensitive = true })
+    /// <summary>The seed's media and stream addresses are relative; they get the server's own address.</summary>
+    public static Store Load(string path, string baseUrl) =>
+        new(JsonSerializer.Deserialize<SeedData>(Regex.Replace(File.ReadAllText(path), "\"(media|stream)/", "\"" + baseUrl + "$1/"),
+                new JsonSerializerOptions { PropertyNameCaseInsensitive = true })
             ?? throw new InvalidOperationException($"Empty seed file {path}"));
 
     /// <summary>Serialises every API call (the app fires several at once); the store itself is not thread-safe.</summary>

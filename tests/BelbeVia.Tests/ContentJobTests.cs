@@ -172,7 +172,8 @@ namespace BelbeVia.Tests
             Tap(page, vm.CommentsCommand);
             var popup = WaitForTopPage<CommentsPopup>();
             var comments = Vm<CommentsPopupViewModel>(popup);
-            WaitUntil(() => comments.Comments != null, () => "The comments did not load.");
+            // The popup loads the comments, then the user's profile, which a save needs.
+            WaitUntil(() => comments.Comments != null && comments.UserImage != null, () => "The comments did not load.");
             Assert.Equal(before, comments.Count);
             Tap(popup, comments.SaveCommentCommand);
             WaitUntil(() => !comments.IsBusy);
