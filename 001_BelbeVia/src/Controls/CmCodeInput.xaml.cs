@@ -61,6 +61,15 @@ namespace BelbeVia.Controls
                 return;
             }
 
+            if (codeInput.Digits != null)
+            {
+                foreach (var oldDigit in codeInput.Digits)
+                {
+                    oldDigit.DigitChanged -= codeInput.DigitEnteredHandler;
+                    codeInput.content.Children.Remove(oldDigit);
+                }
+            }
+
             codeInput.Digits = new List<CmDigitEntry>();
 
             for (int i = 0; i < numberOfDigitsValue; i++)
