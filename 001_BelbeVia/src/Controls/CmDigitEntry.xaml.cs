@@ -73,7 +73,7 @@ namespace BelbeVia.Controls
 
         /// <summary>
         /// Only a single character that parses as 0–9 marks the box entered and raises
-        /// DigitChanged. Empty text, longer text and non-digits are ignored.
+        /// DigitChanged. Empty text, longer text and non-digits clear the entered mark without raising DigitChanged.
         /// </summary>
         public static void TextChanged(BindableObject bindable, object oldValue, object newValue)
         {
@@ -86,6 +86,8 @@ namespace BelbeVia.Controls
             {
                 return;
             }
+
+            digitEntry.IsEntered = false;
 
             if (digitEntryValue.Length != 1)
             {
