@@ -17,8 +17,8 @@ namespace BelbeVia.Infrastructure
         }
         /// <summary>
         /// A URL ending in ".pdf" (case-sensitive) is downloaded and opened in the app. Any other
-        /// URL is handed to the system launcher. The HTTP status is not checked, so an error body
-        /// would be saved as the file.
+        /// URL is handed to the system launcher. An HTTP error status makes the method return
+        /// false without saving the file.
         /// </summary>
         public async Task<bool> DownloadFile(string url, string fileName)
         {
@@ -31,6 +31,8 @@ namespace BelbeVia.Infrastructure
                     using(var httpClient = new HttpClient())
                     {
                         var response = await httpClient.GetAsync(url);
+                        if (!response.IsSuccessStatusCode)
+                            return false;
                         var stream = await response.Content.ReadAsStreamAsync();
 
                         await _fileHelper.SaveAndOpenFile(stream,fileName);
