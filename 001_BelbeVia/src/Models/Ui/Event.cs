@@ -342,7 +342,7 @@ namespace BelbeVia.Models.Ui
         public string SpeakersFormatted
         {
             // Speaker names separated by a comma and a space.
-            get { return string.Join(", ", Speakers.Select(x => x.Name)); }
+            get { return string.Join(", ", Speakers?.Select(x => x.Name) ?? Enumerable.Empty<string>()); }
         }
     }
 
