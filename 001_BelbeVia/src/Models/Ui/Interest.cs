@@ -28,11 +28,11 @@ namespace BelbeVia.Models.Ui
         }
 
         /// <summary>
-        /// Reads Count directly, so SubInterests must be assigned before this flag is read.
+        /// Returns false when SubInterests has not been assigned.
         /// </summary>
         public bool HasSubInterests
         {
-            get { return SubInterests.Count > 0; }
+            get { return SubInterests != null && SubInterests.Count > 0; }
         }
     }
 }
