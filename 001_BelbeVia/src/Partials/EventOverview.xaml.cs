@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Input;
 using BelbeVia.Extensions;
 using BelbeVia.Models.Ui;
@@ -55,6 +56,8 @@ namespace BelbeVia.Partials
             var control = bindable as EventOverview;
             if (control != null)
             {
+                foreach (var oldLabel in control.tst.Children.OfType<HtmlLabel>().ToList())
+                    control.tst.Children.Remove(oldLabel);
                 // A null or non-EventOverviewModel value adds no overview text.
                 if (newValue is EventOverviewModel model)
                 {
