@@ -46,7 +46,7 @@ namespace BelbeVia.Partials {
                 var dashedLine = new Line {
                     Opacity = 0.5
                 };
-                dashedLine.Stroke = (Brush)GetStaticResource("whiteColor");
+                dashedLine.Stroke = new SolidColorBrush((Color)GetStaticResource("whiteColor"));
                 // Dash pattern is 4 units drawn, 5 units gap, shifted 10 units along the line.
                 dashedLine.StrokeDashArray = new DoubleCollection { 4.0, 5.0 };
                 dashedLine.StrokeDashOffset = 10.0;
