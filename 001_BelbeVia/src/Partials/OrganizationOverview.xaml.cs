@@ -47,11 +47,13 @@ namespace BelbeVia.Partials
             if (Device.RuntimePlatform == Device.Android)
             {
                 _cts = new CancellationTokenSource();
-                video.HeightRequest = VideoHeightInRatio;
+                if (height > width)
+                    video.HeightRequest = VideoHeightInRatio;
             }
             else
             {
-                videoIOS.HeightRequest = VideoHeightInRatio;
+                if (height > width)
+                    videoIOS.HeightRequest = VideoHeightInRatio;
             }
 
             // Re-layout runs only when the orientation differs from the last one recorded. Because
