@@ -230,12 +230,12 @@ namespace BelbeVia.Services
                     NewPassword               = newPassword
                 };
 
-                // needAuth is false even though this route changes the current user's password.
+                // needAuth is true because this route changes the current user's password.
                 var response = await _apiclient.Post<string>(
                     route: $"v1/accounts",
                     subroute: $"/password",
                     content: new StringContent(JsonConvert.SerializeObject(changePassDto), Encoding.UTF8, "application/json"),
-                    needAuth: false);
+                    needAuth: true);
 
                 return new RequestResult<object>
                 {
