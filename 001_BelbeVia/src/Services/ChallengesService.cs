@@ -44,11 +44,11 @@ namespace BelbeVia.Services
                     endpointSuffix += string.Join("&TagIds=", tagIds);
                 }
 
-                // searchText is appended as is, without URL encoding, so characters such as '&',
-                // '#' or spaces reach the query string unescaped.
+                // searchText is URL encoded, so characters such as '&', '#' or spaces are escaped
+                // in the query string.
                 if (!string.IsNullOrEmpty(searchText))
                 {
-                    endpointSuffix += "&Keyword=" + searchText;
+                    endpointSuffix += "&Keyword=" + Uri.EscapeDataString(searchText);
                 }
 
                 // The third argument is true for every read here; SaveChallenge is the only call
