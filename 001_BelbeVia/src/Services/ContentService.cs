@@ -41,10 +41,10 @@ namespace BelbeVia.Services
                     endpointSuffix += string.Join("&TagIds=", tagIds);
                 }
 
-                // Keyword is appended without URL encoding.
+                // Keyword is appended with URL encoding.
                 if (!string.IsNullOrEmpty(searchText))
                 {
-                    endpointSuffix += "&Keyword=" + searchText;
+                    endpointSuffix += "&Keyword=" + Uri.EscapeDataString(searchText);
                 }
 
                 var apiResult = await _taldeRexHttpClient.Get<ListResponseDto<ContentDto>>("v1/contents", endpointSuffix, true);
