@@ -51,10 +51,10 @@ namespace BelbeVia.Services
                 
                 if (!string.IsNullOrEmpty(searchText))
                 {
-                    // The keyword is appended as typed, without URL encoding, so spaces, "&" or
-                    // "#" in the search text reach the query string unchanged. An empty or null
+                    // The keyword is URL encoded before it is appended, so spaces, "&" or "#" in
+                    // the search text stay part of the Keyword value. An empty or null
                     // search text adds nothing.
-                    endpoint += "&Keyword=" + searchText;
+                    endpoint += "&Keyword=" + Uri.EscapeDataString(searchText);
                 }
                 
                 // The path is passed separately from the query, so the client is expected to join
@@ -105,7 +105,7 @@ namespace BelbeVia.Services
                 
                 if (!string.IsNullOrEmpty(searchText))
                 {
-                    endpoint += "&Keyword=" + searchText;
+                    endpoint += "&Keyword=" + Uri.EscapeDataString(searchText);
                 }
                 
                 var result = await _taldeRexHttpClient.Get<ListResponseDto<EventDto>>($"v1/upcomingevents", endpoint);
