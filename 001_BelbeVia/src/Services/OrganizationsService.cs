@@ -49,8 +49,8 @@ namespace BelbeVia.Services
                 }
                 if (!string.IsNullOrEmpty(searchText))
                 {
-                    // The keyword is appended last and unencoded, as in the group listing.
-                    queryString = $"{queryString}&Keyword={searchText}";
+                    // The keyword is appended last, escaped for use in the query string.
+                    queryString = $"{queryString}&Keyword={Uri.EscapeDataString(searchText)}";
                 }
 
                 var response = await _taldeRexHttpClient.Get<ListResponseDto<OrganizationDto>>("v1/organizations", queryString);
