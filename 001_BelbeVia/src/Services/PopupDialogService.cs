@@ -63,7 +63,20 @@ namespace BelbeVia.Services
                 if (Popups.ContainsKey(name)) return null;
                 var tcs = new TaskCompletionSource<INavigationParameters>();
                 Popups.Add(name, tcs);
-                await _navigationService.NavigateAsync(name, parameters);
+                try
+                {
+                    var result = await _navigationService.NavigateAsync(name, parameters);
+                    if (!result.Success)
+                    {
+                        Popups.Remove(name);
+                        return null;
+                    }
+                }
+                catch
+                {
+                    Popups.Remove(name);
+                    throw;
+                }
                 // Released before awaiting the result, otherwise CloseAsync would see the flag set
                 // and return, and the popup could never be closed.
                 _isPopupDisplayOrCloseInProgress = false;
