@@ -36,7 +36,7 @@ namespace BelbeVia.Validation
                 return false;
             }
 
-            string pattern = @"^([\w\.\-\+]+)@([\w\-]+)((\.(\w){2,3})+)$";
+            string pattern = @"^([\w\.\-\+]+)@([\w\-]+)((\.[\w\-]+)*(\.\w{2,}))$";
 
             Regex reg = new Regex(pattern);
             return reg.IsMatch(value);
