@@ -445,14 +445,14 @@ namespace BelbeVia.ViewModels
                              $"{DateTime.UtcNow.Ticks}{Path.GetExtension(_tempVideo.FullPath)}");
 
                             // If the user never trimmed, the video is still cut from LowerValue to
-                            // the end (int.MaxValue length) so the saved range is used. Either way
-                            // the upload reads trimmedVideoPath.
+                            // UpperValue so the selected range is used. Either way the upload
+                            // reads trimmedVideoPath.
                             if (!_isTrimmed)
                             {
                                 // The trim service takes milliseconds. The cast applies before the
                                 // multiplication, so fractions of a second are dropped: 12.9 s
                                 // becomes 12000 ms.
-                                await _videoTrimmingService.TrimAsync((int)LowerValue * 1000, int.MaxValue,
+                                await _videoTrimmingService.TrimAsync((int)LowerValue * 1000, (((int)UpperValue - (int)LowerValue) * 1000),
                                     _tempVideo.FullPath, trimmedVideoPath);
                                 listToRemove.Add(trimmedVideoPath);
                             }
@@ -806,13 +806,13 @@ namespace BelbeVia.ViewModels
                         // Convert the memory stream into a byte array
                         imageByteArray = ms.ToArray();
                     }
+                    imageStream.Dispose();
                     // Images are resized to 2048×2048 before base64 encoding, which bounds the
                     // payload size. The first image becomes the cover photo.
                     imageByteArray = _imageResizerService.ResizeImage(imageByteArray, 2048, 2048);
                     var imageString = Convert.ToBase64String(imageByteArray);
-                    // The preview reuses the picker stream, which has already been read to its end
-                    // by CopyTo.
-                    var imageSource = ImageSource.FromStream(() => imageStream);
+                    // The preview reads a fresh stream over the resized image bytes.
+                    var imageSource = ImageSource.FromStream(() => new MemoryStream(imageByteArray));
 
                     Images.Add(new ImageModel
                     {
@@ -1101,10 +1101,11 @@ namespace BelbeVia.ViewModels
                     listToRemove.Add(trimmedVideoPath);
                     _isTrimmed = true;
                     Video = null;
+                    UpperValue -= LowerValue;
                     LowerValue = 0;
                     Video = trimmedVideoPath;
-                    // VideoLength takes UpperValue as it stands after trimming; UpperValue itself
-                    // is not moved back by LowerValue here.
+                    // VideoLength takes UpperValue as it stands after trimming; UpperValue has
+                    // been moved back by the old LowerValue above.
                     VideoLength = UpperValue;
                     EditMode = false;
 
