@@ -134,6 +134,11 @@ namespace BelbeVia.ViewModels
             {
                 if (GroupsView)
                 {
+                    if (InterestGroups == null)
+                    {
+                        await NavigationService.GoBackAsync();
+                        return;
+                    }
                     var parameters = new NavigationParameters();
                     // Groups whose SelectedInterests is null or empty add nothing, so the result
                     // may be an empty list.
