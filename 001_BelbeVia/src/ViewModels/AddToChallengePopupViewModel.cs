@@ -241,12 +241,12 @@ namespace BelbeVia.ViewModels
             if (id == 1)
             {
                 _selectedIndex = 1;
-                ShownChallenges = new ObservableCollection<Challenge>(MyChallenges);
+                ShownChallenges = new ObservableCollection<Challenge>(MyChallenges ?? new List<Challenge>());
             }
             else if (id == 2)
             {
                 _selectedIndex = 2;
-                ShownChallenges = new ObservableCollection<Challenge>(Challenges);
+                ShownChallenges = new ObservableCollection<Challenge>(Challenges ?? new List<Challenge>());
             }
         }
 
