@@ -26,8 +26,8 @@ namespace BelbeVia.ViewModels
         private string _name;
         private ObservableCollection<Group> _items;
         /// <summary>
-        /// Stays null unless the page was opened with an interest, and is passed to the groups
-        /// service as is.
+        /// Stays null unless the page was opened with an interest or filters were applied, and is
+        /// passed to the groups service as is.
         /// </summary>
         private int[] tagIds;
         private int _groupsTotal;
@@ -304,7 +304,7 @@ namespace BelbeVia.ViewModels
 
             // Closing the panel without applying puts each checkbox back to whether it is in the
             // last applied SelectedFilters.
-            Interests.ForEach(x =>
+            Interests?.ForEach(x =>
             {
                 x.Interests.ForEach(y =>
                 {
@@ -399,9 +399,10 @@ namespace BelbeVia.ViewModels
         {
             try
             {
-                // Uses only the selected filter ids, not tagIds from navigation. An empty
-                // selection sends an empty array.
-                var response = await _groupsService.GetGroups(SelectedFilters.Select(x => x.Id).ToArray(), CurrentOrdering, 1, 10);
+                // The selected filter ids replace tagIds from navigation, so later reloads and
+                // load-more use them too. An empty selection sends an empty array.
+                tagIds = SelectedFilters.Select(x => x.Id).ToArray();
+                var response = await _groupsService.GetGroups(tagIds, CurrentOrdering, 1, 10);
 
                 _groupsTotal = response.Data.Total;
 
