@@ -534,7 +534,7 @@ namespace BelbeVia.ViewModels
             if (SelectedIndex == 0)
             {
                 // The first tab shows Challenges, which never contains the featured challenge.
-                ShownChallenges = new ObservableCollection<Challenge>(Challenges);
+                ShownChallenges = new ObservableCollection<Challenge>(Challenges ?? new List<Challenge>());
             }
             else if (SelectedIndex == 1)
             {
@@ -573,8 +573,14 @@ namespace BelbeVia.ViewModels
             try
             {
                 // A page is requested only while the server total exceeds the items held for the
-                // current tab.
-                if (SelectedIndex == 0 && _total > Challenges.Count())
+                // current tab. Search results are counted from the shown list, and the main list
+                // counts the featured challenge too.
+                if (IsSearchOn)
+                {
+                    if (_total > ShownChallenges.Count)
+                        await LoadData();
+                }
+                else if (SelectedIndex == 0 && _total > Challenges.Count() + (HasTopChallenge ? 1 : 0))
                     await LoadData();
                 else if (SelectedIndex == 1 && _myTotal > MyChallenges.Count())
                     await LoadMyChallengesData();
@@ -610,18 +616,9 @@ namespace BelbeVia.ViewModels
         {
             App.FirebaseAnalyticsService.LogEvent(AnalyticsEvents.ChallengesFilterChange, "SelectedFilter", id.ToString());
             
-            // The shown list is rebuilt from the full MyChallenges when only one page is loaded or
-            // the filter changed.
-            if (_myCurrentPage == 1 || id != _currentFilter)
-            {
-                _currentFilter = id;
-                ShownChallenges = new ObservableCollection<Challenge>(FilterMyChallenges(MyChallenges, id));
-            }
-            else
-            {
-                foreach (var challenge in FilterMyChallenges(MyChallenges, id))
-                    ShownChallenges.Add(challenge);
-            }
+            // The shown list is always rebuilt from the full MyChallenges.
+            _currentFilter = id;
+            ShownChallenges = new ObservableCollection<Challenge>(FilterMyChallenges(MyChallenges ?? new List<Challenge>(), id));
         }
 
         async Task ExecuteNavigateToChallengeDetailsCommand(int id)
