@@ -270,6 +270,7 @@ namespace BelbeVia.ViewModels
 					{
 						foreach (var c in result.Data.Results)
 							Comments.Add(c);
+						_currentPage++;
 					}
 				}
 				else if (_contentType == ContentTypeComment.Story)
@@ -279,10 +280,9 @@ namespace BelbeVia.ViewModels
 					{
 						foreach (var c in result.Data.Results)
 							Comments.Add(c);
+						_currentPage++;
 					}
 				}
-
-				_currentPage++;
 			}
 			catch (Exception ex)
 			{
