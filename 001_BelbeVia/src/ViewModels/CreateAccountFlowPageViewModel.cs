@@ -371,6 +371,7 @@ namespace BelbeVia.ViewModels
             catch (Exception ex)
             {
                 ex.Log();
+                ShowLoading = false;
             }
             finally
             {
@@ -695,8 +696,8 @@ namespace BelbeVia.ViewModels
         }
 
         /// <summary>
-        /// This is the CanExecute for NextCommand, judged per step. Step 0 needs all four name,
-        /// e-mail and password fields valid. Step 1 needs a picked photo. Step 2 needs at least one
+        /// This is the CanExecute for NextCommand, judged per step. Step 0 needs the name,
+        /// e-mail, password and username fields valid. Step 1 needs a picked photo. Step 2 needs at least one
         /// interest picked in any group, or notifications already enabled. Step 3 is always
         /// allowed. Every change to this state must be followed by ChangeCanExecute, or the button
         /// keeps its old state.
@@ -705,7 +706,7 @@ namespace BelbeVia.ViewModels
         {
             if (AccountCreationStep == 0)
             {
-                return FirstName.IsValid && LastName.IsValid && Email.IsValid && Password.IsValid;
+                return FirstName.IsValid && LastName.IsValid && Email.IsValid && Password.IsValid && Username.IsValid;
             }
             if (AccountCreationStep == 1)
             {
