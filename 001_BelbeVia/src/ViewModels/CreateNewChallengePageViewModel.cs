@@ -307,8 +307,8 @@ namespace BelbeVia.ViewModels
                     return;
                 }
 
-                // The stream is read fully into memory first, then the same stream is handed to
-                // the preview below.
+                // The stream is read fully into memory first, then the preview below is built
+                // from those bytes.
                 var file = await image.Files.FirstOrDefault().OpenReadAsync();
 
                 byte[] imageData;
@@ -321,9 +321,8 @@ namespace BelbeVia.ViewModels
                 // The upload sends the photo as a base64 string, so the bytes are kept here rather
                 // than the stream.
                 _photoString = Convert.ToBase64String(imageData);
-                // The lambda returns the already-read stream, now at its end, rather than opening
-                // a new one for each call.
-                Photo = ImageSource.FromStream(() => file);
+                // The lambda opens a new stream over the kept bytes for each call.
+                Photo = ImageSource.FromStream(() => new MemoryStream(imageData));
                 HasImage = true;
             }
             catch (Exception e)
