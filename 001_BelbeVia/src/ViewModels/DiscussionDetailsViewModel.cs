@@ -171,14 +171,15 @@ namespace BelbeVia.ViewModels
                     return;
                 }
 
-                // Replaces the collection, but _pageNumber is not reset, so a reload followed by
-                // load-more continues from the old page count.
+                // Replaces the collection and resets _pageNumber, so a reload followed by
+                // load-more continues from page 2.
                 Comments = new ObservableCollection<Comment>(commentsResult.Data.Results);
+                _pageNumber = 1;
                 _commentsTotal = commentsResult.Data.Total;
 
                 var userProfileResult = await _accountService.GetUserProfile();
-                // A missing profile does not fail the load; _user stays null, which
-                // ExecuteSaveCommentCommand then dereferences.
+                // A missing profile does not fail the load; _user stays null, and
+                // ExecuteSaveCommentCommand then leaves the author details empty.
                 if (userProfileResult != null && userProfileResult.IsRequestSuccessful)
                 {
                     _user = userProfileResult.Data;
@@ -302,8 +303,8 @@ namespace BelbeVia.ViewModels
                     DateCreated = DateTime.UtcNow,
                     PostedBy = new Author
                     {
-                        DisplayName = $"{_user.FirstName} {_user.LastName}",
-                        Image = _user.Image
+                        DisplayName = $"{_user?.FirstName} {_user?.LastName}",
+                        Image = _user?.Image
                     },
                     Message = NewComment
                 };
