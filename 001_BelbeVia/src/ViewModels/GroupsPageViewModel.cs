@@ -586,7 +586,7 @@ namespace BelbeVia.ViewModels
                 // Closing the panel without applying reverts each checkbox to the applied
                 // selection. SelectedFilters holds the same Interest objects taken from Interests
                 // when filters were applied, so Contains matches them.
-                Interests.ForEach((x) =>
+                Interests?.ForEach((x) =>
                 {
                     x.Interests.ForEach((y) =>
                     {
@@ -718,6 +718,10 @@ namespace BelbeVia.ViewModels
                 // The page counter advances only after a successful response, so a failed request
                 // retries the same page on the next trigger. The total is refreshed from each
                 // response.
+                if (response == null || !response.IsRequestSuccessful)
+                {
+                    return;
+                }
                 if (IsSearchOn)
                 {
                     _searchCurrentPage++;
