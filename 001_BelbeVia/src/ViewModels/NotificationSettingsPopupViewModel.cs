@@ -122,7 +122,7 @@ namespace BelbeVia.ViewModels
         }
 
         /// <summary>
-        /// Closing first sends the current settings and only then goes back.
+        /// Closing first sends the current settings, when they were loaded, and only then goes back.
         /// </summary>
         public override async Task ExecuteGoBackCommand()
         {
@@ -136,6 +136,12 @@ namespace BelbeVia.ViewModels
 
             try
             {
+                if (_notificationSettings is null)
+                {
+                    await NavigationService.GoBackAsync(useModalNavigation: true);
+                    return;
+                }
+
                 // The opt-out flags come from the loaded response. Each entry is copied field by
                 // field, including both channel flags.
                 var notificationSettingsDto = new NotificationSettingsDto
