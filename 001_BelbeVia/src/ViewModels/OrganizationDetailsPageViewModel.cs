@@ -133,7 +133,7 @@ namespace BelbeVia.ViewModels
                     // FieldsValid is a computed property with no setter, so its change must be
                     // raised by hand for bindings to see the new comment state.
                     RaisePropertyChanged(nameof(FieldsValid));
-                    SendMessageCommand.CanExecute(null);
+                    (SendMessageCommand as Command).ChangeCanExecute();
                 });
         }
 
@@ -440,7 +440,7 @@ namespace BelbeVia.ViewModels
                 {
                     IsCommentValid = false;
                     RaisePropertyChanged(nameof(FieldsValid));
-                    SendMessageCommand.CanExecute(null);
+                    (SendMessageCommand as Command).ChangeCanExecute();
                     return;
                 }
 
@@ -518,13 +518,20 @@ namespace BelbeVia.ViewModels
         {
             // The organization's website is shared as the link. Share.RequestAsync opens the
             // platform share sheet.
-            var shareWebLinkRequest = new ShareTextRequest
+            try
             {
-                Uri = OrganizationDetails.Website,
-                Title = "Share Web Link"
-            };
+                var shareWebLinkRequest = new ShareTextRequest
+                {
+                    Uri = OrganizationDetails.Website,
+                    Title = "Share Web Link"
+                };
 
-            await Share.RequestAsync(shareWebLinkRequest);
+                await Share.RequestAsync(shareWebLinkRequest);
+            }
+            catch (Exception e)
+            {
+                App.Logger.Log($"{nameof(ExecuteShareCommand)} {nameof(Exception)} {e}");
+            }
         }
 
         private async Task ExecuteOpenSocialCommand(string url)
