@@ -272,7 +272,9 @@ namespace BelbeVia.ViewModels
             // Back at 0, the next LoadMore asks for page 1 again.
             _currentPage = 0;
             _loadedStories?.Clear();
+            Stories?.Clear();
             await LoadData();
+            if (!PersonalStatsSelected) await ExecuteLoadMoreCommand();
         }
 
         private async Task ExecuteLoadMoreCommand()
