@@ -62,12 +62,19 @@ namespace BelbeVia.ViewModels
                 if (parameters.TryGetValue(Parameters.DeleteAccountSuccess, out bool deleteAccountSuccess) && deleteAccountSuccess)
                 {
                     // This lambda is queued, not awaited, so OnNavigatedTo returns before teardown
-                    // runs. Exceptions inside it are not caught here.
+                    // runs. Deregistration errors are logged inside it so teardown still completes.
                     Device.BeginInvokeOnMainThread(async () =>
                     {
                         // Same order as ExecuteLogoutCommand: deregister the device, sign out of
                         // Facebook, then log out.
-                        await _notificationRegistrationService.DeregisterDeviceAsync();
+                        try
+                        {
+                            await _notificationRegistrationService.DeregisterDeviceAsync();
+                        }
+                        catch (Exception e)
+                        {
+                            e.Log();
+                        }
                         _facebookSignInService.SignOut();
                         
                         // Unlike a plain logout, which passes null, this passes
