@@ -492,8 +492,8 @@ namespace BelbeVia.ViewModels
                 _savedCurrentPage = _currentPage;
                 // The snapshot is copied before Clear, because Clear empties the same collection
                 // instance the snapshot would otherwise share.
-                _storiesPrepped = Stories.ToList();
-                Stories.Clear();
+                _storiesPrepped = Stories?.ToList() ?? new List<Story>();
+                Stories?.Clear();
             }
             else
             {
