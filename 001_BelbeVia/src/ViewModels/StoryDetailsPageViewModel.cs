@@ -284,7 +284,7 @@ namespace BelbeVia.ViewModels
                 if (!result.IsRequestSuccessful)
                 {
                     Story.IsLiked = !Story.IsLiked;
-                    Story.StatsModel.Likes += Story.IsLiked ? -1 : 1;
+                    Story.StatsModel.Likes += Story.IsLiked ? 1 : -1;
                     _toastService.ShowToast(ToastType.Error, "", result.ResponseMessage);
 
                     App.FirebaseAnalyticsService.LogEvent(Story.IsLiked
