@@ -94,13 +94,19 @@ namespace BelbeVia.Views
         {
             var tabs = new StackLayout
             {
-                HorizontalOptions = LayoutOptions.Center,
-                Orientation = StackOrientation.Horizontal,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 Children =
                 {
-                    CreateTab("Fresh", 0, new Thickness(0, 0, 8, 0), new Thickness(0, 4, 8, 0)),
-                    CreateTab("My Challenges", 1, new Thickness(8, 0, 0, 0), new Thickness(8, 4, 0, 0)),
+                    new StackLayout
+                    {
+                        HorizontalOptions = LayoutOptions.Center,
+                        Orientation = StackOrientation.Horizontal,
+                        Children =
+                        {
+                            CreateTab("Fresh", 0, new Thickness(0, 0, 8, 0), new Thickness(0, 4, 8, 0)),
+                            CreateTab("My Challenges", 1, new Thickness(8, 0, 0, 0), new Thickness(8, 4, 0, 0))
+                        }
+                    },
                     CreateTopChallenge()
                 }
             };
