@@ -193,6 +193,7 @@ namespace BelbeVia.Views
                 // Set before the first await so calls arriving during the animation wait in the
                 // loop above.
                 _isToastShowing = true;
+                _count = 0;
                 await Task.Delay(50);
                 // Slide down to 8 units below the top edge; the Frame is pinned there by
                 // VerticalOptions Start.
