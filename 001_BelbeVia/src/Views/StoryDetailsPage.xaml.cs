@@ -29,6 +29,9 @@ namespace BelbeVia.Views
 
         private bool _isPortrait = true;
 
+        private Color _portraitBackgroundColor;
+        private Color _portraitNavBarColor;
+
         public StoryDetailsPage()
         {
             InitializeComponent();
@@ -151,6 +154,8 @@ namespace BelbeVia.Views
                 videoIOS.WidthRequest = DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density;
                 videoIOS.Margin = _safeAreaInsets;
                 mainGrid.HeightRequest = DeviceDisplay.MainDisplayInfo.Height / DeviceDisplay.MainDisplayInfo.Density;
+                _portraitBackgroundColor = BackgroundColor;
+                _portraitNavBarColor = NavBarColor;
                 BackgroundColor = Color.Black;
                 NavBarColor = Color.Red;
 
@@ -173,6 +178,8 @@ namespace BelbeVia.Views
                 var _safeAreaInsets = screenService.GetSafeAreaInsets();
 
                 videoIOS.Margin = new Thickness(0);
+                BackgroundColor = _portraitBackgroundColor;
+                NavBarColor = _portraitNavBarColor;
                 videoIOS.HeightRequest = VideoHeightInRatio;
                 mainGrid.HeightRequest = VideoHeightInRatio;
 
