@@ -113,7 +113,8 @@ namespace BelbeVia.Droid.Renderers
       
   
 
-            e.NewElement.BarBackground = null;
+            if (e.NewElement != null)
+                e.NewElement.BarBackground = null;
             CurrentTabbedPage.BarBackground = null;
 
             // Wires the selection listener only on first attach, to a bottom navigation view found
@@ -173,7 +174,7 @@ namespace BelbeVia.Droid.Renderers
         /// Sheet index 4 opens organizations, 5 opens stories and anything else opens profile. Tab
         /// 4 is selected first because the navigation runs through that tab's root view model.
         /// </summary>
-        private void OnMoreItemSelected(int selectedIndex, Google.Android.Material.BottomSheet.BottomSheetDialog dialog)
+        private async void OnMoreItemSelected(int selectedIndex, Google.Android.Material.BottomSheet.BottomSheetDialog dialog)
         {
             ((Xamarin.Forms.TabbedPage)Element).CurrentPage = ((Xamarin.Forms.TabbedPage)Element).Children[4];
 
@@ -184,10 +185,10 @@ namespace BelbeVia.Droid.Renderers
                 {
                     var parameters = new Prism.Navigation.NavigationParameters();
                     parameters.Add("GoBackBlocked", true);
-                    Prism.Navigation.TabbedPages.INavigationServiceExtensions.SelectTabAsync(vm.NavigationService, "MorePage");
+                    await Prism.Navigation.TabbedPages.INavigationServiceExtensions.SelectTabAsync(vm.NavigationService, "MorePage");
 
 
-                    vm.NavigationService.GoBackToRootAsync();
+                    await vm.NavigationService.GoBackToRootAsync();
                     switch (selectedIndex)
                     {
                         case 4:
