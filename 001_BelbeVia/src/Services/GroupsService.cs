@@ -38,11 +38,11 @@ namespace BelbeVia.Services
                     queryString += string.Join("&TagIds=", tagIds);
                 }
 
-                // The keyword is added only when the text is non-empty, and it is appended exactly
-                // as given.
+                // The keyword is added only when the text is non-empty, escaped for use in the
+                // query string.
                 if (!string.IsNullOrEmpty(searchText))
                 {
-                    queryString = $"{queryString}&Keyword={searchText}";
+                    queryString = $"{queryString}&Keyword={Uri.EscapeDataString(searchText)}";
                 }
 
                 // The second argument is appended after the base path, so here it begins with "?"

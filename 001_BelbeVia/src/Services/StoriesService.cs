@@ -26,7 +26,7 @@ namespace BelbeVia.Services
         }
 
         /// <summary>
-        /// Builds the query by hand, so searchText is appended without URL escaping.
+        /// Builds the query by hand; searchText is URL escaped.
         /// </summary>
         public async Task<RequestResult<ListResponse<Story>>> GetStories(int[] tagIds = null,
             string sortBy = "Relevant", int page = 1, int pageSize = 10, bool? myStories = null, string searchText = "")
@@ -44,7 +44,7 @@ namespace BelbeVia.Services
 
                 // A bool formats as "True" or "False"; null leaves the filter off entirely.
                 if (myStories != null) query += $"&MyStories={myStories}";
-                if (!string.IsNullOrEmpty(searchText)) query += "&Keyword=" + searchText;
+                if (!string.IsNullOrEmpty(searchText)) query += "&Keyword=" + System.Uri.EscapeDataString(searchText);
 
                 // The third argument is true for reads, likes and views and false for posting
                 // stories, comments and tags.
