@@ -30,9 +30,9 @@ namespace BelbeVia.Tests
         [Fact]
         public void BrowseChallenges()
         {
-            // More challenges than one page holds (personal ones, which only their owner sees).
-            int Total() => OnServerAsDemo((s, me) => s.Challenges(me, new ListQuery(1, 10, null, new(), null, null, new()))).GetProperty("Total").GetInt32();
-            while (Total() < 11)
+            // More of my challenges than one page holds (personal ones, which only their owner sees).
+            int Total(bool? mine = null) => OnServerAsDemo((s, me) => s.Challenges(me, new ListQuery(1, 10, null, new(), null, mine, new()))).GetProperty("Total").GetInt32();
+            while (Total(mine: true) < 11)
                 OnServerAsDemo((s, me) => s.CreateChallenge(me, new System.Text.Json.Nodes.JsonObject { ["Title"] = "Personal " + Guid.NewGuid().ToString("N") }));
             var (page, vm) = OpenChallenges();
             Assert.Equal(1, vm.SelectedIndex);
@@ -46,6 +46,12 @@ namespace BelbeVia.Tests
                 Instrumentation.RunOnMainSync(() => vm.FilterSelectedCommand.Execute(filter));
                 Assert.Equal(mine.Where(shows).Select(Title), vm.ShownChallenges.Select(c => c.Title));
             }
+            // Their second page, then Fresh and back: each of them shows once.
+            ScrollToEnd(page.FindByName<ListView>("list"));
+            WaitUntil(() => vm.MyChallenges.Count > 10, () => "Scrolling did not load my second page.");
+            Tap(page, vm.ChangeSelectedIndexCommand, 0);
+            Tap(page, vm.ChangeSelectedIndexCommand, 1);
+            Assert.Equal(vm.MyChallenges.Where(c => !c.CompletedByUser && !c.SkippedByUser), vm.ShownChallenges);
 
             Tap(page, vm.ChangeSelectedIndexCommand, 0);
             var fresh = Descendants(page).OfType<AllChallengesView>().Single();
