@@ -96,14 +96,15 @@ namespace BelbeVia.Tests
         public void ToastsShowForSuccessErrorAndWarning()
         {
             var email = SignInAsNewUser();
-            OnServer(s => s.CreateStory(new Caller(s.CheckPassword(email, NewUserPassword), _fixture.Api.BaseAddress), new JsonObject { ["Title"] = "A day to forget" }, _ => null));
+            foreach (var title in new[] { "A day to keep", "A day to forget" })
+                OnServer(s => s.CreateStory(new Caller(s.CheckPassword(email, NewUserPassword), _fixture.Api.BaseAddress), new JsonObject { ["Title"] = title }, _ => null));
             Launch();
             WaitForTopPage<HomePage>();
 
             var profile = OpenFromMoreMenu("Profile");
             var vm = (ProfilePageViewModel)profile.BindingContext;
             TapOn(profile, v => v is RadioFilterItem item && item.Text == "Stories");
-            WaitUntil(() => vm.Stories?.Count == 1);
+            WaitUntil(() => vm.Stories?.Count == 2);
             Tap(Row(Descendants(profile).OfType<ListView>().Single(), 0), vm.NavigateToStoryDetailsCommand);
             var details = WaitForTopPage<StoryDetailsPage>();
             var story = (StoryDetailsPageViewModel)details.BindingContext;
@@ -115,6 +116,7 @@ namespace BelbeVia.Tests
             Tap(confirm, ((UncompleteChallengePopupPageViewModel)confirm.BindingContext).ConfirmCommand);
             Assert.Same(profile, WaitForTopPage<ProfilePage>());
             AssertToast(profile, "Your story has been deleted.", "accentColor9");
+            WaitUntil(() => vm.Stories.Select(x => x.Title).SequenceEqual(new[] { "A day to keep" }), () => "The deleted story is still listed.");
 
             // A blank first name passes the form but not the server.
             var organization = OpenOrganization("Clear Water Alliance");
