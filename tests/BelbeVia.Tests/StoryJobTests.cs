@@ -173,7 +173,7 @@ namespace BelbeVia.Tests
         [Fact]
         public void BrowseSearchSortPageAndLikeStories()
         {
-            var mark = "Harvest day " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var mark = "Harvest+day " + Guid.NewGuid().ToString("N").Substring(0, 8);
             foreach (var letter in new[] { "c", "a", "d", "b" })
                 PublishedStory(mark + " " + letter, null);
             var stories = OpenStories();
