@@ -225,7 +225,7 @@ namespace BelbeVia.Tests
                 WaitUntil(() => vm.InterestGroups != null);
 
                 // Step 0: names, email and password (its rules light up). An email without its domain is refused with its message.
-                var email = "ana" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@belbevia.org";
+                var email = "ana" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@mail.belbevia.info";
                 EnterText(page, "First Name", "Ana");
                 EnterText(page, "Last Name", "Lopes");
                 EnterText(page, "Email", "ana.belbevia.org");
@@ -236,7 +236,7 @@ namespace BelbeVia.Tests
                 Tap(page, vm.NextCommand);
                 Assert.Equal(0, vm.AccountCreationStep);
 
-                // Corrected, with the keyboard's return key.
+                // Corrected (a subdomain and a four-letter top-level domain), with the keyboard's return key.
                 EnterText(page, "Email", email);
                 Instrumentation.RunOnMainSync(() => ((IEntryController)Descendants(page).OfType<Entry>().First(e => e.Placeholder == "Email")).SendCompleted());
                 Tap(page, vm.NextCommand);
