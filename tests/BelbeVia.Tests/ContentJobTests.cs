@@ -187,6 +187,14 @@ namespace BelbeVia.Tests
             WaitForTopPage<ContentDetailsPage>();
             Assert.Equal(shown + 1, vm.ContentDetails.StatsModel.Comments);
 
+            // A file the server doesn't have: an error toast, and nothing is saved.
+            var download = vm.ContentDetails.Download;
+            vm.ContentDetails.Download = download.Replace("native-trees", "gone");
+            Tap(page, vm.DownloadCommand);
+            WaitUntil(() => Descendants(page).OfType<Label>().Any(l => l.Text == "Failed downloading the file."), () => "No error toast.");
+            Assert.False(System.IO.File.Exists(System.IO.Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "gone.pdf")));
+            vm.ContentDetails.Download = download;
+
             Tap(page, vm.DownloadCommand);
             var file = System.IO.Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "native-trees.pdf");
             WaitUntil(() => !vm.IsBusy && System.IO.File.Exists(file), () => "The file was not downloaded.");
