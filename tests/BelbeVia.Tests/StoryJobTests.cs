@@ -70,6 +70,7 @@ namespace BelbeVia.Tests
             NativeMedia.MediaGallery.Queue.Enqueue(new[] { Jpeg() });
             Tap(page, create.AddImages);
             WaitUntil(() => create.HasImage, () => "The photo was not added.");
+            Assert.NotEqual(-1, ((StreamImageSource)create.Photo).Stream(default).Result.ReadByte());
             ChooseTag(page, create.AddTags, "Health");
             WaitUntil(() => create.InterestsSet, () => "The tag was not added.");
             Tap(page, create.SaveChallengeCommand);
@@ -100,6 +101,7 @@ namespace BelbeVia.Tests
             NativeMedia.MediaGallery.Queue.Enqueue(new[] { Jpeg() });
             Tap(add, addVm.AddImages);
             WaitUntil(() => addVm.ImagesSet, () => "The photo was not added.");
+            Assert.NotEqual(-1, ((StreamImageSource)addVm.Images[0].ImageSource).Stream(default).Result.ReadByte());
             ChooseTag(add, addVm.AddTags, "Health");
             WaitUntil(() => addVm.InterestsSet, () => "The tag was not added.");
             // Without a title the story cannot be sent.
