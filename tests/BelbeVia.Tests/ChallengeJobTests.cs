@@ -15,7 +15,7 @@ using Instrumentation = Android.App.Instrumentation;
 
 namespace BelbeVia.Tests
 {
-    /// <summary>Issue 10, jobs 5–6: the challenges list (reached from the Home tab's stats) and taking a challenge.</summary>
+    /// <summary>The challenges list (reached from the Home tab's stats) and taking a challenge.</summary>
     [Collection("Android start")]
     public class ChallengeJobTests : AppTestBase
     {
@@ -25,7 +25,7 @@ namespace BelbeVia.Tests
 
         static T Vm<T>(Page page) => (T)page.BindingContext;
 
-        // Job 5: Home's "accepted" stat opens the challenges on My Challenges (its help popup first): each filter, then
+        // Home's "accepted" stat opens the challenges on My Challenges (its help popup first): each filter, then
         // Fresh with the newest on top and, scrolled, the rest of the server's, a search and its sort, as the server has them.
         [Fact]
         public void BrowseChallenges()
@@ -76,7 +76,7 @@ namespace BelbeVia.Tests
             WaitUntil(() => Shown(list).SequenceEqual(sorted), () => "The search is not sorted.");
         }
 
-        // Job 6: a related story's card opens the story; on a challenge nobody else takes: accept and undo it (the toast's
+        // A related story's card opens the story; on a challenge nobody else takes: accept and undo it (the toast's
         // Undo), skip and undo it (and by Begin), complete it (on to more challenges), mark it incomplete (confirmed),
         // complete it again (on to a story); the server holds each state.
         [Fact]

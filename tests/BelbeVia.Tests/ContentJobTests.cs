@@ -12,7 +12,7 @@ using XPlatform = Xamarin.Forms.Platform.Android.Platform;
 
 namespace BelbeVia.Tests
 {
-    /// <summary>Issue 10, jobs 1–4: the Home tab, the Content tab, a content list and a content item's details.</summary>
+    /// <summary>The Home tab, the Content tab, a content list and a content item's details.</summary>
     [Collection("Android start")]
     public class ContentJobTests : AppTestBase
     {
@@ -22,7 +22,7 @@ namespace BelbeVia.Tests
 
         static T Vm<T>(Page page) => (T)page.BindingContext;
 
-        // Job 1: the Home tab loads its four parts and shows them; a like of the top content and of a story reach the
+        // The Home tab loads its four parts and shows them; a like of the top content and of a story reach the
         // server; each opens its page, and See All Stories the stories.
         [Fact]
         public void HomeTab()
@@ -72,7 +72,7 @@ namespace BelbeVia.Tests
             WaitForShownPage(p => p is StoriesPage, nameof(StoriesPage));
         }
 
-        // Job 2: the Content tab (its help popup first) opens each category and an interest as a list in the server's
+        // The Content tab (its help popup first) opens each category and an interest as a list in the server's
         // order, searches, sorts the search and likes a found item.
         [Fact]
         public void ContentTab()
@@ -110,7 +110,7 @@ namespace BelbeVia.Tests
             Assert.Equal(!liked, OnServerAsDemo((s, me) => s.ContentDetails(me, item.Id)).GetProperty("Liked").GetBoolean());
         }
 
-        // Job 3: a category's list pages on to the server's second page and then stops; an item seen in it is liked and
+        // A category's list pages on to the server's second page and then stops; an item seen in it is liked and
         // opened, and its like comes back to the list through the device's Back.
         [Fact]
         public void ContentListWithPaging()
@@ -149,7 +149,7 @@ namespace BelbeVia.Tests
             Assert.Equal(item.IsLiked, OnServerAsDemo((s, me) => s.ContentDetails(me, item.Id)).GetProperty("Liked").GetBoolean());
         }
 
-        // Job 4: a document's details: like, the comments (read; an empty one is not sent; one posted through the bound
+        // A document's details: like, the comments (read; an empty one is not sent; one posted through the bound
         // send button), the file downloaded from the server, its challenge and a related story.
         [Fact]
         public void ContentDetails()

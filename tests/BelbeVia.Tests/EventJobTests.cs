@@ -41,7 +41,7 @@ namespace BelbeVia.Tests
             return page;
         }
 
-        // Job 7: upcoming, past and featured events; all of either, with sort and paging.
+        // Upcoming, past and featured events; all of either, with sort and paging.
         [Fact]
         public void EventsTab()
         {
@@ -103,7 +103,7 @@ namespace BelbeVia.Tests
         static Android.Webkit.WebView WebView(Page page) =>
             ((Xamarin.Forms.Platform.Android.WebViewRenderer)Xamarin.Forms.Platform.Android.Platform.GetRenderer(Descendants(page).OfType<WebView>().Single())).Control;
 
-        // Job 8: an event's overview, schedule, sessions (by date, time and type), speakers, exhibitors, pricing, FAQ; a sponsor.
+        // An event's overview, schedule, sessions (by date, time and type), speakers, exhibitors, pricing, FAQ; a sponsor.
         [Fact]
         public void EventDetails()
         {
@@ -176,7 +176,7 @@ namespace BelbeVia.Tests
             Assert.Equal("11:00 AM", vm.SelectedSessionTimeFormatted);
         }
 
-        // Job 9: register for an event (the web token makes the registration address the web view opens); join it live.
+        // Register for an event (the web token makes the registration address the web view opens); join it live.
         [Fact]
         public void RegisterAndJoinLive()
         {

@@ -41,7 +41,7 @@ namespace BelbeVia.Tests
             return page;
         }
 
-        // Job 1: discover and my groups, search, interest filters (apply, reset), sort, see all.
+        // Discover and my groups, search, interest filters (apply, reset), sort, see all.
         [Fact]
         public void GroupsTab()
         {
@@ -99,7 +99,7 @@ namespace BelbeVia.Tests
             WaitUntil(() => allVm.Items?.Count > 0);
         }
 
-        // Job 2: all groups with filters and paging; open a group.
+        // All groups with filters and paging; open a group.
         [Fact]
         public void AllGroups()
         {
@@ -179,7 +179,7 @@ namespace BelbeVia.Tests
         int StatusOnServer(string email, int groupId) => OnServer(s => System.Text.Json.JsonSerializer.SerializeToElement(
             s.GroupDetails(new Api.Caller(s.CheckPassword(email, NewUserPassword), ""), groupId)).GetProperty("Status").GetInt32());
 
-        // Job 3: join and leave a group, its members (paged) and organizations, contact the leaders.
+        // Join and leave a group, its members (paged) and organizations, contact the leaders.
         [Fact]
         public void GroupDetails()
         {
@@ -310,7 +310,7 @@ namespace BelbeVia.Tests
             return path;
         }
 
-        // Job 4: start a discussion with text and photos; it appears in the group.
+        // Start a discussion with text and photos; it appears in the group.
         [Fact]
         public void StartADiscussion()
         {
@@ -353,7 +353,7 @@ namespace BelbeVia.Tests
             return id;
         });
 
-        // Job 5: a discussion: like, comment, reply to a comment, show replies, paging.
+        // A discussion: like, comment, reply to a comment, show replies, paging.
         [Fact]
         public void ADiscussion()
         {
@@ -415,7 +415,7 @@ namespace BelbeVia.Tests
             Assert.Equal(13, card.Stats.Comments);
         }
 
-        // Job 6: mute a group and a discussion; delete my discussion.
+        // Mute a group and a discussion; delete my discussion.
         [Fact]
         public void MuteAndDelete()
         {

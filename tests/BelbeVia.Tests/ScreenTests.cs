@@ -14,7 +14,7 @@ using Instrumentation = Android.App.Instrumentation;
 namespace BelbeVia.Tests
 {
     /// <summary>
-    /// Issue 8: each screen opened by its route with its parameters shows what the server holds, through its view
+    /// Each screen opened by its route with its parameters shows what the server holds, through its view
     /// model, in its layout's bound elements.
     /// </summary>
     [Collection("Android start")]

@@ -19,7 +19,7 @@ using Instrumentation = Android.App.Instrumentation;
 
 namespace BelbeVia.Tests
 {
-    /// <summary>Issue 10, jobs 7–12: sharing and posting stories, personal challenges, the stories list and a story's details.</summary>
+    /// <summary>Sharing and posting stories, personal challenges, the stories list and a story's details.</summary>
     [Collection("Android start")]
     public class StoryJobTests : AppTestBase
     {
@@ -29,7 +29,7 @@ namespace BelbeVia.Tests
         {
         }
 
-        // Job 7: from a challenge, Share story → the Text/Video choice → Add Story with that challenge set.
+        // From a challenge, Share story → the Text/Video choice → Add Story with that challenge set.
         [Fact]
         public void ShareAStoryForAChallenge()
         {
@@ -50,7 +50,7 @@ namespace BelbeVia.Tests
             Assert.DoesNotContain(details, ((MainTabbedPage)Application.Current.MainPage).Children[0].Navigation.NavigationStack);
         }
 
-        // Job 8: Create Challenge on My Challenges: without a title nothing is saved; with title, text, photo and a tag the
+        // Create Challenge on My Challenges: without a title nothing is saved; with title, text, photo and a tag the
         // server holds the personal challenge.
         [Fact]
         public void CreateAPersonalChallenge()
@@ -83,7 +83,7 @@ namespace BelbeVia.Tests
             Assert.Equal(new[] { "Health" }, saved.GetProperty("Tags").EnumerateArray().Select(t => t.GetProperty("Name").GetString()));
         }
 
-        // Job 9: a written story with a photo and a tag, shared for a challenge: held for review, and the toast says so.
+        // A written story with a photo and a tag, shared for a challenge: held for review, and the toast says so.
         [Fact]
         public void PostAPhotoStoryWithATagForAChallengeIsHeldForReview()
         {
@@ -119,7 +119,7 @@ namespace BelbeVia.Tests
             Assert.DoesNotContain(title, PublishedTitles());
         }
 
-        // Job 10: a video story from a challenge's Share story: pick (the page reads its length), trim under three minutes,
+        // A video story from a challenge's Share story: pick (the page reads its length), trim under three minutes,
         // then the upload runs over tus in the background and the story carries the trimmed video.
         [Fact]
         public void PostAVideoStoryUploadsTheVideoInTheBackground()
@@ -171,7 +171,7 @@ namespace BelbeVia.Tests
             }
         }
 
-        // Job 11: the stories list: the first page, the next page, a like, then a search sorted newest first and A–Z.
+        // The stories list: the first page, the next page, a like, then a search sorted newest first and A–Z.
         [Fact]
         public void BrowseSearchSortPageAndLikeStories()
         {
@@ -207,7 +207,7 @@ namespace BelbeVia.Tests
                 () => "A–Z: " + string.Join(", ", vm.Stories.Select(x => x.Title)));
         }
 
-        // Job 12: my published story: like, comment, open its challenge (the story is among its related stories), delete it.
+        // My published story: like, comment, open its challenge (the story is among its related stories), delete it.
         [Fact]
         public void StoryDetailsLikeCommentOpenItsChallengeAndDeleteMyStory()
         {
