@@ -56,15 +56,15 @@ namespace BelbeVia.Partials
             var control = bindable as EventOverview;
             if (control != null)
             {
-                foreach (var oldLabel in control.tst.Children.OfType<HtmlLabel>().ToList())
-                    control.tst.Children.Remove(oldLabel);
+                foreach (var oldLabel in control.overviewContainer.Children.OfType<HtmlLabel>().ToList())
+                    control.overviewContainer.Children.Remove(oldLabel);
                 // A null or non-EventOverviewModel value adds no overview text.
                 if (newValue is EventOverviewModel model)
                 {
-                    // The label goes into the "tst" placeholder so the overview sits above the
+                    // The label goes into the "overviewContainer" placeholder so the overview sits above the
                     // Sponsors heading. Both resource keys must exist in the application resources
                     // or the lookup throws.
-                    control.tst.Children.Add(new HtmlLabel() { Text = model.Overview, Style = (Style)Application.Current.Resources["AssistiveTextLabelStyle"], LinkColor = (Color)Application.Current.Resources["accentColor12"], Margin = new Thickness(16, 8,16, 0) });
+                    control.overviewContainer.Children.Add(new HtmlLabel() { Text = model.Overview, Style = (Style)Application.Current.Resources["AssistiveTextLabelStyle"], LinkColor = (Color)Application.Current.Resources["accentColor12"], Margin = new Thickness(16, 8,16, 0) });
                 }
             }
         }

@@ -56,11 +56,11 @@ namespace BelbeVia.Views
 
             // The page check keeps the bar from being sized for an index past the last step; the
             // default -1 passes and gives zero fill.
-            if (bindable is CreateAccountFlowPage mysteryPage && newValue is int page && page < mysteryPage.content.Children.Count)
+            if (bindable is CreateAccountFlowPage flowPage && newValue is int page && page < flowPage.content.Children.Count)
             {
                 //Account for account creation process with and without notifications
-                var total = mysteryPage.content.Children.Count;
-                if (mysteryPage.BindingContext is CreateAccountFlowPageViewModel context && !context.AllowNotificationsButtonVisible)
+                var total = flowPage.content.Children.Count;
+                if (flowPage.BindingContext is CreateAccountFlowPageViewModel context && !context.AllowNotificationsButtonVisible)
                 {
                     total--;
                 }
@@ -68,8 +68,8 @@ namespace BelbeVia.Views
                 // and notifications hidden (total 3), step 1 gives 2/3 filled. The last step still shows
                 // when notifications are off and can no longer be asked for (button hidden): it is full.
                 var percentage = Math.Min(1, (page + 1) / (double)total);
-                mysteryPage.progressGrid.ColumnDefinitions[0].Width = new GridLength(percentage, GridUnitType.Star);
-                mysteryPage.progressGrid.ColumnDefinitions[1].Width = new GridLength(1 - percentage, GridUnitType.Star);
+                flowPage.progressGrid.ColumnDefinitions[0].Width = new GridLength(percentage, GridUnitType.Star);
+                flowPage.progressGrid.ColumnDefinitions[1].Width = new GridLength(1 - percentage, GridUnitType.Star);
             }
 
 

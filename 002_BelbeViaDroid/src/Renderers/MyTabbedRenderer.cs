@@ -36,7 +36,7 @@ namespace BelbeVia.Droid.Renderers
         /// True while no more sheet is showing. It stops a second tap on item 4 from opening
         /// another sheet.
         /// </summary>
-        private bool disalogDismisse = true;
+        private bool dialogDismissed = true;
 
         private Google.Android.Material.Tabs.TabLayout TabsLayout { get; set; }
         private AndroidX.ViewPager.Widget.ViewPager PagerLayout { get; set; }
@@ -207,7 +207,7 @@ namespace BelbeVia.Droid.Renderers
 
             dialog.Dismiss();
             // Resets the flag so item 4 can open a sheet again.
-            disalogDismisse = true;
+            dialogDismissed = true;
             dialog.DismissEvent -= OnMoreSheetDismissed;
             dialog.Dispose();
         }
@@ -225,8 +225,8 @@ namespace BelbeVia.Droid.Renderers
         private void OnMoreSheetDismissed(object sender, EventArgs e)
         {
 
-            var selectedIndex = tempIndex;
-            disalogDismisse = true;
+            var selectedIndex = lastTabIndex;
+            dialogDismissed = true;
             using (var menu = _bottomNavigationView.Menu)
             {
                 selectedIndex = Math.Min(selectedIndex, menu.Size() - 1);
@@ -242,7 +242,7 @@ namespace BelbeVia.Droid.Renderers
                 }
             }
             // Item ids double as child indexes, so the stored index is also the item id.
-            _bottomNavigationView.SelectedItemId = tempIndex;
+            _bottomNavigationView.SelectedItemId = lastTabIndex;
             if (sender is Google.Android.Material.BottomSheet.BottomSheetDialog bsDialog)
                 bsDialog.DismissEvent -= OnMoreSheetDismissed;
 
@@ -252,7 +252,7 @@ namespace BelbeVia.Droid.Renderers
         /// <summary>
         /// Index of the last selected tab other than item 4. It starts at 0.
         /// </summary>
-        int tempIndex;
+        int lastTabIndex;
         public bool OnNavigationItemSelected(IMenuItem p0)
         {
             try
@@ -260,7 +260,7 @@ namespace BelbeVia.Droid.Renderers
                 var id = p0.ItemId;
 
                 // Returning false keeps item 4 from showing as selected while its sheet opens.
-                if (id == 4 && disalogDismisse == true)
+                if (id == 4 && dialogDismissed == true)
                 {
                     if (!items.Any())
                     {
@@ -292,7 +292,7 @@ namespace BelbeVia.Droid.Renderers
               Context, items);
                         dialog.DismissEvent += OnMoreSheetDismissed;
                         dialog.Show();
-                        disalogDismisse = false;
+                        dialogDismissed = false;
                     });
                     return false;
                 }
@@ -310,7 +310,7 @@ namespace BelbeVia.Droid.Renderers
                 }
 
 
-                tempIndex = p0.ItemId;
+                lastTabIndex = p0.ItemId;
                 return true;
             }
             catch (Exception)
