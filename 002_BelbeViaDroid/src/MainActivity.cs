@@ -87,12 +87,12 @@ namespace BelbeVia.Droid
             LoadApplication(new App(new AndroidInitializer()));
             // Resolved from the Prism container built by LoadApplication, so this line must stay
             // after it.
-            var DeviceInstallationService = App.Current.Container.Resolve<IDeviceInstallationService>();
+            var deviceInstallationService = App.Current.Container.Resolve<IDeviceInstallationService>();
 
             // Firebase is initialised before any FirebaseMessaging call so the token request below
             // has an app to use.
             FirebaseApp.InitializeApp(ApplicationContext);
-            if (DeviceInstallationService.NotificationsSupported)
+            if (deviceInstallationService.NotificationsSupported)
             {
                 // The token arrives asynchronously through OnSuccess on this activity; nothing is
                 // requested when the device cannot receive notifications.
@@ -140,8 +140,8 @@ namespace BelbeVia.Droid
         /// </summary>
         public void OnSuccess(Java.Lang.Object result)
         {
-            var DeviceInstallationService = App.Current.Container.Resolve<IDeviceInstallationService>();
-            DeviceInstallationService.Token = result.ToString();
+            var deviceInstallationService = App.Current.Container.Resolve<IDeviceInstallationService>();
+            deviceInstallationService.Token = result.ToString();
 
             SecureStorage.SetAsync("device_token", result.ToString());
         }

@@ -10,7 +10,7 @@ namespace BelbeVia.Infrastructure
     /// </summary>
     public class CmTusClient : TusClient, ICmTusClient
     {
-        async Task<(string url, string responses)> ICmTusClient.CreateAsync(string url, long uploadLength, params (string name, string value)[] metadata)
+        async Task<(string url, string videoId)> ICmTusClient.CreateAsync(string url, long uploadLength, params (string name, string value)[] metadata)
         {
             var response = await CreateUploadAsync(url, uploadLength, metadata);
             response.Headers.TryGetValue("stream-media-id", out var videoId);

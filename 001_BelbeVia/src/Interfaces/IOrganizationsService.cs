@@ -7,10 +7,10 @@ namespace BelbeVia.Interfaces
     public interface IOrganizationsService
     {
         /// <summary>
-        /// Uses two filter arrays, tags (de) and memberships (me); sd (my groups) is nullable, so null leaves
-        /// ownership unfiltered.
+        /// Uses two filter arrays, tags (tagIds) and memberships (membershipIds); myGroups is nullable, so null
+        /// leaves ownership unfiltered.
         /// </summary>
-        Task<RequestResult<ListResponse<Organization>>> GetOrganizations(int[] de = null, int[] me = null, string so = "Relevant", int pg = 1, int pgSz = 10, bool? sd = null, string se = "");
+        Task<RequestResult<ListResponse<Organization>>> GetOrganizations(int[] tagIds = null, int[] membershipIds = null, string sortBy = "Relevant", int page = 1, int pageSize = 10, bool? myGroups = null, string searchText = "");
         Task<RequestResult<OrganizationDetails>> GetOrganizationDetails(int id);
         Task<RequestResult<ListResponse<Event>>> GetOrganizationEvents(int id);
         Task<RequestResult<object>> SendMessage(int id, string firstName, string lastName, string email, string comment);

@@ -254,13 +254,13 @@ namespace BelbeVia.Services
                 var requestContent = new StringContent(JsonConvert.SerializeObject(challengeDto), Encoding.UTF8, "application/json");
                 // The response is read as LoginResultDto; success requires both IsSuccessful and a
                 // non-null Data, so a successful call with an empty body counts as a failure here.
-                var loginResult = await _taldeRexHttpClient.Post<LoginResultDto>("v1/challenges", $"", requestContent, false);
-                if (!loginResult.IsSuccessful || loginResult.Data == null)
+                var response = await _taldeRexHttpClient.Post<LoginResultDto>("v1/challenges", $"", requestContent, false);
+                if (!response.IsSuccessful || response.Data == null)
                 {
                     return new RequestResult<object>
                     {
                         IsRequestSuccessful = false,
-                        ResponseMessage = loginResult.ErrorMessage
+                        ResponseMessage = response.ErrorMessage
                     };
                 }
                 // The returned body is not passed back; callers learn only whether the save

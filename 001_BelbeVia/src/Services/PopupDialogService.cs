@@ -58,7 +58,7 @@ namespace BelbeVia.Services
                 }
 
                 // Only names of PopupPage subclasses in this assembly can be shown.
-                if (!GetType(name, out var _)) return null;
+                if (!TryGetPopupType(name, out var _)) return null;
                 // The same popup name cannot be open twice, since the name is the dictionary key.
                 if (Popups.ContainsKey(name)) return null;
                 var tcs = new TaskCompletionSource<INavigationParameters>();
@@ -137,7 +137,7 @@ namespace BelbeVia.Services
             finally { lock (_displayLock) { _isPopupDisplayOrCloseInProgress = false;} }
         }
 
-        private static bool GetType(string popupClassName, out Type type)
+        private static bool TryGetPopupType(string popupClassName, out Type type)
         {
             var assembly = Assembly.GetExecutingAssembly();
             // First throws when no popup class has this name, so an unknown name reaches the catch

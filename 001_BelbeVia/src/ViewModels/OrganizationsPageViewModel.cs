@@ -250,13 +250,13 @@ namespace BelbeVia.ViewModels
                 // every group, and they are sent only while the interests filter is on. Membership
                 // ids follow the same rule. The chosen ordering is sent only in search mode;
                 // otherwise "Newest" is used.
-                var data = await _organizationsService.GetOrganizations(de: IsInterestsFilterOn ? InterestGroups.SelectMany(ig => ig.Interests).Where(i => i.IsSelected).Select(i => i.Id).ToList().Concat(InterestGroups.SelectMany(ig => ig.Interests).SelectMany(i => i.SubInterests).Where(si => si.IsSelected).Select(si => si.Id)).ToArray() : null,
-                                                                         me: IsMembershipFilterOn ? Memberships.Where(m => m.Selected).Select(m => m.Id).ToArray() : null,
-                                                                         so: IsSearchOn ? CurrentOrdering : "Newest",
-                                                                         pg: 1,
-                                                                         pgSz: 10,
-                                                                         sd: null,
-                                                                         se: SearchText);
+                var data = await _organizationsService.GetOrganizations(tagIds: IsInterestsFilterOn ? InterestGroups.SelectMany(ig => ig.Interests).Where(i => i.IsSelected).Select(i => i.Id).ToList().Concat(InterestGroups.SelectMany(ig => ig.Interests).SelectMany(i => i.SubInterests).Where(si => si.IsSelected).Select(si => si.Id)).ToArray() : null,
+                                                                         membershipIds: IsMembershipFilterOn ? Memberships.Where(m => m.Selected).Select(m => m.Id).ToArray() : null,
+                                                                         sortBy: IsSearchOn ? CurrentOrdering : "Newest",
+                                                                         page: 1,
+                                                                         pageSize: 10,
+                                                                         myGroups: null,
+                                                                         searchText: SearchText);
 
                 if (data == null || !data.IsRequestSuccessful)
                 {
@@ -378,12 +378,12 @@ namespace BelbeVia.ViewModels
 
                 // The next page is _currentPage + 1. The counter advances only after a successful
                 // response, so a failed page is requested again next time.
-                var organizations = await _organizationsService.GetOrganizations(de: IsInterestsFilterOn ? InterestGroups.SelectMany(ig => ig.Interests).Where(i => i.IsSelected).Select(i => i.Id).ToList().Concat(InterestGroups.SelectMany(ig => ig.Interests).SelectMany(i => i.SubInterests).Where(si => si.IsSelected).Select(si => si.Id)).ToArray() : null,
-                                                                                 me: IsMembershipFilterOn ? Memberships.Where(m => m.Selected).Select(m => m.Id).ToArray() : null,
-                                                                                 pg: _currentPage + 1,
-                                                                                 pgSz: _pageSize,
-                                                                                 so: IsSearchOn ? CurrentOrdering : "Newest", 
-                                                                                 se: SearchText);
+                var organizations = await _organizationsService.GetOrganizations(tagIds: IsInterestsFilterOn ? InterestGroups.SelectMany(ig => ig.Interests).Where(i => i.IsSelected).Select(i => i.Id).ToList().Concat(InterestGroups.SelectMany(ig => ig.Interests).SelectMany(i => i.SubInterests).Where(si => si.IsSelected).Select(si => si.Id)).ToArray() : null,
+                                                                                 membershipIds: IsMembershipFilterOn ? Memberships.Where(m => m.Selected).Select(m => m.Id).ToArray() : null,
+                                                                                 page: _currentPage + 1,
+                                                                                 pageSize: _pageSize,
+                                                                                 sortBy: IsSearchOn ? CurrentOrdering : "Newest", 
+                                                                                 searchText: SearchText);
                 if (!organizations.IsRequestSuccessful)
                 {
                     ErrorLoadingData = true;

@@ -33,7 +33,7 @@ namespace BelbeVia.Droid.Renderers
 
                 // Before API 29 the cursor resource id can only be set by writing TextView's int
                 // field through JNI.
-                if ((int)Build.VERSION.SdkInt >= 29)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
                     Control.SetTextCursorDrawable(Resource.Drawable.cm_cursor);
                 else
                 {

@@ -37,7 +37,7 @@ namespace BelbeVia.Droid.Renderers
 
                 // Below API 29 there is no public cursor setter. The resource id is written into
                 // TextView's int field through JNI instead.
-                if ((int)Build.VERSION.SdkInt >= 29)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
                     Control.SetTextCursorDrawable(Resource.Drawable.cm_cursor);
                 else
                 {

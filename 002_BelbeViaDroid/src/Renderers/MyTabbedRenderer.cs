@@ -31,7 +31,7 @@ namespace BelbeVia.Droid.Renderers
         /// Sheet entries are built once, on the first open: every child except the last, then
         /// Organizations, Stories and Profile.
         /// </summary>
-        private List<(string title, Xamarin.Forms.ImageSource icon, bool IsSelected)> items = new List<(string title, Xamarin.Forms.ImageSource icon, bool IsSelected)>();
+        private List<(string title, Xamarin.Forms.ImageSource icon, bool tabEnabled)> items = new List<(string title, Xamarin.Forms.ImageSource icon, bool tabEnabled)>();
         /// <summary>
         /// True while no more sheet is showing. It stops a second tap on item 4 from opening
         /// another sheet.
@@ -131,10 +131,10 @@ namespace BelbeVia.Droid.Renderers
                         for (int o = 0; o <= viewChildGroup.ChildCount - 1; o++)
                         {
                             var innerChild = viewChildGroup.GetChildAt(o);
-                            var itemView = innerChild as BottomNavigationView;
-                            if (itemView != null)
+                            var navigationView = innerChild as BottomNavigationView;
+                            if (navigationView != null)
                             {
-                                itemView.SetOnNavigationItemSelectedListener(this);
+                                navigationView.SetOnNavigationItemSelectedListener(this);
                             }
 
                         }
@@ -164,7 +164,7 @@ namespace BelbeVia.Droid.Renderers
 
  
 
-        #region ICommunity methods  
+        #region Bottom navigation listeners  
         public void OnNavigationItemReselected(IMenuItem p0)
         {
             
@@ -176,12 +176,11 @@ namespace BelbeVia.Droid.Renderers
         /// </summary>
         private async void OnMoreItemSelected(int selectedIndex, Google.Android.Material.BottomSheet.BottomSheetDialog dialog)
         {
-            ((Xamarin.Forms.TabbedPage)Element).CurrentPage = ((Xamarin.Forms.TabbedPage)Element).Children[4];
+            Element.CurrentPage = Element.Children[4];
 
-            if (((Xamarin.Forms.MultiPage<Xamarin.Forms.Page>)Element).CurrentPage is Xamarin.Forms.NavigationPage navPage)
+            if (Element.CurrentPage is Xamarin.Forms.NavigationPage navPage)
             {
-                var currentPage = navPage.RootPage;
-                if (currentPage.BindingContext is BelbeVia.ViewModels.MorePageViewModel vm)
+                if (navPage.RootPage.BindingContext is BelbeVia.ViewModels.MorePageViewModel vm)
                 {
                     var parameters = new Prism.Navigation.NavigationParameters();
                     parameters.Add("GoBackBlocked", true);
@@ -264,9 +263,9 @@ namespace BelbeVia.Droid.Renderers
                 {
                     if (!items.Any())
                     {
-                        for (int i = 0; i < ((Xamarin.Forms.TabbedPage)Element).Children.Count - 1; i++)
+                        for (int i = 0; i < Element.Children.Count - 1; i++)
                         {
-                            items.Add(new(((Xamarin.Forms.TabbedPage)Element).Children[i].Title, ((Xamarin.Forms.TabbedPage)Element).Children[i].IconImageSource, true));
+                            items.Add(new(Element.Children[i].Title, Element.Children[i].IconImageSource, true));
                         }
 
                         var organizationIcon = new Xamarin.Forms.FontImageSource() { Glyph = "\uF1AD", Size = 16, Color = Xamarin.Forms.Color.White, FontFamily = "fa_light" };
@@ -281,7 +280,7 @@ namespace BelbeVia.Droid.Renderers
 
 
 
-                    CMBottomNavigationViewUtls.SetupMenu(_bottomNavigationView.Menu, 5,
+                    CMBottomNavigationViewUtls.SetupMenu(_bottomNavigationView.Menu, CMBottomNavigationViewUtls.MaxItemCount,
                                    items, 0, _bottomNavigationView, this.Context);
 
                     // The sheet is created and shown on the main thread after this method returns.
@@ -304,9 +303,9 @@ namespace BelbeVia.Droid.Renderers
 
                 // Ids past the last child change no page, but they are still recorded as the last
                 // index.
-                if (((Xamarin.Forms.MultiPage<Xamarin.Forms.Page>)Element).Children.Count > p0.ItemId)
+                if (Element.Children.Count > p0.ItemId)
                 {
-                    ((Xamarin.Forms.MultiPage<Xamarin.Forms.Page>)Element).CurrentPage = ((Xamarin.Forms.MultiPage<Xamarin.Forms.Page>)Element).Children[p0.ItemId];
+                    Element.CurrentPage = Element.Children[p0.ItemId];
                 }
 
 

@@ -14,9 +14,9 @@ namespace BelbeVia.Models.Infrastructure
         Dictionary<string, string> AdditionalHeaders { get; }
 
         /// <summary>
-        /// Creates an upload and returns its address together with the raw response text.
+        /// Creates an upload and returns its address together with the video id the server sends.
         /// </summary>
-        Task<(string url, string responses)> CreateAsync(string url, long uploadLength, params (string name, string value)[] metadata);
+        Task<(string url, string videoId)> CreateAsync(string url, long uploadLength, params (string name, string value)[] metadata);
         /// <summary>
         /// The chunk size is a double with a default of 5, and every chunk's HTTP response is
         /// returned.

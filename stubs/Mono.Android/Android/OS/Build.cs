@@ -5,6 +5,7 @@ namespace Android.OS
     {
         N = 24,
         O = 26,
+        Q = 29,
         R = 30,
     }
 
