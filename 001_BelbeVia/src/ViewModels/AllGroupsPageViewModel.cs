@@ -239,9 +239,9 @@ namespace BelbeVia.ViewModels
                     return;
                 }
 
-                foreach (var project in response.Data.Results)
+                foreach (var group in response.Data.Results)
                 {
-                    Items.Add(project);
+                    Items.Add(group);
                 }
 
                 // Takes the latest total, since the server count can change between pages.

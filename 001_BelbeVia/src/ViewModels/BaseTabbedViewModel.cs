@@ -28,11 +28,11 @@ namespace BelbeVia.ViewModels
         public BaseTabbedViewModel(INavigationService navigationService) : base(navigationService)
         {
             // Subclasses react to tab activation by overriding this handler.
-            IsActiveChanged += IdeasPageViewModel_IsActiveChanged;
+            IsActiveChanged += OnIsActiveChanged;
         }
 
         protected virtual void RaiseIsActiveChanged() => IsActiveChanged?.Invoke(this, EventArgs.Empty);
 
-        protected virtual void IdeasPageViewModel_IsActiveChanged(object sender, EventArgs e) { }
+        protected virtual void OnIsActiveChanged(object sender, EventArgs e) { }
     }
 }

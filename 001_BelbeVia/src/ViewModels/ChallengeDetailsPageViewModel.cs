@@ -360,8 +360,7 @@ namespace BelbeVia.ViewModels
                 if (result != null && result.TryGetValue(Parameters.Selection, out int selectionId))
                 {
                     // First throws if the returned id matches no option; the catch below logs it.
-                    var command = options.First(x => x.Id == selectionId).Callback;
-                    command();
+                    options.First(x => x.Id == selectionId).Callback();
                 }
             }
             catch (Exception ex)

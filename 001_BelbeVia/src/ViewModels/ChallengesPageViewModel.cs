@@ -79,9 +79,9 @@ namespace BelbeVia.ViewModels
 
         #region Constructor
 
-        public ChallengesPageViewModel(INavigationService navigationService, IChallengesService storiesService, IToastService toastService, IEventAggregator eventAggregator, IAccountService accountService, IPopupDialogService popupDialogService) : base(navigationService)
+        public ChallengesPageViewModel(INavigationService navigationService, IChallengesService challengesService, IToastService toastService, IEventAggregator eventAggregator, IAccountService accountService, IPopupDialogService popupDialogService) : base(navigationService)
         {
-            _challengesService = storiesService;
+            _challengesService = challengesService;
             _accountService = accountService;
             _toastService = toastService;
             _eventAggregator = eventAggregator;
@@ -227,9 +227,9 @@ namespace BelbeVia.ViewModels
             _isLoaded = true;
         }
 
-        protected override void IdeasPageViewModel_IsActiveChanged(object sender, EventArgs e)
+        protected override void OnIsActiveChanged(object sender, EventArgs e)
         {
-            base.IdeasPageViewModel_IsActiveChanged(sender, e);
+            base.OnIsActiveChanged(sender, e);
 
             if (IsActive)
             {
@@ -468,7 +468,7 @@ namespace BelbeVia.ViewModels
 
                 // The user's challenges always load newest first, 10 per page, whatever the search
                 // or ordering state.
-                var res = await _challengesService.GetChallenges(null, nameof(ChallengeOrderingEnum.Newest), _myCurrentPage + 1, 10, true);
+                var res = await _challengesService.GetChallenges(null, nameof(ChallengeOrderingEnum.Newest), _myCurrentPage + 1, _pageSize, true);
 
                 res.Data.Results.ForEach(challenge =>
                 {
@@ -601,7 +601,7 @@ namespace BelbeVia.ViewModels
             // Not awaited, so the tab and filter change below runs while the stack is still
             // returning to root.
             NavigationService.GoBackToRootAsync();
-            ExecuteChangeSelectedIndexCommand((int)model.Index);
+            ExecuteChangeSelectedIndexCommand(model.Index);
 
             // A tap on the completed stat opens the "Completed" filter, and any other tap opens
             // "Doing Now". The flags are reset first so exactly one filter stays selected.
@@ -797,8 +797,7 @@ namespace BelbeVia.ViewModels
                 // an id not in options, and the catch below logs it.
                 if (res != null && res.TryGetValue<int>(Parameters.Selection, out var selection))
                 {
-                    var option = options.First(x => x.Id == selection);
-                    option.Callback();
+                    options.First(x => x.Id == selection).Callback();
                 }
 
             }

@@ -156,9 +156,9 @@ namespace BelbeVia.ViewModels
             _isLoaded = true;
         }
 
-        protected override void IdeasPageViewModel_IsActiveChanged(object sender, EventArgs e)
+        protected override void OnIsActiveChanged(object sender, EventArgs e)
         {
-            base.IdeasPageViewModel_IsActiveChanged(sender, e);
+            base.OnIsActiveChanged(sender, e);
 
             if (IsActive)
             {

@@ -189,17 +189,17 @@ namespace BelbeVia.ViewModels
             try
             {
                 ShowLoader = true;
-                var resultTask = await _accountService.GetUserProfile();
+                var profileResult = await _accountService.GetUserProfile();
                 // The service result may be null as well as unsuccessful; both are treated as a
                 // load failure.
-                if (resultTask == null || !resultTask.IsRequestSuccessful)
+                if (profileResult == null || !profileResult.IsRequestSuccessful)
                 {
                     ErrorLoadingData = true;
                     return;
                 }
 
-                DisplayName = $"{resultTask.Data.FirstName} {resultTask.Data.LastName}";
-                ProfilePhoto = resultTask.Data.Image;
+                DisplayName = $"{profileResult.Data.FirstName} {profileResult.Data.LastName}";
+                ProfilePhoto = profileResult.Data.Image;
 
                 ErrorLoadingData = false;
             }

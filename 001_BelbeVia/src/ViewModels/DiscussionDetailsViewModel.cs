@@ -99,7 +99,7 @@ namespace BelbeVia.ViewModels
             _groupsService = groupsService;
             _toastService = toastService;
             _accountService = accountService;
-            LikeDiscussionCommand = new Command<int>(async (groupId) => await ExecuteLikeDiscussionCommand(groupId));
+            LikeDiscussionCommand = new Command<int>(async (discussionId) => await ExecuteLikeDiscussionCommand(discussionId));
             LoadMoreCommand = new Command(async () => await LoadMoreData());
             SaveCommentCommand = new Command(async () => await ExecuteSaveCommentCommand());
             ReplyCommand = new Command<int>(parentCommentId => ExecuteReplyCommand(parentCommentId));
@@ -204,7 +204,7 @@ namespace BelbeVia.ViewModels
             await LoadData();
         }
 
-        private async Task ExecuteLikeDiscussionCommand(int groupId)
+        private async Task ExecuteLikeDiscussionCommand(int discussionId)
         {
             if (IsBusy)
                 return;
@@ -258,20 +258,20 @@ namespace BelbeVia.ViewModels
                     return;
 
                 _pageNumber += 1;
-                var resultTask = await _groupsService.GetGroupResourceComments(_groupId, _discussion.Id, _pageNumber);
-                if (resultTask == null || !resultTask.IsRequestSuccessful)
+                var commentsResult = await _groupsService.GetGroupResourceComments(_groupId, _discussion.Id, _pageNumber);
+                if (commentsResult == null || !commentsResult.IsRequestSuccessful)
                 {
                     // Rolls the page back so the next attempt requests the same page again.
                     _pageNumber -= 1;
                     return;
                 }
 
-                foreach (var item in resultTask.Data.Results)
+                foreach (var item in commentsResult.Data.Results)
                 {
                     Comments.Add(item);
                 }
 
-                _commentsTotal = resultTask.Data.Total;
+                _commentsTotal = commentsResult.Data.Total;
             }
             catch (Exception e)
             {

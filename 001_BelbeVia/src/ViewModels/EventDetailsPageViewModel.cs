@@ -550,12 +550,10 @@ namespace BelbeVia.ViewModels
                 SelectedSessionDateFormatted = SelectedSessionDate.DateFormattedShort;
                 SelectedSessionDateFormattedLong = SelectedSessionDate.DateFormattedLong;
 
-                var dateTime = EventSessionsModel.Schedules?
+                SessionsOnSelectedDate = EventSessionsModel.Schedules?
                     .Where(x => x.StartDate.Date == SelectedSessionDate.Date.Date)
                     .OrderBy(x => x.ScheduleStartTime)
                     .ToList();
-
-                SessionsOnSelectedDate = dateTime;
 
                 // The time picker is offered only when some schedule on this date holds two or
                 // more sessions. With at most one session per schedule, PickerScheduledTimes keeps

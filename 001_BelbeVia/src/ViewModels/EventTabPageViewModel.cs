@@ -125,9 +125,9 @@ namespace BelbeVia.ViewModels
         /// Analytics and the help popup check run on every activation. Data loads only on an
         /// activation that comes before any load has started, or after a failed one.
         /// </summary>
-        protected override void IdeasPageViewModel_IsActiveChanged(object sender, EventArgs e)
+        protected override void OnIsActiveChanged(object sender, EventArgs e)
         {
-            base.IdeasPageViewModel_IsActiveChanged(sender, e);
+            base.OnIsActiveChanged(sender, e);
 
             if (IsActive)
             {

@@ -72,7 +72,7 @@ namespace BelbeVia.ViewModels
             ToggleFiltersCommand = new Command(() => ExecuteToggleFiltersCommand());
             ChangeSelectedIndexCommand = new Command<int>((index) => ExecuteChangeSelectedIndexCommand(index));
             LikeDiscussionCommand = new Command<int>(async(discussionId) => await ExecuteLikeDiscussionCommand(discussionId));
-            NavigateToDiscussionDetailsCommand = new Command<int>(async(discussion) => await ExecuteNavigateToDiscussionDetailsCommand(discussion));
+            NavigateToDiscussionDetailsCommand = new Command<int>(async(discussionId) => await ExecuteNavigateToDiscussionDetailsCommand(discussionId));
             LoadMoreCommand = new Command(async () => await LoadMoreData());
             OptionsCommand = new Command<int?>(async (discussionId) => await ExecuteOptionsCommand(discussionId));
             OpenOrganizationCommand = new Command<int>(async(organizationId) => await ExecuteOpenOrganizationCommand(organizationId));
@@ -358,11 +358,11 @@ namespace BelbeVia.ViewModels
             }
             else if (parameters.GetNavigationMode() == NavigationMode.Back &&
                     parameters.TryGetValue(Parameters.DeleteStorySuccess, out bool deleteDiscussionSuccess) &&
-                    parameters.TryGetValue(Parameters.DiscussionId, out int discussId2))
+                    parameters.TryGetValue(Parameters.DiscussionId, out int deletedDiscussionId))
             {
                 if (deleteDiscussionSuccess)
                 {
-                    var discussion = Discussions.FirstOrDefault(x => x.Id == discussId2);
+                    var discussion = Discussions.FirstOrDefault(x => x.Id == deletedDiscussionId);
 
                     Discussions.Remove(discussion);
 

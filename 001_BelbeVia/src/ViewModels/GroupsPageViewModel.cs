@@ -74,7 +74,7 @@ namespace BelbeVia.ViewModels
             NavigateToAllGroups = new Command<string>(async (string param) => await ExecuteNavigateToAllGroups(param));
             ApplyFiltersCommand = new Command(async () => await ExecuteApplyFiltersCommand());
             ResetFiltersCommand = new Command(async () => await ExecuteResetFiltersCommand());
-            ShowGroupsForTagCommand = new Command<Interest>(async (Interest id) => await ExecuteShowGroupsForTagCommand(id));
+            ShowGroupsForTagCommand = new Command<Interest>(async (Interest interest) => await ExecuteShowGroupsForTagCommand(interest));
             NavigateToGroupDetailsCommand = new Command<Group>(async (Group group) => await ExecuteNavigateToGroupDetailsCommand(group));
             ToggleSpecificInterestCommand = new Command<Interest>((Interest interest) => ExecuteToggleSpecificInterestCommand(interest));
         }
@@ -230,9 +230,9 @@ namespace BelbeVia.ViewModels
             }
         }
 
-        protected override void IdeasPageViewModel_IsActiveChanged(object sender, EventArgs e)
+        protected override void OnIsActiveChanged(object sender, EventArgs e)
         {
-            base.IdeasPageViewModel_IsActiveChanged(sender, e);
+            base.OnIsActiveChanged(sender, e);
             if (IsActive)
             {
                 App.FirebaseAnalyticsService.LogEvent(AnalyticsEvents.GroupsTabOpened);

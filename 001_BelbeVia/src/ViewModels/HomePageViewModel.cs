@@ -111,9 +111,9 @@ namespace BelbeVia.ViewModels
             set => SetProperty(ref _hideUserStats, value);
         }
 
-        protected override void IdeasPageViewModel_IsActiveChanged(object sender, EventArgs e)
+        protected override void OnIsActiveChanged(object sender, EventArgs e)
         {
-            base.IdeasPageViewModel_IsActiveChanged(sender, e);
+            base.OnIsActiveChanged(sender, e);
 
             if (IsActive)
             {

@@ -56,7 +56,7 @@ namespace BelbeVia.ViewModels
 
             // The deletion notice is shown only when the flag is present and true. A missing flag
             // skips it.
-            if (parameters.TryGetValue(Parameters.PresentAccountDeletionInfo, out bool isNew) && isNew)
+            if (parameters.TryGetValue(Parameters.PresentAccountDeletionInfo, out bool presentAccountDeletionInfo) && presentAccountDeletionInfo)
             {
                 var navigationParameters = new NavigationParameters();
                 navigationParameters.Add(Parameters.Text, "You will be emailed once the account deletion process is completed!");

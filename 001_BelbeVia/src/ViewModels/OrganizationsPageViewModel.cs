@@ -33,8 +33,7 @@ namespace BelbeVia.ViewModels
         private bool _isLoaded;
         private int _currentPage, _total;
         /// <summary>
-        /// This is the page size for LoadMore requests. LoadData requests its first page with size
-        /// 10 as well.
+        /// This is the page size for LoadData's first page and for LoadMore requests.
         /// </summary>
         private int _pageSize = 10;
         private bool _loadMoreInProgress;
@@ -45,7 +44,7 @@ namespace BelbeVia.ViewModels
         private string _filterText;
         private string _currentOrdering = "Newest";
         private Color _filterBackgroundColor, _filterBorderColor;
-        private List<Organization> _organizationsPrepped;
+        private List<Organization> _organizationsBeforeSearch;
         /// <summary>
         /// These lists hold the selections from the last apply; they are emptied by a reset.
         /// </summary>
@@ -172,9 +171,9 @@ namespace BelbeVia.ViewModels
         /// The analytics event is logged on every activation. Data loads only if no load has been
         /// started yet, or the last one failed.
         /// </summary>
-        protected override void IdeasPageViewModel_IsActiveChanged(object sender, System.EventArgs e)
+        protected override void OnIsActiveChanged(object sender, System.EventArgs e)
         {
-            base.IdeasPageViewModel_IsActiveChanged(sender, e);
+            base.OnIsActiveChanged(sender, e);
             if (IsActive)
             {
                 App.FirebaseAnalyticsService.LogEvent(AnalyticsEvents.OrganizationsPageOpened);
@@ -254,7 +253,7 @@ namespace BelbeVia.ViewModels
                                                                          membershipIds: IsMembershipFilterOn ? Memberships.Where(m => m.Selected).Select(m => m.Id).ToArray() : null,
                                                                          sortBy: IsSearchOn ? CurrentOrdering : "Newest",
                                                                          page: 1,
-                                                                         pageSize: 10,
+                                                                         pageSize: _pageSize,
                                                                          myGroups: null,
                                                                          searchText: SearchText);
 
@@ -454,7 +453,7 @@ namespace BelbeVia.ViewModels
                 _savedCurrentPage = _currentPage;
                 _total = 0;
                 _currentPage = 0;
-                _organizationsPrepped = Organizations.ToList();
+                _organizationsBeforeSearch = Organizations.ToList();
                 FilterText = "Filters";
                 FilterBackgroundColor = Color.Transparent;
                 FilterBorderColor = Color.FromHex("#D3D3D3");
@@ -470,7 +469,7 @@ namespace BelbeVia.ViewModels
                 SearchText = "";
                 _total = _savedTotal;
                 _currentPage = _savedCurrentPage;
-                Organizations = new ObservableCollection<Organization>(_organizationsPrepped);
+                Organizations = new ObservableCollection<Organization>(_organizationsBeforeSearch);
             }
         }
         private async Task ExecuteSearchOrganizationsCommand()

@@ -146,9 +146,9 @@ namespace BelbeVia.ViewModels
         /// Analytics is logged on every activation, guests included. Guests then get the login
         /// message and no data load.
         /// </summary>
-        protected override void IdeasPageViewModel_IsActiveChanged(object sender, EventArgs e)
+        protected override void OnIsActiveChanged(object sender, EventArgs e)
         {
-            base.IdeasPageViewModel_IsActiveChanged(sender, e);
+            base.OnIsActiveChanged(sender, e);
 
             if (IsActive)
             {

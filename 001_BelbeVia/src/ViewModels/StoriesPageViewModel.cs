@@ -34,7 +34,7 @@ namespace BelbeVia.ViewModels
         private int? _challengeId;
         private bool _isRelatedStories;
         private bool _isSearchOn;
-        private List<Story> _storiesPrepped;
+        private List<Story> _storiesBeforeSearch;
         private int _savedCurrentPage;
         private int _savedTotal;
         private string _searchText;
@@ -100,9 +100,9 @@ namespace BelbeVia.ViewModels
             set => SetProperty(ref _currentOrdering, value);
         }
 
-        protected override void IdeasPageViewModel_IsActiveChanged(object sender, EventArgs e)
+        protected override void OnIsActiveChanged(object sender, EventArgs e)
         {
-            base.IdeasPageViewModel_IsActiveChanged(sender, e);
+            base.OnIsActiveChanged(sender, e);
 
             if (IsActive)
             {
@@ -233,7 +233,7 @@ namespace BelbeVia.ViewModels
                 if (!_challengeId.HasValue)
                 {
                     var orderingKey = IsSearchOn ? CurrentOrdering : "Newest";
-                    data = await _storiesService.GetStories(null, orderingKey, 1, 10, null, SearchText);
+                    data = await _storiesService.GetStories(null, orderingKey, 1, _pageSize, null, SearchText);
                 }
                 else
                 {
@@ -492,7 +492,7 @@ namespace BelbeVia.ViewModels
                 _savedCurrentPage = _currentPage;
                 // The snapshot is copied before Clear, because Clear empties the same collection
                 // instance the snapshot would otherwise share.
-                _storiesPrepped = Stories?.ToList() ?? new List<Story>();
+                _storiesBeforeSearch = Stories?.ToList() ?? new List<Story>();
                 Stories?.Clear();
             }
             else
@@ -502,7 +502,7 @@ namespace BelbeVia.ViewModels
                 SearchText = "";
                 _total = _savedTotal;
                 _currentPage = _savedCurrentPage;
-                Stories = new ObservableCollection<Story>(_storiesPrepped);
+                Stories = new ObservableCollection<Story>(_storiesBeforeSearch);
             }
         }
 

@@ -128,8 +128,7 @@ namespace BelbeVia.ViewModels
         public override async void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
-            var navigationMode = parameters.GetNavigationMode();
-            if (navigationMode == NavigationMode.Back)
+            if (parameters.GetNavigationMode() == NavigationMode.Back)
             {
                 // The comments popup returns the number of comments added. That number is added to
                 // the shown count and does not replace it.
