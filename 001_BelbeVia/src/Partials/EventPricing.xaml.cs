@@ -66,29 +66,27 @@ namespace BelbeVia.Partials
 
         private void tab_Virtual_Tapped(object sender, EventArgs e)
         {
-            // This mirrors the in-person handler with the names swapped. The locals named InPerson
-            // hold the virtual controls, and the Virtual locals hold the in-person ones.
-            var scv_InPerson = this.FindByName("scv_Virtual") as ScrollView;
-            var scv_Virtual = this.FindByName("scv_InPerson") as ScrollView;
+            var scv_Virtual = this.FindByName("scv_Virtual") as ScrollView;
+            var scv_InPerson = this.FindByName("scv_InPerson") as ScrollView;
 
-            scv_InPerson.IsVisible = true;
-            scv_Virtual.IsVisible = false;
+            scv_Virtual.IsVisible = true;
+            scv_InPerson.IsVisible = false;
 
-            var ico_InPerson = this.FindByName("ico_Virtual") as Label;
-            var lbl_InPerson = this.FindByName("lbl_Virtual") as Label;
-            var bv_InPerson = this.FindByName("bv_Virtual") as BoxView;
+            var ico_Virtual = this.FindByName("ico_Virtual") as Label;
+            var lbl_Virtual = this.FindByName("lbl_Virtual") as Label;
+            var bv_Virtual = this.FindByName("bv_Virtual") as BoxView;
 
-            ico_InPerson.TextColor = (Color)App.Current.Resources["whiteColor"];
-            lbl_InPerson.TextColor = (Color)App.Current.Resources["whiteColor"];
-            bv_InPerson.Color = Color.FromHex("#4188dc");
+            ico_Virtual.TextColor = (Color)App.Current.Resources["whiteColor"];
+            lbl_Virtual.TextColor = (Color)App.Current.Resources["whiteColor"];
+            bv_Virtual.Color = Color.FromHex("#4188dc");
 
 
-            var ico_Virtual = this.FindByName("ico_InPerson") as Label;
-            var lbl_Virtual = this.FindByName("lbl_InPerson") as Label;
-            var bv_Virtual = this.FindByName("bv_InPerson") as BoxView;
-            ico_Virtual.TextColor = (Color)App.Current.Resources["neutral5Color"];
-            lbl_Virtual.TextColor = (Color)App.Current.Resources["neutral5Color"];
-            bv_Virtual.Color = (Color)App.Current.Resources["blackColor"];
+            var ico_InPerson = this.FindByName("ico_InPerson") as Label;
+            var lbl_InPerson = this.FindByName("lbl_InPerson") as Label;
+            var bv_InPerson = this.FindByName("bv_InPerson") as BoxView;
+            ico_InPerson.TextColor = (Color)App.Current.Resources["neutral5Color"];
+            lbl_InPerson.TextColor = (Color)App.Current.Resources["neutral5Color"];
+            bv_InPerson.Color = (Color)App.Current.Resources["blackColor"];
         }
     }
 }

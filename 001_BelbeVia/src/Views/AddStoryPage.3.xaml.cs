@@ -16,7 +16,7 @@ namespace BelbeVia.Views
         /// </summary>
         private object LoadDataTemplate()
         {
-            var stackLayout = new Grid
+            var cellGrid = new Grid
             {
                 HeightRequest = 66,
                 WidthRequest = 66
@@ -67,10 +67,10 @@ namespace BelbeVia.Views
 
             // Added after the frame so the close icon draws on top of the photo and receives the
             // tap.
-            stackLayout.Children.Add(backgroundFrame);
-            stackLayout.Children.Add(cancelButton);
+            cellGrid.Children.Add(backgroundFrame);
+            cellGrid.Children.Add(cancelButton);
 
-            return stackLayout;
+            return cellGrid;
         }
         #endregion
     }

@@ -20,10 +20,10 @@ namespace BelbeVia.Views
         {
             var listView = sender as ListView;
             var itemIndex = e.ItemIndex;
-            var lastItem = listView.ItemsSource as ObservableCollection<Event>;
+            var events = listView.ItemsSource as ObservableCollection<Event>;
             // Only the last three items trigger loading: with 20 events, indexes 17 to 19 do. An
             // ItemsSource of another type never triggers it.
-            if (lastItem != null && itemIndex > lastItem.Count - 4)
+            if (events != null && itemIndex > events.Count - 4)
             {
                 var viewModel = BindingContext as AllEventsPageViewModel;
                 // Each tail item that appears runs the command again.

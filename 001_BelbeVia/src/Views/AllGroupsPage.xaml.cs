@@ -20,11 +20,11 @@ namespace BelbeVia.Views
         {
             var index = e.ItemIndex;
             // Other ItemsSource types yield null, so nothing loads.
-            var pList = (sender as ListView).ItemsSource as ObservableCollection<Group>;
+            var groups = (sender as ListView).ItemsSource as ObservableCollection<Group>;
             // Loads more when one of the last three items appears; with 20 items, indices 17 to 19
             // trigger it.
-            if (pList != null)
-                if (index > pList.Count - 4)
+            if (groups != null)
+                if (index > groups.Count - 4)
                 {
                     (BindingContext as AllGroupsPageViewModel).LoadMoreCommand?.Execute(null);
                 }

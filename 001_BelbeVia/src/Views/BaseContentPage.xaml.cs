@@ -63,7 +63,7 @@ namespace BelbeVia.Views
             BindableProperty.Create(nameof(NotAuthorizedGoBackVisible), typeof(bool), typeof(BaseContentPage), true);
 
         private bool _isToastShowing;
-        private int _count;
+        private int _toastWaitCount;
 
         public BaseContentPage()
         {
@@ -175,16 +175,16 @@ namespace BelbeVia.Views
         {
             try
             {
-                // Poll every 250 ms while another toast is on screen. Once _count reaches 10, this
+                // Poll every 250 ms while another toast is on screen. Once _toastWaitCount reaches 10, this
                 // toast is dropped instead of shown.
                 while (_isToastShowing)
                 {
-                    if (_count >= 10)
+                    if (_toastWaitCount >= 10)
                     {
                         return;
                     }
 
-                    _count++;
+                    _toastWaitCount++;
                     await Task.Delay(250);
                 }
 
@@ -193,7 +193,7 @@ namespace BelbeVia.Views
                 // Set before the first await so calls arriving during the animation wait in the
                 // loop above.
                 _isToastShowing = true;
-                _count = 0;
+                _toastWaitCount = 0;
                 await Task.Delay(50);
                 // Slide down to 8 units below the top edge; the Frame is pinned there by
                 // VerticalOptions Start.
@@ -300,7 +300,7 @@ namespace BelbeVia.Views
             }
             
             // EndAndExpand pushes the link labels to the right edge of the text column.
-            StackLayout leftStackLayout = new StackLayout
+            StackLayout linksRow = new StackLayout
             {
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.EndAndExpand,
@@ -312,16 +312,16 @@ namespace BelbeVia.Views
             };
             if (!string.IsNullOrEmpty(model.LeftButtonText))
             {
-                leftStackLayout.Children.Add(leftButton);
+                linksRow.Children.Add(leftButton);
             }
 
             if (!string.IsNullOrEmpty(model.RightButtonText))
             {
-                leftStackLayout.Children.Add(rightButton);
+                linksRow.Children.Add(rightButton);
             }
 
             // The links row is always added, even when both button texts are empty.
-            textStackLayout.Children.Add(leftStackLayout);
+            textStackLayout.Children.Add(linksRow);
             
             // Column 1 keeps the text to the right of the icon column.
             Grid.SetColumn(textStackLayout,1);

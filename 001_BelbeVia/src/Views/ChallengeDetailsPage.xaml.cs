@@ -195,8 +195,8 @@ namespace BelbeVia.Views
                 _cts.Cancel();
                 // Pauses every HTML video element in the web view, since leaving the page does not
                 // stop playback on its own.
-                const string s = "\n                            var videos = document.querySelectorAll('video');  \n                            [].forEach.call(videos, function(video) { video.pause(); });";
-                video.Eval(s);
+                const string javascriptPauseCommand = "\n                            var videos = document.querySelectorAll('video');  \n                            [].forEach.call(videos, function(video) { video.pause(); });";
+                video.Eval(javascriptPauseCommand);
             }
             else
             {

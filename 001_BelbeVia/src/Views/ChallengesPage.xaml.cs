@@ -55,7 +55,7 @@ namespace BelbeVia.Views
 
             // Loads more once any of the last four items appears, e.g. with 20 items, index 16 or
             // higher triggers it.
-            if (((sender as Xamarin.Forms.ListView).ItemsSource as ObservableCollection<Challenge>) is ObservableCollection<Challenge> items && index > (items.Count - 4))
+            if ((sender as Xamarin.Forms.ListView).ItemsSource is ObservableCollection<Challenge> items && index > (items.Count - 4))
             {
                 (this.BindingContext as ChallengesPageViewModel).LoadMoreCommand?.Execute(null);
             }

@@ -16,13 +16,13 @@ namespace BelbeVia.Views
 
         private void ListView_ItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
-            var lastIndex = e.ItemIndex;
+            var index = e.ItemIndex;
             // Any other ItemsSource type gives null, so nothing loads.
             var list = (sender as ListView)?.ItemsSource as ObservableCollection<Comment>;
             if (list != null)
             {
                 // Only the last three rows trigger loading: with 20 comments, indexes 17 to 19.
-                if (lastIndex > list.Count - 4)
+                if (index > list.Count - 4)
                 {
                     (BindingContext as CommentsPopupViewModel).LoadMoreCommand?.Execute(null);
                 }

@@ -16,11 +16,11 @@ namespace BelbeVia.Views
 
         private void ListView_ItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
-            int lastItemIndex = e.ItemIndex;
-            var result = (sender as ListView).ItemsSource as ObservableCollection<Content>;
+            int index = e.ItemIndex;
+            var items = (sender as ListView).ItemsSource as ObservableCollection<Content>;
             // Fires within the last three items; with 10 items, indices 7 to 9 request more. Other
             // ItemsSource types never trigger loading.
-            if (result != null && lastItemIndex > result.Count - 4)
+            if (items != null && index > items.Count - 4)
             {
                 (BindingContext as ContentListPageViewModel).LoadMoreCommand?.Execute(null);
             }

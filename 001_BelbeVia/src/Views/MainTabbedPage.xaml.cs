@@ -11,7 +11,7 @@ namespace BelbeVia.Views
     public partial class MainTabbedPage : TabbedPage
     {
         BaseTabbedViewModel _currentPageViewModel;
-        Page temp;
+        Page lastSelectedPage;
         List<Page> pages;
         public MainTabbedPage()
         {
@@ -46,11 +46,11 @@ namespace BelbeVia.Views
                         _currentPageViewModel.IsSelected = false;
                     viewModel.IsSelected = true;
                     _currentPageViewModel = viewModel;
-                    // temp remembers the last selected tab other than the one at index 4.
-                    if (CurrentPage == temp)
+                    // lastSelectedPage remembers the last selected tab other than the one at index 4.
+                    if (CurrentPage == lastSelectedPage)
                         return;
                     if (CurrentPage != Children[4])
-                        temp = CurrentPage;
+                        lastSelectedPage = CurrentPage;
 
                 }
 

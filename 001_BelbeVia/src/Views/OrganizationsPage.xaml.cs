@@ -21,12 +21,12 @@ namespace BelbeVia.Views
 
 		void ListView_ItemAppearing(object sender, ItemVisibilityEventArgs e)
 		{
-			var item = e.ItemIndex;
+			var index = e.ItemIndex;
 			var dataSource = ((sender as ListView).ItemsSource as System.Collections.ObjectModel.ObservableCollection<Organization>);
 			// Fires once the row index is among the last three; with 20 items, indices 17 to 19
 			// each request more. Nothing happens unless ItemsSource is an ObservableCollection of
 			// Organization.
-			if (dataSource != null && item > dataSource.Count - 4)
+			if (dataSource != null && index > dataSource.Count - 4)
 			{
 				(BindingContext as OrganizationsPageViewModel).LoadMoreCommand?.Execute(null);
 			}

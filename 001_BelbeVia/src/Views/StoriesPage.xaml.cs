@@ -23,13 +23,13 @@ namespace BelbeVia.Views
 
         private void ListView_ItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
-            int item = e.ItemIndex;
+            int index = e.ItemIndex;
             var source = (sender as ListView).ItemsSource as System.Collections.ObjectModel.ObservableCollection<Story>;
 
             // Asks for more once an item among the last three appears; with 20 items, index 17 or
             // higher triggers. The event can fire repeatedly, so repeated LoadMore calls are
             // possible.
-            if (source != null && item > source.Count - 4)
+            if (source != null && index > source.Count - 4)
             {
                 (BindingContext as StoriesPageViewModel).LoadMoreCommand?.Execute(null);
             }

@@ -45,10 +45,10 @@ namespace BelbeVia.Views
 
             // Subscribes to the description event so the HTML label is built here, in the view,
             // when the text arrives.
-            if(BindingContext is StoryDetailsPageViewModel story)
-                story.StoryDescriptionLoaded += Story_PropertyChanged;
+            if(BindingContext is StoryDetailsPageViewModel viewModel)
+                viewModel.StoryDescriptionLoaded += OnStoryDescriptionLoaded;
         }
-        private void Story_PropertyChanged(object sender, EventArgs e)
+        private void OnStoryDescriptionLoaded(object sender, EventArgs e)
         {
             // The view model passes the loaded HTML as the sender. Any other sender type adds
             // nothing.
@@ -145,14 +145,14 @@ namespace BelbeVia.Views
 
                 var screenService = PrismApplicationBase.Current.Container.Resolve<IScreenManagmentService>();
 
-                var _safeAreaInsets = screenService.GetSafeAreaInsets();
+                var safeAreaInsets = screenService.GetSafeAreaInsets();
                 // The portrait top padding is removed so the video can use the whole screen.
                 Padding = new Thickness(0, 0, 0, 0);
                 // Reduces the height by the bottom safe-area inset, and the margin keeps the video
                 // clear of the notch and home indicator.
-                videoIOS.HeightRequest = DeviceDisplay.MainDisplayInfo.Height / DeviceDisplay.MainDisplayInfo.Density - _safeAreaInsets.Bottom;
+                videoIOS.HeightRequest = DeviceDisplay.MainDisplayInfo.Height / DeviceDisplay.MainDisplayInfo.Density - safeAreaInsets.Bottom;
                 videoIOS.WidthRequest = DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density;
-                videoIOS.Margin = _safeAreaInsets;
+                videoIOS.Margin = safeAreaInsets;
                 mainGrid.HeightRequest = DeviceDisplay.MainDisplayInfo.Height / DeviceDisplay.MainDisplayInfo.Density;
                 _portraitBackgroundColor = BackgroundColor;
                 _portraitNavBarColor = NavBarColor;
@@ -175,7 +175,7 @@ namespace BelbeVia.Views
 
                 var screenService = PrismApplicationBase.Current.Container.Resolve<IScreenManagmentService>();
 
-                var _safeAreaInsets = screenService.GetSafeAreaInsets();
+                var safeAreaInsets = screenService.GetSafeAreaInsets();
 
                 videoIOS.Margin = new Thickness(0);
                 BackgroundColor = _portraitBackgroundColor;
@@ -185,12 +185,12 @@ namespace BelbeVia.Views
 
                 // Returns the scroll view to the area below the top safe-area inset. The bottom
                 // padding keeps the last content reachable.
-                scrollView.LayoutTo(new Rectangle(0, 0, Application.Current.MainPage.Width, DeviceDisplay.MainDisplayInfo.Height / DeviceDisplay.MainDisplayInfo.Density - _safeAreaInsets.Top));
+                scrollView.LayoutTo(new Rectangle(0, 0, Application.Current.MainPage.Width, DeviceDisplay.MainDisplayInfo.Height / DeviceDisplay.MainDisplayInfo.Density - safeAreaInsets.Top));
                 scrollView.Padding = new Thickness(0, 0, 0, 120);
                 scrollView.ScrollEnabled = true;
                 // Pushes the content below the status bar again after landscape removed the
                 // padding.
-                Padding = new Thickness(0, _safeAreaInsets.Top + 1, 0, 0);
+                Padding = new Thickness(0, safeAreaInsets.Top + 1, 0, 0);
             }
         }
 
