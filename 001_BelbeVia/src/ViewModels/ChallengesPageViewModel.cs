@@ -71,10 +71,6 @@ namespace BelbeVia.ViewModels
 
         private int _pageSize = 10;
         private string _currentOrdering = nameof(ChallengeOrderingEnum.Newest);
-        /// <summary>
-        /// Starts at 1 to match "Doing Now", the filter selected in Initialize.
-        /// </summary>
-        private int _currentFilter = 1;
         #endregion
 
         #region Constructor
@@ -617,7 +613,6 @@ namespace BelbeVia.ViewModels
             App.FirebaseAnalyticsService.LogEvent(AnalyticsEvents.ChallengesFilterChange, "SelectedFilter", id.ToString());
             
             // The shown list is always rebuilt from the full MyChallenges.
-            _currentFilter = id;
             ShownChallenges = new ObservableCollection<Challenge>(FilterMyChallenges(MyChallenges ?? new List<Challenge>(), id));
         }
 
