@@ -176,6 +176,24 @@ namespace BelbeVia.Tests
             Assert.Equal("11:00 AM", vm.SelectedSessionTimeFormatted);
         }
 
+        // Sessions where no slot holds two are filtered by type alone; a time that a session starts at, but not its slot, keeps that slot.
+        [Fact]
+        public void SessionsFilterByTypeAndBySessionTime()
+        {
+            var page = OpenEvent(3);
+            var vm = (EventDetailsPageViewModel)page.BindingContext;
+            Tap(page, vm.SessionsTabSelectedCommand);
+            WaitUntil(() => vm.EventSessionsTabVisible);
+            Assert.False(vm.HasMoreSessions);
+            Pick(page, "pck_SelectedSessionType", 1);
+            Assert.Equal(new[] { "Story time" }, Slots(vm.SessionsOnSelectedDate));
+
+            Pick(page, "pck_SelectedSessionDate", 1);
+            Assert.Equal(new[] { "Select Time", "10:00 AM", "11:30 AM" }, vm.EventSessionsModel.PickerScheduledTimes.Select(t => t.ScheduleTimeFormatted));
+            Pick(page, "pck_SelectedSessionTime", 2);
+            Assert.Equal(new[] { "Workshops" }, Slots(vm.SessionsOnSelectedDate));
+        }
+
         // Register for an event (the web token makes the registration address the web view opens); join it live.
         [Fact]
         public void RegisterAndJoinLive()

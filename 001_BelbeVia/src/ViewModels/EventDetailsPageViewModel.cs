@@ -635,11 +635,11 @@ namespace BelbeVia.ViewModels
                 SelectedEventType.EventType = EventTypePickerEnum.All;
 
                 SelectedSessionTimeFormatted = SelectedSessionTime.ScheduleTimeFormatted;
-                // Compares ScheduleStartTime with the picker Time, but the picker entries were
-                // built from session start times. A schedule is kept only when its own start time
-                // equals the picked value.
+                // The picker entries were built from session start times, so a schedule is kept
+                // when its own start time or one of its sessions' start times equals the picked
+                // value.
                 SessionsOnSelectedDate = EventSessionsModel.Schedules
-                    .Where(x => x.StartDate.Date == SelectedSessionDate.Date.Date && (SelectedSessionTime.IsDefault || x.ScheduleStartTime == SelectedSessionTime.Time))
+                    .Where(x => x.StartDate.Date == SelectedSessionDate.Date.Date && (SelectedSessionTime.IsDefault || x.ScheduleStartTime == SelectedSessionTime.Time || x.SessionsStore.Any(y => y.StartDate.TimeOfDay == SelectedSessionTime.Time)))
                     .ToList();
 
             }
@@ -662,7 +662,7 @@ namespace BelbeVia.ViewModels
                     return;
 
                 SessionsOnSelectedDate = EventSessionsModel.Schedules
-                    .Where(x => x.StartDate.Date == SelectedSessionDate.Date.Date && (SelectedSessionTime.IsDefault || x.ScheduleStartTime == SelectedSessionTime.Time))
+                    .Where(x => x.StartDate.Date == SelectedSessionDate.Date.Date && (SelectedSessionTime.IsDefault || x.ScheduleStartTime == SelectedSessionTime.Time || x.SessionsStore.Any(y => y.StartDate.TimeOfDay == SelectedSessionTime.Time)))
                     .ToList();
 
                 // A session with both IsInPerson and IsVirtual set matches either specific type.
@@ -755,6 +755,8 @@ namespace BelbeVia.ViewModels
                     SessionsOnSelectedDate = EventSessionsModel.Schedules.Where(x => x.StartDate.Date == SelectedSessionDate.Date.Date).OrderBy(x => x.ScheduleStartTime).ToList();
 
                     HasMoreSessions = SessionsOnSelectedDate.Any(x => x.Sessions != null && x.Sessions.Count > 1);
+                    if (!HasMoreSessions)
+                        SelectedSessionTime = new EventScheduleTime { IsDefault = true };
 
                     if (HasMoreSessions)
                     {
