@@ -1,6 +1,7 @@
 // Stands in for the app's backend: the routes the app's services call (v1 API), the web pages its web view opens and the test-only debug routes.
 using System.Net;
 using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.WebUtilities;
 
 namespace BelbeVia.Api;
 
@@ -261,13 +262,14 @@ public static class Endpoints
     /// <summary>The two web pages the app opens in its web view (event registration and the live event).</summary>
     public static void MapWeb(WebApplication app)
     {
-        // The app builds this address without encoding, so the event id arrives as its own "id" query value.
+        // The event id is read from the return path's own query, where the registration page takes it.
         app.MapGet("/web/account/crosssiteauthenticate", (HttpContext h, Store s) =>
         {
             var user = s.UserForWebToken(h.Request.Query["accessToken"]);
             if (user == null)
                 return Page("Sign-in failed", "This sign-in link is not valid.", 401);
-            if (!int.TryParse(h.Request.Query["id"], out var eventId))
+            var returnUrl = h.Request.Query["returnUrl"].ToString();
+            if (!int.TryParse(QueryHelpers.ParseQuery(returnUrl.Substring(returnUrl.IndexOf('?') + 1))["id"], out var eventId))
                 return Page("Signed in", $"Signed in as {user.DisplayName}.");
             var e = s.RegisterForEvent(user, eventId);
             return Page("Registered", $"{user.DisplayName} is registered for {e.Title}.");

@@ -210,7 +210,7 @@ namespace BelbeVia.Tests
             WaitUntil(() => vm.ShowWebView);
             var web = _fixture.Api.BaseAddress + "web/";
             Assert.StartsWith(web + "account/crosssiteauthenticate?accessToken=", vm.EventWebViewSource);
-            Assert.EndsWith("&returnUrl=/events/volunteer-lounge/register?availableToEventVenueType=VirtualOnly&id=7", vm.EventWebViewSource);
+            Assert.EndsWith("&returnUrl=" + System.Uri.EscapeDataString("/events/volunteer-lounge/register?availableToEventVenueType=VirtualOnly&id=7"), vm.EventWebViewSource);
             var view = WebView(page);
             Assert.Equal(vm.EventWebViewSource, view.Url);
             WaitUntil(() => view.Title == "Registered", () => "The registration page did not open: " + view.Title);

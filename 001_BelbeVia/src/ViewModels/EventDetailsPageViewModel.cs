@@ -1054,7 +1054,7 @@ namespace BelbeVia.ViewModels
                 //devise a return URL
                 var returnUrl = $"/events/{EventDetails.Slug}/register?availableToEventVenueType={eventType}&id={EventDetails.Id}";
                 //devise a url and assign it to web view source along with temp access token
-                EventWebViewSource = (App.IsProd ? AppConfig.ProdWebAddress : AppConfig.WebAddress) + $"account/crosssiteauthenticate?accessToken={tokenResult.Data}&returnUrl={returnUrl}";
+                EventWebViewSource = (App.IsProd ? AppConfig.ProdWebAddress : AppConfig.WebAddress) + $"account/crosssiteauthenticate?accessToken={tokenResult.Data}&returnUrl={Uri.EscapeDataString(returnUrl)}";
 
                 ShowWebView = true;
             }
