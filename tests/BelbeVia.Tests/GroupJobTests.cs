@@ -259,7 +259,7 @@ namespace BelbeVia.Tests
             Assert.Equal(0, StatusOnServer(email, 2));
         }
 
-        // A reload (here after joining) starts the members' paging again at page 1: the end of the list brings the rest.
+        // A reload (here after joining) on the members tab lists the members again, from page 1: the end of the list brings the rest.
         [Fact]
         public void MembersPagingAfterAReloadReachesTheLastMember()
         {
@@ -273,9 +273,9 @@ namespace BelbeVia.Tests
             WaitUntil(() => vm.Items.Count == 11);
 
             Tap(page, vm.PrimaryButtonCommand);
-            WaitUntil(() => vm.GroupJoinButtonText == "LEAVE THIS GROUP");
-            Tap(page, vm.ChangeSelectedIndexCommand, 2);
+            WaitUntil(() => vm.GroupJoinButtonText == "LEAVE THIS GROUP" && !vm.ShowLoader);
             Assert.Equal(10, vm.Items.Count);
+            Assert.All(vm.Items, i => Assert.IsType<Models.Ui.Member>(i));
             Instrumentation.RunOnMainSync(list.SendRemainingItemsThresholdReached);
 
             WaitUntil(() => vm.Items.Count == 12, () => "Paging after the reload brought " + vm.Items.Count + " members.");

@@ -452,7 +452,8 @@ namespace BelbeVia.ViewModels
                         _totalDiscussions = groupDiscussionsResult.Data.Total;
                         _discussionsCurrentPage = 1;
                         Discussions = new List<Discussion>(groupDiscussionsResult.Data.Results);
-                        Items = new ObservableCollection<object>(Discussions);
+                        if (SelectedIndex == 0)
+                            Items = new ObservableCollection<object>(Discussions);
                     }
                 }
 
@@ -464,6 +465,8 @@ namespace BelbeVia.ViewModels
                     _totalMembers = groupMembersResult.Data.Total;
                     _membersCurrentPage = 1;
                     MembersTitle = _totalMembers == 1 ? "1 Member" : $"{_totalMembers} Members";
+                    if (SelectedIndex == 2)
+                        Items = new ObservableCollection<object>(Members);
                 }
 
                 var groupOrganizationsResult = await groupOrganizationsTask;
