@@ -134,6 +134,11 @@ namespace BelbeVia.Tests
                 await StoreToken("fresh");
                 await client.Get<object>("v1/accounts", "/profile");
                 Assert.Equal("Bearer fresh", api.Requests.Last().Authorization);
+
+                // A POST's 401 with an empty body keeps its status too: one attempt.
+                var posted = await client.Post<object>("v1/stories", "/1/views");
+                Assert.Equal(HttpStatusCode.Unauthorized, posted.StatusCode);
+                Assert.Equal(5, api.Requests.Count);
             }
         }
 

@@ -149,13 +149,14 @@ namespace BelbeVia.Infrastructure
                 {
                     // For 4xx on POST, the body is read as an ErrorModel. The first message of the
                     // first ModelState entry is used when there is one, otherwise Message is used.
-                    // A body that is not JSON throws here and ends up in the catch below.
+                    // An empty body gives no message. A body that is not JSON throws here and ends
+                    // up in the catch below.
                     var error = JsonConvert.DeserializeObject<ErrorModel>(responseString);
                     return new ResponseData<T>
                     {
                         IsSuccessful = false,
                         StatusCode = response.StatusCode,
-                        ErrorMessage = error.ModelState != null && error.ModelState.Count > 0 ? error.ModelState.First().Value.First() : error.Message
+                        ErrorMessage = error?.ModelState != null && error.ModelState.Count > 0 ? error.ModelState.First().Value.First() : error?.Message
                     };
                 }
 
