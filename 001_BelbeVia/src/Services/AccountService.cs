@@ -224,16 +224,15 @@ namespace BelbeVia.Services
         {
             try
             {
-                // Only an exception is reported as a failure. A non-successful response still
-                // counts as saved.
-                await _taldeRexHttpClient.Post<string>(
+                var response = await _taldeRexHttpClient.Post<string>(
                     route: "v1/accounts",
                     subroute: "/notificationsettings",
                     content: new StringContent(JsonConvert.SerializeObject(dto), Encoding.UTF8, "application/json"));
 
                 return new RequestResult<object>
                 {
-                    IsRequestSuccessful = true
+                    IsRequestSuccessful = response.IsSuccessful,
+                    ResponseMessage = response.ErrorMessage
                 };
             }
             catch (Exception ex)
@@ -252,13 +251,11 @@ namespace BelbeVia.Services
         {
             try
             {
-                // Success is set to true whenever no exception occurs, so Data can be null or an
-                // error body even when the flag is true.
                 var response = await _taldeRexHttpClient.Get<string>("v1/accounts", $"/cmtoken");
 
                 return new RequestResult<string>
                 {
-                    IsRequestSuccessful = true,
+                    IsRequestSuccessful = response.IsSuccessful && response.Data != null,
                     Data = response.Data
                 };
             }
